@@ -1,0 +1,11 @@
+using System;
+
+namespace WelviTec.Events
+{
+    public class MessageReceivedEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+
+        public MessageReceivedEventArgs() { }
+    }
+}

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using log4net;
+
+/// <summary>
+/// Starts the companion programs
+/// </summary>
+internal sealed class LaunchRegistry
+{
+    #region ILog declaration
+    private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+    #endregion
+
+    #region Provide path for starting programs
+
+    /// <summary>
+    /// Describes how to start a program
+    /// </summary>
+    private sealed class LaunchTarget
+    {
+        #region Fields - Properties
+        /// <summary>
+        /// Registry name of the program to execute
+        /// </summary>
+        private string mPathComServer;
+        /// <summary>
+        /// Format of the arguments of the program
+        /// </summary>
+        private string mStartCmd;
+        #endregion
+        #region Accessors and mutators
+        /// <summary>
+        /// Gets the registry name of the program to execute
+        /// </summary>
+        /// <returns>Registry name of the program</returns>
+        public string GetExecutableKey()
+        {
+            return this.mPathComServer;
+        }
+
+        /// <summary>
+        /// Defines the registry name of the program to execute
+        /// </summary>
+        /// <param name="pathComServer">Registry name of the program</param>
+        public void SetExecutableKey(string pathComServer)
+        {
+            this.mPathComServer = pathComServer;
+        }
+
+        /// <summary>
+        /// Gets the format of the arguments
+        /// </summary>
+        /// <returns>Format of the arguments</returns>
+        public string GetArgumentFormat()
+        {
+            return this.mStartCmd;
+        }
+
+        /// <summary>
+        /// Defines the format of the arguments
+        /// </summary>
+        /// <param name="startCmd">Format of the arguments</param>
+        public void SetArgumentFormat(string startCmd)
+        {
+            this.mStartCmd = startCmd;
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// Contains the programs which can be started, by identifier
+    /// </summary>
+    private static IDictionary<Guid, LaunchTarget> mCmdCollection;
+    #endregion
+
+
+    #region Ctor
+    /// <summary>
+    /// Initialize the table of the programs
+    /// </summary>
+    static LaunchRegistry()
+    {
+        mCmdCollection = new Dictionary<Guid, LaunchTarget>();
+
+        LaunchTarget serviceTarget = new LaunchTarget();
+        serviceTarget.SetExecutableKey(StringDecoder.Lookup(-222787607));
+        serviceTarget.SetArgumentFormat(StringDecoder.Lookup(-222787594));
+        // Each identifier maps to a registry program name and an argument format; the service and
+        // client programs share the same format.
+        mCmdCollection.Add(AppPaths.ServiceGuid, serviceTarget);
+
+        LaunchTarget viewerTarget = new LaunchTarget();
+        viewerTarget.SetExecutableKey(StringDecoder.Lookup(-222787628));
+        viewerTarget.SetArgumentFormat(StringDecoder.Lookup(-222788575));
+        mCmdCollection.Add(AppPaths.ViewerGuid, viewerTarget);
+
+        LaunchTarget editorTarget = new LaunchTarget();
+        editorTarget.SetExecutableKey(StringDecoder.Lookup(-222788577));
+        editorTarget.SetArgumentFormat(StringDecoder.Lookup(-222788500));
+        mCmdCollection.Add(AppPaths.EditorGuid, editorTarget);
+
+        LaunchTarget logTarget = new LaunchTarget();
+        logTarget.SetExecutableKey(StringDecoder.Lookup(-222780856));
+        logTarget.SetArgumentFormat(StringDecoder.Lookup(-222788534));
+        mCmdCollection.Add(AppPaths.LogGuid, logTarget);
+
+        LaunchTarget clientTarget = new LaunchTarget();
+        clientTarget.SetExecutableKey(StringDecoder.Lookup(-222788440));
+        clientTarget.SetArgumentFormat(StringDecoder.Lookup(-222787594));
+        mCmdCollection.Add(AppPaths.ClientGuid, clientTarget);
+    }
+    #endregion
+
+    #region Public static methods
+    /// <summary>
+    /// Starts the program registered for the identifier
+    /// </summary>
+    /// <param name="guidArchiveProj">Identifier passed to the program</param>
+    /// <param name="guidProj">Identifier of the program to start</param>
+    public static void Launch(Guid guidArchiveProj, Guid guidProj)
+    {
+        try
+        {
+            LaunchTarget cmdVal = null;
+            // An unknown program identifier or a program with no registered path only logs a
+            // warning and starts nothing.
+            if (mCmdCollection.TryGetValue(guidProj, out cmdVal))
+            {
+                string pathComServer = AutoStartRegistry.GetAppPath(cmdVal.GetExecutableKey());
+                if (!string.IsNullOrEmpty(pathComServer))
+                {
+                    // The format receives the archive identifier as its only argument, so it may
+                    // use only the placeholder {0}.
+                    string startCmd = string.Format(cmdVal.GetArgumentFormat(), guidArchiveProj.ToString());
+                    Process procRegComponent = new Process();
+                    procRegComponent.StartInfo.FileName = pathComServer;
+                    procRegComponent.StartInfo.Arguments = startCmd;
+                    log.Info(StringDecoder.Lookup(-222788430)
+                        + procRegComponent.StartInfo.FileName + StringDecoder.Lookup(-222780563) + procRegComponent.StartInfo.Arguments);
+                    // The process is started without waiting, unlike the registration tool.
+                    procRegComponent.Start();
+                }
+                else
+                {
+                    log.Warn(StringDecoder.Lookup(-222788478) + cmdVal.GetExecutableKey()
+                        + StringDecoder.Lookup(-222774550));
+                }
+            }
+            else
+            {
+                log.Warn(StringDecoder.Lookup(-222788379) + guidProj + StringDecoder.Lookup(-222774550));
+            }
+        }
+        catch (Exception error)
+        {
+            // The log program gets its own error so its launch failure can be reported separately
+            // from the others.
+            if (guidProj == AppPaths.LogGuid)
+            {
+                throw new AppException(AppException.td, false, error, new string[0]);
+            }
+            else
+            {
+                throw new AppException(AppException.te, false, error, new string[0]);
+            }
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty host
+/// </summary>
+public sealed class NullHost
+{
+}

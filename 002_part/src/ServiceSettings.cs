@@ -1,0 +1,381 @@
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Provides the settings of the services to start
+/// </summary>
+public sealed class ServiceSettings
+{
+    #region Fields and properties
+    /// <summary>
+    /// List of the items
+    /// </summary>
+    private IList<DomainItem> mListProjectDefFiles;
+
+    /// <summary>
+    /// The selected item
+    /// </summary>
+    private DomainItem mCurrentProjectDefFile;
+
+    /// <summary>
+    /// List of the secondary items
+    /// </summary>
+    private IList<DomainItem> mListArchiveFile;
+
+    /// <summary>
+    /// The selected secondary item
+    /// </summary>
+    private DomainItem mCurrentArchiveFile;
+
+    /// <summary>
+    /// Where the automatic start is registered
+    /// </summary>
+    private AutoStartRegistry.AutoStartMode mMethod;
+
+    /// <summary>
+    /// Start delay
+    /// </summary>
+    private uint mCoupleUserProject;
+
+    /// <summary>
+    /// Stop delay
+    /// </summary>
+    private uint mTimeout;
+
+    /// <summary>
+    /// Retry count
+    /// </summary>
+    private uint mHeartbeatFrequency;
+
+    /// <summary>
+    /// Timeout
+    /// </summary>
+    private uint mHeartbeatTspan;
+
+    /// <summary>
+    /// Label of the settings
+    /// </summary>
+    private string mSERVICENAME;
+
+    #endregion
+
+    #region Ctor
+
+    /// <summary>
+    /// Instantiates a new instance of the <see cref="ServiceSettings"/> class
+    /// </summary>
+    public ServiceSettings()
+    {
+        // The selected items start with an empty name and an empty identifier, which marks them as
+        // not yet resolved against a list.
+        this.mListProjectDefFiles = new List<DomainItem>();
+        this.mCurrentProjectDefFile = new DomainItem(string.Empty);
+        this.mListArchiveFile = new List<DomainItem>();
+        this.mCurrentArchiveFile = new DomainItem(string.Empty);
+        /* Default values */
+        this.SetMode(AutoStartRegistry.AutoStartMode.Inactive);
+        // Default values: start delay 20, stop delay 10, retry count 5 and timeout 2000, in the
+        // units the consumers of these settings use.
+        this.SetStartDelay(20);
+        this.SetStopDelay(10);
+        this.SetRetryCount(5);
+        this.SetTimeout(2000);
+    }
+
+    #endregion
+
+    #region Accessors and Mutators
+
+    /// <summary>
+    /// Returns the list of the items
+    /// </summary>
+    /// <returns>List of the items</returns>
+    public IList<DomainItem> GetItems()
+    {
+        return this.mListProjectDefFiles;
+    }
+
+    /// <summary>
+    /// Defines the list of the items
+    /// Completes the name of the selected item if it has none
+    /// </summary>
+    /// <param name="listProjectDefFiles">List of the items</param>
+    public void SetItems(IList<DomainItem> listProjectDefFiles)
+    {
+        // The list is kept by reference, not copied; a selection still without a name gets its
+        // name from the new list.
+        this.mListProjectDefFiles = listProjectDefFiles;
+        if (this.mCurrentProjectDefFile.GetName() == string.Empty)
+        {
+            refreshCurrentProjDefFile();
+        }
+    }
+
+    /// <summary>
+    /// Returns the selected item
+    /// </summary>
+    /// <returns>Selected item</returns>
+    public DomainItem GetDefaultItem()
+    {
+        return this.mCurrentProjectDefFile;
+
+    }
+
+    /// <summary>
+    /// Defines the selected item
+    /// </summary>
+    /// <param name="currentProjectDefFile">Selected item</param>
+    public void SetDefaultItem(DomainItem currentProjectDefFile)
+    {
+        // The given item is stored by reference, so filling in its name also changes the caller's
+        // object.
+        this.mCurrentProjectDefFile = currentProjectDefFile;
+        if (this.mCurrentProjectDefFile.GetName() == string.Empty)
+        {
+            refreshCurrentProjDefFile();
+        }
+    }
+
+    /// <summary>
+    /// Gets the list of the secondary items
+    /// </summary>
+    /// <returns>List of the secondary items</returns>
+    public IList<DomainItem> GetSecondaryItems()
+    {
+        return this.mListArchiveFile;
+    }
+
+    /// <summary>
+    /// Defines the list of the secondary items
+    /// </summary>
+    /// <param name="listArchiveFile">List of the secondary items</param>
+    public void SetSecondaryItems(IList<DomainItem> listArchiveFile)
+    {
+        this.mListArchiveFile = listArchiveFile;
+        if (this.mCurrentArchiveFile.GetName() == string.Empty)
+        {
+            refreshCurrentArchiveFile();
+        }
+    }
+
+    /// <summary>
+    /// Gets the selected secondary item
+    /// </summary>
+    /// <returns>Selected secondary item</returns>
+    public DomainItem GetSecondaryDefaultItem()
+    {
+        return this.mCurrentArchiveFile;
+    }
+
+    /// <summary>
+    /// Defines the selected secondary item
+    /// </summary>
+    /// <param name="currentArchiveFile">Selected secondary item</param>
+    public void SetSecondaryDefaultItem(DomainItem currentArchiveFile)
+    {
+        this.mCurrentArchiveFile = currentArchiveFile;
+        if (this.mCurrentArchiveFile.GetName() == string.Empty)
+        {
+            refreshCurrentArchiveFile();
+        }
+    }
+
+    /// <summary>
+    /// Gets where the automatic start is registered
+    /// </summary>
+    /// <returns>Where the automatic start is registered</returns>
+    public AutoStartRegistry.AutoStartMode GetMode()
+    {
+        return this.mMethod;
+    }
+
+    /// <summary>
+    /// Defines where the automatic start is registered
+    /// </summary>
+    /// <param name="method">Where the automatic start is registered</param>
+    public void SetMode(AutoStartRegistry.AutoStartMode method)
+    {
+        this.mMethod = method;
+    }
+
+    /// <summary>
+    /// Gets the start delay
+    /// </summary>
+    /// <returns>Start delay</returns>
+    public uint GetStartDelay()
+    {
+        return this.mCoupleUserProject;
+    }
+
+    /// <summary>
+    /// Defines the start delay
+    /// </summary>
+    /// <param name="coupleUserProject">Start delay</param>
+    public void SetStartDelay(uint coupleUserProject)
+    {
+        this.mCoupleUserProject = coupleUserProject;
+    }
+
+    /// <summary>
+    /// Gets the stop delay
+    /// </summary>
+    /// <returns>Stop delay</returns>
+    public uint GetStopDelay()
+    {
+        return this.mTimeout;
+    }
+
+    /// <summary>
+    /// Defines the stop delay
+    /// </summary>
+    /// <param name="timeout">Stop delay</param>
+    public void SetStopDelay(uint timeout)
+    {
+        this.mTimeout = timeout;
+    }
+
+    /// <summary>
+    /// Gets the retry count
+    /// </summary>
+    /// <returns>Retry count</returns>
+    public uint GetRetryCount()
+    {
+        return this.mHeartbeatFrequency;
+    }
+
+    /// <summary>
+    /// Defines the retry count
+    /// </summary>
+    /// <param name="heartbeatFrequency">Retry count</param>
+    public void SetRetryCount(uint heartbeatFrequency)
+    {
+        this.mHeartbeatFrequency = heartbeatFrequency;
+    }
+
+    /// <summary>
+    /// Gets the timeout
+    /// </summary>
+    /// <returns>Timeout</returns>
+    public uint GetTimeout()
+    {
+        return this.mHeartbeatTspan;
+    }
+
+    /// <summary>
+    /// Defines the timeout
+    /// </summary>
+    /// <param name="heartbeatTspan">Timeout</param>
+    public void SetTimeout(uint heartbeatTspan)
+    {
+        this.mHeartbeatTspan = heartbeatTspan;
+    }
+
+    /// <summary>
+    /// Gets the label of the settings
+    /// </summary>
+    /// <returns>Label of the settings</returns>
+    public string GetLabel()
+    {
+        return this.mSERVICENAME;
+    }
+
+    /// <summary>
+    /// Defines the label of the settings
+    /// </summary>
+    /// <param name="servicename">Label of the settings</param>
+    public void SetLabel(string servicename)
+    {
+        this.mSERVICENAME = servicename;
+    }
+
+
+    #endregion
+
+    #region Public methods
+
+    /// <summary>
+    /// Creates a copy of the settings
+    /// </summary>
+    /// <returns>Copy of the settings</returns>
+    public ServiceSettings Clone()
+    {
+        // The copy starts from the defaults and then takes the other's values; the lists and the
+        // label are not copied.
+        ServiceSettings copy = new ServiceSettings();
+        copy.CopyFrom(this);
+        return copy;
+    }
+
+    /// <summary>
+    /// Copies the values of the given settings
+    /// </summary>
+    /// <param name="other">Settings to copy</param>
+    public void CopyFrom(ServiceSettings other)
+    {
+        // The selected items are shared with the source rather than duplicated, so renaming one
+        // renames both.
+        this.SetDefaultItem(other.GetDefaultItem());
+        this.SetSecondaryDefaultItem(other.GetSecondaryDefaultItem());
+        this.SetMode(other.GetMode());
+        this.SetStartDelay(other.GetStartDelay());
+        this.SetStopDelay(other.GetStopDelay());
+        this.SetTimeout(other.GetTimeout());
+        this.SetRetryCount(other.GetRetryCount());
+    }
+
+    /// <summary>
+    /// Tells whether the given settings hold the same values
+    /// </summary>
+    /// <param name="other">Settings to compare</param>
+    /// <returns>True if the values are the same</returns>
+    public bool SameAs(ServiceSettings other)
+    {
+        // Items are compared by identifier only, so a name difference alone does not make the
+        // settings differ; the label is not compared.
+        bool same = this.GetDefaultItem().GetId() == other.GetDefaultItem().GetId()
+            && this.GetSecondaryDefaultItem().GetId() == other.GetSecondaryDefaultItem().GetId()
+            && this.GetMode() == other.GetMode()
+            && this.GetStartDelay() == other.GetStartDelay()
+            && this.GetTimeout() == other.GetTimeout()
+            && this.GetStopDelay() == other.GetStopDelay()
+            && this.GetRetryCount() == other.GetRetryCount();
+        return same;
+    }
+
+    #endregion
+
+    #region Privates methods
+
+    /// <summary>
+    /// Completes the name of the selected item from the list of the items
+    /// </summary>
+    private void refreshCurrentProjDefFile()
+    {
+        fillNameFromList(this.GetItems(), this.mCurrentProjectDefFile);
+    }
+
+    /// <summary>
+    /// Completes the name of the selected secondary item from the list of the secondary items
+    /// </summary>
+    private void refreshCurrentArchiveFile()
+    {
+        fillNameFromList(this.GetSecondaryItems(), this.mCurrentArchiveFile);
+    }
+
+    /// <summary>
+    /// Gives the item the name of the item of the list having the same identifier
+    /// </summary>
+    /// <param name="items">List of the items</param>
+    /// <param name="current">Item to complete</param>
+    private void fillNameFromList(IList<DomainItem> items, DomainItem current)
+    {
+        // The first item with the same identifier wins; when none matches, the name stays empty.
+        DomainItem found = items.FirstOrDefault(item => item.GetId() == current.GetId());
+        if (found != null)
+        {
+            current.SetName(found.GetName());
+        }
+    }
+
+    #endregion
+}

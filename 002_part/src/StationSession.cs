@@ -1,0 +1,566 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using ESFCPROJECTOBJECTSLib;
+using ESFCSTATIONOBJECTSLib;
+using log4net;
+using ESFCSTATIONLib;
+
+/// <summary>
+/// Manages the communication with the ESFC station server and its project domains
+/// </summary>
+public sealed partial class StationSession
+{
+    #region Fields - Properties
+
+    /// <summary>
+    /// Refers instances ESFC server
+    /// </summary>
+    private IEsfAUser mTopDom;
+
+    /// <summary>
+    /// Refers instances to stations
+    /// </summary>
+    private IEsfAStationsMgr mStationsMgr;
+
+    /// <summary>
+    /// Reference of the current station
+    /// </summary>
+    private IEsfAStation mStation;
+
+    /// <summary>
+    /// Reference of projects contained in the current station
+    /// </summary>
+    private IEsfAStationDomsMgr mStdoms;
+
+    /// <summary>
+    /// Reference to the log of the current station
+    /// </summary>
+    private IEsfAStationLog mStationLog;
+
+    /// <summary>
+    /// Reference of server access control
+    /// </summary>
+    private IEsfAAuthUsersDataMgr mUsrDataMgr;
+
+    /// <summary>
+    /// Attribute to know whether the communication with the ESFC server is activated
+    /// </summary>
+    private bool mStatus;
+
+    /// <summary>
+    /// Project’s identifier activated
+    /// </summary>
+    private Guid mInitialProjGuid;
+
+    /// <summary>
+    /// Interface to manage the journal of the activated project
+    /// </summary>
+    private IEsfALogProjectCtlr mLogProj;
+    #endregion
+
+    #region ILog declaration
+    /// <summary>
+    /// Generator of log files
+    /// </summary>
+    private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+    #endregion
+    #region Public methods
+
+    /// <summary>
+    /// Gets the status of communication with the ESFC server
+    /// </summary>
+    /// <returns>
+    /// Returns true if there is communication
+    /// </returns>
+    public bool IsOpen()
+    {
+        return this.mStatus;
+    }
+
+    /// <summary>
+    /// Gets the current user's identifier
+    /// </summary>
+    /// <returns> Returns the user‘
+    /// current identifier</returns>
+    public Guid GetUserId()
+    {
+        Guid currentidGuid = Guid.Empty;
+        if (this.mTopDom != null)
+        {
+            currentidGuid = this.mTopDom.EsfGetID();
+        }
+        return currentidGuid;
+    }
+    #endregion
+
+    #region Public Methods
+    /// <summary>
+    /// Initialize the communication with the ESFC server
+    /// </summary>
+    public void Open()
+    {
+        try
+        {
+            if (!this.mStatus)
+            {
+                if (log.IsInfoEnabled)
+                {
+                    log.Info(StringDecoder.Lookup(-222779861));
+                }
+                // The objects depend on each other in this order: each one is obtained from the
+                // one before it.
+                this.instanciateLocalUser();
+                this.instanciateStationMgr();
+                this.instanciateLocalStation();
+                this.instanciateStationDomsMgr();
+                this.instanciateStationLog();
+                this.instanciateUserDataMgr();
+                this.mStatus = true;
+                if (log.IsInfoEnabled)
+                {
+                    log.Info(StringDecoder.Lookup(-222779894));
+                }
+            }
+        }
+        catch (Exception error)
+        {
+            // A partial open releases whatever was already obtained, so a failed Open leaves the
+            // session closed and can be retried.
+            unsetInstancesOfObjects();
+            throw new AppException(AppException.sq, false, error, new string[0]);
+        }
+    }
+
+    /// <summary>
+    /// Gets the list of the projects of the station
+    /// </summary>
+    /// <returns>List of the projects</returns>
+    public IList<DomainItem> GetDomains()
+    {
+        var listOfinfoProjDefFile = new List<DomainItem>();
+        try
+        {
+            // Both lists return empty when the session is not open, and errors are logged as
+            // warnings instead of thrown.
+            if (this.mTopDom != null && this.mStdoms != null)
+            {
+                IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
+                extractedNameFromPacketOfProjects(listOfinfoProjDefFile, objPacketProject);
+            }
+        }
+        catch (Exception exception)
+        {
+            log.Warn(StringDecoder.Lookup(-222779799), exception);
+        }
+        return listOfinfoProjDefFile;
+    }
+
+    /// <summary>
+    /// Gets the list of the projects of the station with their identifiers
+    /// </summary>
+    /// <returns>List of the projects with their identifiers</returns>
+    public IList<DomainItem> GetDomainEntries()
+    {
+        var listOfinfoProjDefFile = new List<DomainItem>();
+        try
+        {
+            if (this.mTopDom != null && this.mStdoms != null)
+            {
+                IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
+                extractedFromPacketOfProjects(listOfinfoProjDefFile, objPacketProject);
+            }
+        }
+        catch (Exception exception)
+        {
+            log.Warn(StringDecoder.Lookup(-222779799), exception);
+        }
+        return listOfinfoProjDefFile;
+    }
+
+    /// <summary>
+    /// Selects projects contained in the package
+    /// </summary>
+    /// <param name="listOfinfoProjDefFile">List of projects</param>
+    /// <param name="objPacketProject">Package of projects</param>
+    private static void extractedFromPacketOfProjects(List<DomainItem> listOfinfoProjDefFile,
+        IEsfAPacket objPacketProject)
+    {
+        int packetSize;
+        IEsfADomInfo objDomInfo;
+        int nbProject;
+        ESFCCLOCKOBJECTSLib.IEsfAClockProjectInfo objClockProjInfo;
+        Guid temporaryGuid;
+
+        Guid myiid = typeof(IEsfADomInfo).GUID;
+        nbProject = objPacketProject.EsfGetCount();
+        for (packetSize = 0; packetSize < nbProject; packetSize++)
+        {
+            objDomInfo =
+                objPacketProject.EsfGetAt(packetSize, ref myiid) as IEsfADomInfo;
+            if (objDomInfo != null)
+            {
+                // Only projects that also expose the clock project interface are kept; other
+                // entries in the packet are skipped.
+                objClockProjInfo =
+                    objDomInfo as ESFCCLOCKOBJECTSLib.IEsfAClockProjectInfo;
+                if (objClockProjInfo != null)
+                {
+                    temporaryGuid = objDomInfo.EsfGetID();
+                    string prjName = objDomInfo.EsfGetName();
+                    listOfinfoProjDefFile.Add(new DomainItem(prjName, temporaryGuid));
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Gives the folder of the project associated with the identifier
+    /// </summary>
+    /// <param name="guidProj">project’s Id</param>
+    /// <returns>Folder of the project, empty if not found</returns>
+    public string GetDomainPathById(Guid guidProj)
+    {
+        var projPath = string.Empty;
+        try
+        {
+            // An empty string is returned when the session is closed, the project is unknown or
+            // the user identifier is empty.
+            if (this.mTopDom != null && this.mStdoms != null)
+            {
+                IEsfADomCtlr infolocalDomLetter = getDomCrtlByGuidProj(guidProj);
+                if (infolocalDomLetter != null)
+                {
+                    projPath = extractedFolderName(this.GetUserId(), infolocalDomLetter);
+                    // The controller obtained for the lookup is released here because it is not
+                    // kept.
+                    unsetInstanceOfCom(infolocalDomLetter);
+                }
+            }
+        }
+        catch (Exception exeception)
+        {
+            log.Error(StringDecoder.Lookup(-222779814) + guidProj.ToString(),
+                exeception);
+        }
+        return projPath;
+    }
+
+    /// <summary>
+    /// Extract the folder where are project file
+    /// </summary>
+    /// <param name="guidOwnerId">User's identifier</param>
+    /// <param name="infolocalDomLetter">Controller of the project</param>
+    /// <returns>Folder of the project</returns>
+    private string extractedFolderName(Guid guidOwnerId, IEsfADomCtlr infolocalDomLetter)
+    {
+        string projPath = string.Empty;
+        IEsfADomSvcInfo infolocalDomSvcInfo = returnsTheDomSvcInfo(guidOwnerId, infolocalDomLetter);
+        if (infolocalDomSvcInfo != null)
+        {
+            projPath = infolocalDomSvcInfo.EsfGetDomPath();
+        }
+        return projPath;
+    }
+    /// <summary>
+    /// Provide information about the services of the project
+    /// </summary>
+    /// <param name="guidOwnerId">User's identifier</param>
+    /// <param name="infolocalDomLetter">Controller of the project</param>
+    /// <returns>IEsfADomSvcInfo</returns>
+    private IEsfADomSvcInfo returnsTheDomSvcInfo(Guid guidOwnerId, IEsfADomCtlr infolocalDomLetter)
+    {
+        IEsfADomSvcInfo infolocalDomSvcInfo = null;
+        // An empty user identifier means the session is not open, so the service is not queried.
+        if (guidOwnerId != Guid.Empty)
+        {
+            Guid idDomSvcInfo = typeof(IEsfADomSvcInfo).GUID;
+            infolocalDomSvcInfo =
+                infolocalDomLetter.EsfQueryService(guidOwnerId, ref idDomSvcInfo) as IEsfADomSvcInfo;
+        }
+        return infolocalDomSvcInfo;
+    }
+
+    /// <summary>
+    /// Create the objects necessary for the communication with the ESFC server
+    /// </summary>
+    private void instanciateLocalUser()
+    {
+        // The interop class is created directly; a cast failure would throw rather than give null.
+        EsfCStationUser stationUser = new EsfCStationUserClass();
+        mTopDom = (IEsfAUser)stationUser;
+        if (this.mTopDom == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779765));
+        }
+    }
+
+    /// <summary>
+    /// Create the objects necessary for managing stations
+    /// </summary>
+    private void instanciateStationMgr()
+    {
+        System.Guid idStationMgr = typeof(IEsfAStationsMgr).GUID;
+        mStationsMgr = (IEsfAStationsMgr)this.mTopDom.EsfQueryService(ref idStationMgr);
+        if (this.mStationsMgr == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779676));
+        }
+
+    }
+
+    /// <summary>
+    /// Create the objects necessary to manage the local station
+    /// </summary>
+    private void instanciateLocalStation()
+    {
+        this.mStation = this.mStationsMgr.EsfGetLocalStation();
+        if (this.mStation == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779684));
+        }
+
+    }
+
+    /// <summary>
+    /// Create the objects necessary for the projects that are part of the station
+    /// </summary>
+    private void instanciateStationDomsMgr()
+    {
+        this.mStdoms = this.mStation.EsfGetDomsMgr();
+        if (this.mStdoms == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779594));
+        }
+
+    }
+
+    /// <summary>
+    /// Create the object necessary for the current station’s record 
+    /// </summary>
+    private void instanciateStationLog()
+    {
+        System.Guid idStationLog = typeof(IEsfAStationLog).GUID;
+        this.mStationLog =
+            (IEsfAStationLog)this.mStation.EsfQueryService(ref idStationLog);
+        if (this.mStationLog == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779538));
+        }
+    }
+
+    /// <summary>
+    /// Create the accessors to control the access from user identifiers
+    /// </summary>
+    private void instanciateUserDataMgr()
+    {
+        System.Guid idAuthUsers = typeof(IEsfAAuthUsersDataMgr).GUID;
+        this.mUsrDataMgr = (IEsfAAuthUsersDataMgr)this.mStation.EsfQueryService(ref idAuthUsers);
+        if (this.mUsrDataMgr == null)
+        {
+            throw new Exception(StringDecoder.Lookup(-222779574));
+        }
+    }
+
+    /// <summary>
+    /// Closes the communication with the ESFC server
+    /// </summary>
+    public void Close()
+    {
+        try
+        {
+            if (this.mStatus)
+            {
+                unsetInstancesOfObjects();
+                this.mStatus = false;
+                if (log.IsInfoEnabled)
+                {
+                    log.Info(StringDecoder.Lookup(-222779483));
+                }
+            }
+        }
+        catch (Exception error)
+        {
+            throw new AppException(AppException.sr, false, error, new string[0]);
+        }
+    }
+
+    /// <summary>
+    /// Release all opened features
+    /// </summary>
+    private void unsetInstancesOfObjects()
+    {
+        // Objects are released in the reverse order of their creation, dependents before the
+        // objects they came from.
+        unsetInstanceOfCom(mUsrDataMgr);
+        mUsrDataMgr = null;
+        unsetInstanceOfCom(mStationLog);
+        mStationLog = null;
+        unsetInstanceOfCom(mStdoms);
+        mStdoms = null;
+        unsetInstanceOfCom(mStation);
+        mStation = null;
+        unsetInstanceOfCom(mStationsMgr);
+        mStationsMgr = null;
+        unsetInstanceOfCom(mTopDom);
+        mTopDom = null;
+    }
+
+    /// <summary>
+    /// Releases the instance of a COM object
+    /// </summary>
+    /// <param name="comObject">COM object to release</param>
+    private void unsetInstanceOfCom(Object comObject)
+    {
+        if (comObject != null)
+        {
+            // Releasing decrements the runtime callable wrapper count; the field must then be
+            // cleared so it is not used or released again.
+            Marshal.ReleaseComObject(comObject);
+        }
+    }
+
+    /// <summary>
+    /// Provides pointer interface controller logging of a project
+    /// </summary>
+    /// <param name="guidPrjCtlr">Project’s identifier</param>
+    /// <returns>Point to project’s control</returns>
+    public IEsfALogProjectCtlr GetProjectController(Guid guidPrjCtlr)
+    {
+        IEsfALogProjectCtlr localLogProj = null;
+        try
+        {
+            // A closed session returns null instead of throwing.
+            if (this.mStatus)
+            {
+                IEsfADomCtlr localDomCtrlPrj = getDomCrtlByGuidProj(guidPrjCtlr);
+                localLogProj = getLogProjCtlByGuidDomCrlPrj(localDomCtrlPrj, guidPrjCtlr);
+            }
+            return localLogProj;
+        }
+        catch (Exception error)
+        {
+            throw new AppException(AppException.ss, false, error, new string[0]);
+        }
+    }
+
+    /// <summary>
+    /// Return information relevant to the domain Ctrl from a GuidPrj
+    /// </summary>
+    /// <param name="guidPrjCtlr">Project’s identifier</param>
+    /// <returns>IEsfADomCtlr</returns>
+    private IEsfADomCtlr getDomCrtlByGuidProj(Guid guidPrjCtlr)
+    {
+        IEsfADomCtlr localDomCtrlPrj = null;
+        if (this.mStdoms != null)
+        {
+            localDomCtrlPrj = this.mStdoms.EsfGetDomCtlr(guidPrjCtlr);
+        }
+        return localDomCtrlPrj;
+    }
+
+    /// <summary>
+    /// Returns the logging controller of the project
+    /// </summary>
+    /// <param name="localDomCtlrPrj">Controller of the project</param>
+    /// <param name="guidIdCtlr">Project’s identifier</param>
+    /// <returns>IEsfALogProjectCtlr</returns>
+    private IEsfALogProjectCtlr getLogProjCtlByGuidDomCrlPrj(IEsfADomCtlr localDomCtlrPrj, Guid guidIdCtlr)
+    {
+        IEsfALogProjectCtlr localLogProj = null;
+        //get the project's logger
+        if (localDomCtlrPrj != null)
+        {
+            if (localDomCtlrPrj is IEsfALogProjectCtlr)
+            {
+                localLogProj = localDomCtlrPrj as IEsfALogProjectCtlr;
+                log.Info(StringDecoder.Lookup(-222779516) + guidIdCtlr + StringDecoder.Lookup(-222779504));
+            }
+            else
+            {
+                // A controller without the logging interface is released before the error so its
+                // reference does not leak.
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(localDomCtlrPrj);
+                throw new AppException(AppException.sv, false, new string[0]);
+            }
+        }
+        else
+        {
+            log.Warn(StringDecoder.Lookup(-222779516) + guidIdCtlr + StringDecoder.Lookup(-222779422));
+        }
+        return localLogProj;
+    }
+
+    /// <summary>
+    /// Activates the project : if error raises , it will propagate it
+    /// </summary>
+    /// <param name="guidIdCtlrLog">Project’s identifier</param>
+    public void ActivateDomain(Guid guidIdCtlrLog)
+    {
+        try
+        {
+            // Activating the project that is already active does nothing; only one activated
+            // project is tracked at a time.
+            if (this.mInitialProjGuid != guidIdCtlrLog)
+            {
+                if (this.mStdoms != null)
+                {
+                    this.mLogProj = GetProjectController(guidIdCtlrLog);
+                    if (this.mLogProj != null)
+                    {
+                        // The activation flag 1 activates and 0 deactivates; the controller must
+                        // be found first, otherwise nothing is activated.
+                        this.mStdoms.EsfActivateDom(guidIdCtlrLog, 1);
+                        if (log.IsInfoEnabled)
+                        {
+                            log.Info(StringDecoder.Lookup(-222779408));
+                        }
+                        // The identifier is recorded only after a successful activation, so a
+                        // failure allows another attempt.
+                        mInitialProjGuid = guidIdCtlrLog;
+                    }
+                }
+            }
+        }
+        catch (Exception error)
+        {
+            throw new AppException(AppException.st, false, error, new string[0]);
+        }
+    }
+
+    /// <summary>
+    /// Deactivates the project : if error raises , it will propagate it
+    /// </summary>
+    /// <param name="guidIdCtlrLog">Project’s identifier</param>
+    public void DeactivateDomain(Guid guidIdCtlrLog)
+    {
+        try
+        {
+            // Only the project activated through this session can be deactivated; other
+            // identifiers are ignored.
+            if (this.mInitialProjGuid == guidIdCtlrLog)
+            {
+                if (this.mStdoms != null)
+                {
+                    this.mStdoms.EsfActivateDom(guidIdCtlrLog, 0);
+                    unsetInstanceOfCom(this.mLogProj);
+                    this.mLogProj = null;
+                    if (log.IsInfoEnabled)
+                    {
+                        log.Info(StringDecoder.Lookup(-222779438));
+                    }
+                    // Resetting to the empty identifier lets the same project be activated again
+                    // later.
+                    mInitialProjGuid = Guid.Empty;
+                }
+            }
+        }
+        catch (Exception error)
+        {
+            throw new AppException(AppException.su, false, error, new string[0]);
+        }
+    }
+    #endregion
+
+
+}

@@ -1,0 +1,37 @@
+using EsfAEventLib;
+using Microsoft.Extensions.Logging;
+
+/// <summary>
+/// Klasse zur Verarbeitung eines Events mit einem Fließkommawert.
+/// </summary>
+internal sealed class FloatEventHandler : EsfAEventHandler
+{
+    #region Konstruktoren
+
+    /// <summary>
+    /// Standard-Konstruktor.
+    /// </summary>
+    public FloatEventHandler()
+    {
+
+    }
+    #endregion
+
+    #region Methoden
+
+    /// <summary>
+    /// Die Methode behandelt das Event und schreibt den empfangenen Wert in den zugehörigen Datenkanal.
+    /// </summary>
+    /// <param name="eventData"></param>
+    public override void HandleEsfAEvent(EsfAEvent eventData)
+    {
+        float sssScheduledValue = 0.0F;
+        if (float.TryParse(eventData.ValueVariants[0].Value, out sssScheduledValue))
+        {
+            GatewayHost.GetValueStore().UpdateValue(eventData.ValueGUID, sssScheduledValue);
+            SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297065281), LogLevel.Debug);
+            GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        }
+    }
+    #endregion
+}

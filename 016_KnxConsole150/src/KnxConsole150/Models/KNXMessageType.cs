@@ -1,0 +1,6 @@
+namespace KnxConsole150.Models {
+    internal enum KNXMessageType {
+        WriteRequest,
+        ReadRequest
+    }
+}

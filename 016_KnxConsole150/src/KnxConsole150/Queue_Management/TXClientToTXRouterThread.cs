@@ -1,0 +1,58 @@
+using KnxConsole150.Helper;
+using System;
+using System.Linq;
+using System.Threading;
+
+namespace KnxConsole150.Queue_Management
+{
+    /// <summary>
+    /// Forwards the messages from ClientTXQs to RouterTXQs
+    /// </summary>
+    internal class TXClientToTXRouterThread
+    {
+        /// <summary>
+        /// Forwards the messages from ClientTXQs to RouterTXQs
+        /// </summary>
+        internal static void TXClientToTXRouter()
+        {
+            while (QueueManagement.QueueThreadsRunning)
+            {
+                var clientQueues = QueueManagement.ClientTXQs.Values.ToList();
+                for (int k = 0; k < QueueManagement.ClientTXQs.Count; k++)
+                {
+                    // One message per client queue is taken on each pass. The flag is checked
+                    // again so a stop takes effect partway through the pass.
+                    if (clientQueues[k].Count != 0 && QueueManagement.QueueThreadsRunning)
+                    {
+                        QueueMessages.ClientQueueMessage clientQueueMessage;
+                        clientQueues[k].TryDequeue(out clientQueueMessage);
+                        // Index k must point to the same entry in this key list as in the value
+                        // snapshot above.
+                        string clientName = QueueManagement.ClientTXQs.Keys.ToList()[k];
+                        QueueMessages.ClientSendMessage clientSendMessage = new QueueMessages.ClientSendMessage();
+                        clientSendMessage.ClientName = clientName;
+                        clientSendMessage.Message = clientQueueMessage.Message;
+                        clientSendMessage.MessageID = clientQueueMessage.MessageID;
+                        // This single instance is put into each target router's queue. A failure
+                        // for one router is logged, and the remaining routers are still served.
+                        foreach (Guid routerID in clientQueueMessage.RouterIDs)
+                        {
+                            try
+                            {
+                                QueueManagement.RouterTXQs[routerID].Enqueue(clientSendMessage);
+                            }
+                            catch (Exception ex)
+                            {
+                                string exceptionJson = Logging.getJsonForException(ex).ToString();
+                                QueueManagement.AddExceptionMessageToDB(exceptionJson, f.ef(422665628), f.ef(422665701), 47);
+                                ConsoleWrapper.WriteException(exceptionJson);
+                            }
+                        }
+                    }
+                }
+                // The pause keeps the loop from spinning when all client queues are empty.
+                Thread.Sleep(10);
+            }
+        }
+    }
+}
