@@ -18,7 +18,7 @@ namespace EsfAEventLib
         const string SCHEMA_PATH = "JsonSchema/EsfAEventJSONSchema.json";
 
         // Object representing the JSON Schema for the A-events.
-        static JsonSchema4 schema;
+        static JsonSchema schema;
 
         /// <summary>
         /// Determines if a JSON string is a valid A/E-event before deserializing it.
@@ -68,7 +68,7 @@ namespace EsfAEventLib
                 // A missing or unreadable schema file throws from here out of CheckEsfAEventJson;
                 // it is not turned into null. The path is relative to the current working
                 // directory.
-                schema = await JsonSchema4.FromJsonAsync(File.ReadAllText(SCHEMA_PATH));
+                schema = await JsonSchema.FromJsonAsync(File.ReadAllText(SCHEMA_PATH));
             }
 
             // Validate the JSON against the schema.
