@@ -15,6 +15,7 @@ namespace EsfAEventLib
         FacilityPV,
         FacilityProcesss,
         FacilityAlarm,
-        FacilityDevice
+        FacilityDevice,
+        SETPOINT
     }
 }

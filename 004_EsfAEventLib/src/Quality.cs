@@ -25,6 +25,7 @@ namespace EsfAEventLib
         QualitySensorCal,
         QualityEguExceeded,
         QualitySubNormal,
-        QualityLocalOverride
+        QualityLocalOverride,
+        PRELIMINARY
     }
 }

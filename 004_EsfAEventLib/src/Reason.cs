@@ -22,6 +22,7 @@ namespace EsfAEventLib
         ValueResponse,
         ValueResponseFromCache,
         ArchiveResponse,
-        DeviceChange
+        DeviceChange,
+        EVENT_SPONTANEOUS
     }
 }

@@ -61,7 +61,7 @@ internal sealed class DailyTotalsResetter
     {
         foreach (EnergyKey point in datapoints)
         {
-            GatewayHost.GetValueStore().ResetDatapoint(point, 0);
+            GatewayHost.GetValueStore().SetValueByTag(point, 0);
         }
     }
 
@@ -69,7 +69,7 @@ internal sealed class DailyTotalsResetter
     {
         foreach (EnergyKey point in datapoints)
         {
-            GatewayHost.GetDataCollector().UpdateDatapoint(GatewayHost.GetValueStore().GetDatapoint(point));
+            GatewayHost.GetDataCollector().UpdateDatapoint(GatewayHost.GetValueStore().GetEntryByTag(point));
         }
     }
 }

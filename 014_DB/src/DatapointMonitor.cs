@@ -49,7 +49,7 @@ internal sealed class DatapointMonitor
 
     private void AddObservers()
     {
-        foreach (Sensor valueDatapoint in GatewayHost.GetValueStore().GetDatapoints().Values)
+        foreach (Sensor valueDatapoint in GatewayHost.GetValueStore().GetEntries().Values)
         {
             valueDatapoint.ValueChanged += DatapointValueChanged;
         }
@@ -57,7 +57,7 @@ internal sealed class DatapointMonitor
 
     private void RemoveObservers()
     {
-        foreach (Sensor valueDatapoint in GatewayHost.GetValueStore().GetDatapoints().Values)
+        foreach (Sensor valueDatapoint in GatewayHost.GetValueStore().GetEntries().Values)
         {
             valueDatapoint.ValueChanged -= DatapointValueChanged;
         }
@@ -111,8 +111,8 @@ internal sealed class DatapointMonitor
             Guid id = Guid.Empty;
             if (ObservedGatewayChanges.TryDequeue(out id))
             {
-                Sensor valueDatapoint = GatewayHost.GetValueStore().GetDatapoint(id);
-                if (GatewayHost.GetValueStore().GetDatapoint(id).Tag == EnergyKey.SELF_SUFFICIENCY || GatewayHost.GetValueStore().GetDatapoint(id).Tag == EnergyKey.SELF_SUFFICIENCY_TOTAL)
+                Sensor valueDatapoint = GatewayHost.GetValueStore().GetEntry(id);
+                if (GatewayHost.GetValueStore().GetEntry(id).Tag == EnergyKey.SELF_SUFFICIENCY || GatewayHost.GetValueStore().GetEntry(id).Tag == EnergyKey.SELF_SUFFICIENCY_TOTAL)
                 {
                     // Self-sufficiency is stored as a fraction; 0.734 becomes 73.4, and anything
                     // outside 0..100 is clamped.
@@ -144,8 +144,8 @@ internal sealed class DatapointMonitor
             {
                 if (Tasks[idx].Item2)
                 {
-                    Sensor valueDatapoint = GatewayHost.GetValueStore().GetDatapoint(Tasks[idx].Item1);
-                    if (GatewayHost.GetValueStore().GetDatapoint(Tasks[idx].Item1).Tag == EnergyKey.SELF_SUFFICIENCY || GatewayHost.GetValueStore().GetDatapoint(Tasks[idx].Item1).Tag == EnergyKey.SELF_SUFFICIENCY_TOTAL)
+                    Sensor valueDatapoint = GatewayHost.GetValueStore().GetEntry(Tasks[idx].Item1);
+                    if (GatewayHost.GetValueStore().GetEntry(Tasks[idx].Item1).Tag == EnergyKey.SELF_SUFFICIENCY || GatewayHost.GetValueStore().GetEntry(Tasks[idx].Item1).Tag == EnergyKey.SELF_SUFFICIENCY_TOTAL)
                     {
                         float value = valueDatapoint.Value * 100;
                         if (value > 100)
@@ -184,8 +184,8 @@ internal sealed class DatapointMonitor
     {
         List<EsfAEvent> esfAEvents = new List<EsfAEvent>();
 
-        Sensor regStatus = GatewayHost.GetValueStore().GetDatapoint(EnergyKey.REGISTRATION_STATUS);
-        Sensor connStatus = GatewayHost.GetValueStore().GetDatapoint(EnergyKey.CONNECTION_STATUS);
+        Sensor regStatus = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.REGISTRATION_STATUS);
+        Sensor connStatus = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.CONNECTION_STATUS);
         esfAEvents.Add(EnergyHelpers.CreateEvent(regStatus.ID, regStatus.Value));
         esfAEvents.Add(EnergyHelpers.CreateEvent(connStatus.ID, connStatus.Value));
 
@@ -195,6 +195,22 @@ internal sealed class DatapointMonitor
     internal void EnqueuePendingId(Guid id)
     {
         ObservedGatewayChanges.Enqueue(id);
+    }
+
+    /// <summary>
+    /// Marks the sensor's value for the next periodic send, as a change of its value does.
+    /// </summary>
+    internal void UpdateDatapoint(Sensor datapoint)
+    {
+        DatapointValueChanged(datapoint, null);
+    }
+
+    /// <summary>
+    /// Queues the sensor's current value to go to the browsers on the next 100 ms pass.
+    /// </summary>
+    internal void SendParameterValueToBrowser(Sensor datapoint)
+    {
+        EnqueuePendingId(datapoint.ID);
     }
 
     private void SendEvents(List<EsfAEvent> esfAEvents)

@@ -27,7 +27,7 @@ internal sealed class DateTimeEventHandler : EsfAEventHandler
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
         this.UpdateCalenderDates(eventData.ValueGUID, eventData.ValueVariants[0].Value);
-        GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
     }
 
 
@@ -40,7 +40,7 @@ internal sealed class DateTimeEventHandler : EsfAEventHandler
     {
         if (DateTime.TryParse(theUpdateDate, out DateTime newDate))
         {
-            GatewayHost.GetValueStore().SearchByGID(theGuid).Date = newDate;
+            GatewayHost.GetValueStore().GetEntry(theGuid).Date = newDate;
         }
         else
         {

@@ -10,57 +10,69 @@ internal sealed class DbModelSnapshot : ModelSnapshot
     protected override void BuildModel(ModelBuilder modelBuilder)
     {
         modelBuilder
-            .HasAnnotation("ProductVersion", "2.2.1-servicing-10028");
+            .HasAnnotation("ProductVersion", "10.0.4");
 
-        // The current model keys data points on the pair of reference ID and project ID, so one
-        // reference ID can repeat across projects.
-        modelBuilder.Entity("PribetorConfig.DataPoint", b =>
+        modelBuilder.Entity("Gateway.Models.DB.Datapoint", b =>
             {
-                b.Property<string>("ProjectReferenceID");
+                b.Property<string>("Tag")
+                    .HasColumnType("TEXT");
 
-                b.Property<Guid>("ProjectID");
+                b.Property<string>("ProjectReferenceID")
+                    .HasColumnType("TEXT");
 
-                b.Property<DateTime>("Timestamp");
+                b.Property<DateTime>("Timestamp")
+                    .HasColumnType("TEXT");
 
-                b.Property<string>("Value");
+                b.Property<string>("Value")
+                    .HasColumnType("TEXT");
 
-                b.Property<int>("ValueType");
+                b.Property<int>("ValueType")
+                    .HasColumnType("INTEGER");
 
-                b.HasKey("ProjectReferenceID", "ProjectID");
+                b.HasKey("Tag", "ProjectReferenceID");
 
-                // The alternate key holds the same two columns in reverse order, so it adds
-                // uniqueness over nothing beyond the primary key.
-                b.HasAlternateKey("ProjectID", "ProjectReferenceID");
+                b.HasIndex("ProjectReferenceID");
 
-                b.ToTable("DataPoints");
+                b.ToTable("Datapoint");
             });
 
-        modelBuilder.Entity("PribetorConfig.Project", b =>
+        modelBuilder.Entity("Gateway.Models.DB.Project", b =>
             {
-                // The ID is generated on add, so new projects can leave it unset.
-                b.Property<Guid>("ID")
-                    .ValueGeneratedOnAdd();
+                b.Property<string>("ID")
+                    .HasColumnType("TEXT");
 
-                b.Property<string>("Address");
+                b.Property<string>("AuthToken")
+                    .HasColumnType("TEXT");
 
-                b.Property<string>("Name");
+                b.Property<string>("Author")
+                    .HasColumnType("TEXT");
 
-                b.Property<string>("Password");
+                b.Property<string>("Description")
+                    .HasColumnType("TEXT");
 
-                b.Property<string>("Username");
+                b.Property<string>("Name")
+                    .HasColumnType("TEXT");
 
                 b.HasKey("ID");
 
                 b.ToTable("Project");
             });
 
-        // Deleting a project cascades to all of its data points.
-        modelBuilder.Entity("PribetorConfig.DataPoint", b =>
+        // Deleting a project cascades to all of its datapoints.
+        modelBuilder.Entity("Gateway.Models.DB.Datapoint", b =>
             {
-                b.HasOne("PribetorConfig.Project", "Project")
-                    .WithMany("DataPoints")
-                    .HasForeignKey("ProjectID")
-                    .OnDelete(DeleteBehavior.Cascade);
+                b.HasOne("Gateway.Models.DB.Project", "Project")
+                    .WithMany("Datapoints")
+                    .HasForeignKey("ProjectReferenceID")
+                    .OnDelete(DeleteBehavior.Cascade)
+                    .IsRequired();
+
+                b.Navigation("Project");
+            });
+
+        modelBuilder.Entity("Gateway.Models.DB.Project", b =>
+            {
+                b.Navigation("Datapoints");
             });
     }
 }

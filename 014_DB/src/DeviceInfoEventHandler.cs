@@ -25,7 +25,7 @@ internal sealed class DeviceInfoEventHandler : EsfAEventHandler
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
         GatewayHost.GetCloudSync().Register(GatewayHost.GetSettings().SenecDevice.BaseUri, GatewayHost.GetSettings().DeviceInfo);
-        GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
     }
     #endregion
 }

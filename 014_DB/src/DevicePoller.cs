@@ -86,7 +86,7 @@ internal sealed class DevicePoller
         }
         catch (Exception ex)
         {
-            GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 0.0F);
+            GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 0.0F);
             SolarTelemetry.Log<DevicePoller>(ex.Message, LogLevel.Error, null, null, ex);
         }
     }
@@ -132,15 +132,15 @@ internal sealed class DevicePoller
     {
         float updatedValue = 0.0F;
 
-        Sensor curKeyValue = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070457)));
-        Sensor batteryPowerFlowOut = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070442)));
-        Sensor batteryPowerFlowIn = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070418)));
-        Sensor powerToGrid = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070522)));
-        Sensor powerToHouse = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070504)));
-        Sensor powerToCharge = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070485)));
-        Sensor selfConsumption = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070578)));
-        Sensor selfConsumptionFromProduction = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070561)));
-        Sensor selfConsumptionFromBattery = GatewayHost.GetValueStore().SearchByGID(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070543)));
+        Sensor curKeyValue = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070457)));
+        Sensor batteryPowerFlowOut = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070442)));
+        Sensor batteryPowerFlowIn = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070418)));
+        Sensor powerToGrid = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070522)));
+        Sensor powerToHouse = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070504)));
+        Sensor powerToCharge = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070485)));
+        Sensor selfConsumption = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070578)));
+        Sensor selfConsumptionFromProduction = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070561)));
+        Sensor selfConsumptionFromBattery = GatewayHost.GetValueStore().GetEntry(EnergyHelpers.ResolveDatapointGuid(theParent.Path, curModel.Key, ResourceStrings.GetString(297070543)));
 
         updatedValue = this.GetUpdatedValue(curModel, jsonContent, theParent);
         
@@ -233,7 +233,7 @@ internal sealed class DevicePoller
 
             updatedValue = EnergyHelpers.ScaleByUnit(updatedValue, theModel.Key);
 
-            GatewayHost.GetValueStore().UpdateValue(keyValueGUID, updatedValue);
+            GatewayHost.GetValueStore().SetValue(keyValueGUID, updatedValue);
         }
     }
 
@@ -253,7 +253,7 @@ internal sealed class DevicePoller
                 updatedValue = 0.0F;
             }
 
-            GatewayHost.GetValueStore().UpdateValue(keyValueGUID, updatedValue);
+            GatewayHost.GetValueStore().SetValue(keyValueGUID, updatedValue);
         }
     }
 
@@ -273,7 +273,7 @@ internal sealed class DevicePoller
                 updatedValue = 0.0F;
             }
 
-            GatewayHost.GetValueStore().UpdateValue(keyValueGUID, updatedValue);
+            GatewayHost.GetValueStore().SetValue(keyValueGUID, updatedValue);
         }
     }
 
@@ -282,10 +282,10 @@ internal sealed class DevicePoller
     {
         if (theParent.LastPoll != DateTime.MinValue)
         {
-            Sensor savingCost = GatewayHost.GetValueStore().SearchByGID(EnergyKey.SAVING_COST);
-            Sensor savingCO2 = GatewayHost.GetValueStore().SearchByGID(EnergyKey.SAVING_CO2);
-            Sensor costPerKWH = GatewayHost.GetValueStore().SearchByGID(EnergyKey.COST_PER_KWH);
-            Sensor co2PerKWH = GatewayHost.GetValueStore().SearchByGID(EnergyKey.CO2_PER_KWH);
+            Sensor savingCost = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_COST);
+            Sensor savingCO2 = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_CO2);
+            Sensor costPerKWH = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.COST_PER_KWH);
+            Sensor co2PerKWH = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.CO2_PER_KWH);
             float updatedPVValue = this.GetUpdatedValue(jsonContent, ResourceStrings.GetString(297062367));
             float updatedBatValue = this.GetUpdatedValue(jsonContent, ResourceStrings.GetString(297069655));
 
@@ -320,24 +320,24 @@ internal sealed class DevicePoller
         {
             case HttpStatusCode.OK:
             case HttpStatusCode.Accepted:
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 2.0F);
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 1.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 2.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 1.0F);
                 break;
             case HttpStatusCode.Unauthorized:
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 0.0F);
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 1.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 1.0F);
                 break;
             case HttpStatusCode.NetworkAuthenticationRequired:
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 1.0F);
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 1.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 1.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 1.0F);
                 break;
             case HttpStatusCode.NotFound:
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 0.0F);
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 0.0F);
                 break;
             default:
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 0.0F);
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 0.0F);
                 break;
         }
 

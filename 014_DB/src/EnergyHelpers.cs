@@ -30,7 +30,7 @@ public sealed class EnergyHelpers
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, null, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, null, null);
 		}
 		return value;
 	}
@@ -49,7 +49,7 @@ public sealed class EnergyHelpers
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, null, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, null, null);
 		}
 		return value;
 	}
@@ -71,9 +71,9 @@ public sealed class EnergyHelpers
 		JObject jo = new JObject(json);
 		try
 		{
-			if (jo[EnergyKey.CMD].ToString() == MessageNames.Connect)
+			if (jo[Constants.CMD].ToString() == MessageNames.Connect)
 			{
-				jo[EnergyKey.D][EnergyKey.Token] = "<token>";
+				jo[Constants.D][Constants.Token] = "<token>";
 			}
 		}
 		catch (Exception) { }
@@ -96,7 +96,7 @@ public sealed class EnergyHelpers
 
 	internal static bool IsValueSet(string sUnit)
 	{
-		return (sUnit != EnergyKey.KILOWATTHOUR && sUnit != EnergyKey.KILOWATTPERHOUR && sUnit != EnergyKey.KILO_WATT_HOUR);
+		return (sUnit != Constants.KILOWATTHOUR && sUnit != Constants.KILOWATTPERHOUR && sUnit != Constants.KILO_WATT_HOUR);
 	}
 
 	/**********************************************
@@ -111,91 +111,91 @@ public sealed class EnergyHelpers
 		switch (Fnv1aHash.ComputeHash(nameTag))
 		{
 			case 3062310272:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_LEVEL_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_LEVEL_ACTUAL);
 				break;
 
 			case 2689560729:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEIN_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEIN_DAY);
 				break;
 
 			case 1796926149:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEOUT_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEOUT_DAY);
 				break;
 
 			case 582106549:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEIN_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEIN_ACTUAL);
 				break;
 
 			case 3905142721:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEOUT_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEOUT_ACTUAL);
 				break;
 
 			case 2947405869:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEIN_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEIN_SUM);
 				break;
 
 			case 1876249833:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CHARGEOUT_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CHARGEOUT_SUM);
 				break;
 
 			case 1212132142:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_VOLTAGE_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_VOLTAGE_ACTUAL);
 				break;
 
 			case 1568120257:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.BATTERY_CURRENT_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.BATTERY_CURRENT_ACTUAL);
 				break;
 
 			case 3008203801:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDOUT_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDOUT_DAY);
 				break;
 
 			case 2115569221:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDIN_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDIN_DAY);
 				break;
 
 			case 358534197:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDOUT_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDOUT_ACTUAL);
 				break;
 
 			case 3681570369:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDIN_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDIN_ACTUAL);
 				break;
 
 			case 3389136813:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDOUT_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDOUT_SUM);
 				break;
 
 			case 2317980777:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.GRID_FEEDIN_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.GRID_FEEDIN_SUM);
 				break;
 
 			case 4158527811:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.HOUSECONSUMPTION_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.HOUSECONSUMPTION_DAY);
 				break;
 
 			case 3962994071:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.HOUSECONSUMPTION_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.HOUSECONSUMPTION_ACTUAL);
 				break;
 
 			case 124297107:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.HOUSECONSUMPTION_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.HOUSECONSUMPTION_SUM);
 				break;
 
 			case 780458175:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.POWER_PRODUCTION_DAY);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.POWER_PRODUCTION_DAY);
 				break;
 
 			case 3845649275:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.POWER_PRODUCTION_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.POWER_PRODUCTION_ACTUAL);
 				break;
 
 			case 3424876231:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.POWER_PRODUCTION_SUM);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.POWER_PRODUCTION_SUM);
 				break;
 
 			case 3841815749:
-				gid = GatewayHost.GetValueStore().ht(EnergyKey.POWER_SURPLUS_ACTUAL);
+				gid = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.POWER_SURPLUS_ACTUAL);
 				break;
 
 			case 85051484:
@@ -260,7 +260,7 @@ public sealed class EnergyHelpers
 				break;
 
 			default:
-				SolarTelemetry.Write<EnergyHelpers>("Unknown tag " + nameTag, LogLevel.Warning, null, null, null, null);
+				SolarTelemetry.Log<EnergyHelpers>("Unknown tag " + nameTag, LogLevel.Warning, null, null, null, null);
 				break;
 		}//switch
 
@@ -323,7 +323,7 @@ public sealed class EnergyHelpers
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
 		}
 
 		return fValue;
@@ -406,7 +406,7 @@ public sealed class EnergyHelpers
 			Guid.NewGuid(), 
 			DateTime.UtcNow, 
 			String.Empty, 
-			GatewayHost.GetValueStore().a(id).Tag.ToString(), 
+			GatewayHost.GetValueStore().GetEntry(id).Tag.ToString(), 
 			"s", 
 			string.Empty, 
 			new DateTime(), 
@@ -419,11 +419,11 @@ public sealed class EnergyHelpers
 	{
 		try
 		{
-			return Path.Combine(EnergyHelpers.GetInstallPath(), EnergyKey.QuaneTec, EnergyKey.esfms, EnergyKey.Etc, fileName);
+			return Path.Combine(EnergyHelpers.GetInstallPath(), Constants.QuaneTec, Constants.esfms, Constants.Etc, fileName);
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
 			return String.Empty;
 		}
 	}
@@ -459,7 +459,7 @@ public sealed class EnergyHelpers
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
 			return String.Empty;
 		}
 	}
@@ -477,7 +477,7 @@ public sealed class EnergyHelpers
 		}
 		catch (Exception e)
 		{
-			SolarTelemetry.Write<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
+			SolarTelemetry.Log<EnergyHelpers>(e.Message, LogLevel.Error, null, null, e, null);
 		}
 	}
 
@@ -488,7 +488,7 @@ public sealed class EnergyHelpers
 
 		foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
 		{
-			SolarTelemetry.Write<EnergyHelpers>(nic.GetPhysicalAddress() + " Type: " + nic.NetworkInterfaceType, LogLevel.Debug, null, null, null, null);
+			SolarTelemetry.Log<EnergyHelpers>(nic.GetPhysicalAddress() + " Type: " + nic.NetworkInterfaceType, LogLevel.Debug, null, null, null, null);
 
 			// getting mac address
 			string mac = nic.GetPhysicalAddress().ToString();
@@ -496,7 +496,7 @@ public sealed class EnergyHelpers
 			// keep the nic with the fastest speed
 			if (nic.Speed > maxSpeed && !string.IsNullOrEmpty(mac) && mac.Length >= 12)
 			{
-				SolarTelemetry.Write<EnergyHelpers>("Speed: " + nic.Speed + " " + mac, LogLevel.Debug, null, null, null, null);
+				SolarTelemetry.Log<EnergyHelpers>("Speed: " + nic.Speed + " " + mac, LogLevel.Debug, null, null, null, null);
 				maxSpeed = nic.Speed;
 				macAddress = mac;
 			}

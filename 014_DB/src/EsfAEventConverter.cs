@@ -73,7 +73,7 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
     {
         // Only presence is checked here, not content; a property with a JSON null value still
         // passes and is caught later by the parse step.
-        if (jObject["ObjectID"] != null && jObject["TimeStamp"] != null && jObject["DomainID"] != null
+        if (jObject["ObjectID"] != null && jObject["TimeStamp"] != null && jObject["DomID"] != null
          && jObject["Category"] != null && jObject["Reason"] != null && jObject["ValueGUID"] != null
          && jObject["ValueVariants"] != null && jObject["ValueDWORD"] != null && jObject["VersionNumber"] != null
          && jObject["ValueIdentifier"] != null)
@@ -125,7 +125,7 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
         EsfAEvent esfEvent;
         string objectID = jsonObject["ObjectID"].ToString();
         string dateString = jsonObject["TimeStamp"].ToString();
-        string domainID = jsonObject["DomainID"].ToString();
+        string domainID = jsonObject["DomID"].ToString();
         string category = jsonObject["Category"].ToString();
         string reason = jsonObject["Reason"].ToString();
         string valueGUID = jsonObject["ValueGUID"].ToString();

@@ -28,9 +28,9 @@ internal sealed class FloatEventHandler : EsfAEventHandler
         float sssScheduledValue = 0.0F;
         if (float.TryParse(eventData.ValueVariants[0].Value, out sssScheduledValue))
         {
-            GatewayHost.GetValueStore().UpdateValue(eventData.ValueGUID, sssScheduledValue);
+            GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, sssScheduledValue);
             SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297065281), LogLevel.Debug);
-            GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+            GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
         }
     }
     #endregion

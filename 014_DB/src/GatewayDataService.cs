@@ -217,7 +217,7 @@ sealed class GatewayDataService
                     id.ToString());
             }
 
-            return EnergyHelpers.DeserializeEvent<ValueArchive2>(point.Value);
+            return EnergyHelpers.Deserialize<ValueArchive2>(point.Value);
         }
         catch (Exception ex)
         {

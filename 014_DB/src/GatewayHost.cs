@@ -401,8 +401,8 @@ internal sealed class GatewayHost
             GetDatapointRepository().CreateDatapoint(EnergyKey.BATTERY_CHARGEOUT_SUM, SampleKind.Float, localProject.ID, ResourceStrings.GetString(297071830), default(DateTime));
             GetDatapointRepository().CreateDatapoint(EnergyKey.GRID_FEEDOUT_SUM, SampleKind.Float, localProject.ID, ResourceStrings.GetString(297071830), default(DateTime));
             GetDatapointRepository().CreateDatapoint(EnergyKey.SELF_SUFFICIENCY_QUALITY, SampleKind.Float, localProject.ID, ResourceStrings.GetString(297071830), default(DateTime));
-            GetDatapointRepository().CreateDatapoint(EnergyKey.SELF_SUFFICIENCY, SampleKind.Archive, localProject.ID, string.Empty, default(DateTime));
-            GetDatapointRepository().CreateDatapoint(EnergyKey.SELF_SUFFICIENCY_TOTAL, SampleKind.Archive, localProject.ID, string.Empty, default(DateTime));
+            GetDatapointRepository().CreateDatapoint(EnergyKey.SELF_SUFFICIENCY, SampleKind.AutarkyArchive, localProject.ID, string.Empty, default(DateTime));
+            GetDatapointRepository().CreateDatapoint(EnergyKey.SELF_SUFFICIENCY_TOTAL, SampleKind.AutarkyArchive, localProject.ID, string.Empty, default(DateTime));
             GetDatapointRepository().CreateDatapoint(EnergyKey.BILLING_INTERVAL, SampleKind.DateTime, localProject.ID, DateTime.UtcNow.ToString(), default(DateTime));
 
             SolarTelemetry.Log<GatewayHost>(ResourceStrings.GetString(297071822), LogLevel.Debug, null, null, null, null);

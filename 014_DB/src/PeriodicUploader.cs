@@ -56,30 +56,30 @@ internal sealed class PeriodicUploader
                 // Self-sufficiency keys send AutarkyValues, quality and tariff keys send Value,
                 // and the billing interval sends Date; each key must be posted with the member it
                 // stores.
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.SELF_SUFFICIENCY, GatewayHost.GetValueStore().GetData(EnergyKey.SELF_SUFFICIENCY).AutarkyValues, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.SELF_SUFFICIENCY_TOTAL, GatewayHost.GetValueStore().GetData(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.SELF_SUFFICIENCY_QUALITY, GatewayHost.GetValueStore().GetData(EnergyKey.SELF_SUFFICIENCY_QUALITY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.BILLING_INTERVAL, GatewayHost.GetValueStore().GetData(EnergyKey.BILLING_INTERVAL).Date, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.BATTERY_CHARGEIN_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.BATTERY_CHARGEIN_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.BATTERY_CHARGEOUT_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.BATTERY_CHARGEOUT_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.GRID_FEEDIN_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.GRID_FEEDIN_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.GRID_FEEDOUT_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.GRID_FEEDOUT_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.HOUSECONSUMPTION_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.HOUSECONSUMPTION_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.POWER_PRODUCTION_DAY, GatewayHost.GetValueStore().GetData(EnergyKey.POWER_PRODUCTION_DAY).Value, gid);                    
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.HOUSECONSUMPTION_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.HOUSECONSUMPTION_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.BATTERY_CHARGEIN_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.BATTERY_CHARGEIN_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.GRID_FEEDIN_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.GRID_FEEDIN_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.POWER_PRODUCTION_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.POWER_PRODUCTION_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.BATTERY_CHARGEOUT_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.BATTERY_CHARGEOUT_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.GRID_FEEDOUT_SUM, GatewayHost.GetValueStore().GetData(EnergyKey.GRID_FEEDOUT_SUM).Value, gid);                    
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.SAVING_COST, GatewayHost.GetValueStore().GetData(EnergyKey.SAVING_COST).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.SAVING_CO2, GatewayHost.GetValueStore().GetData(EnergyKey.SAVING_CO2).Value, gid);                    
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.COST_PER_KWH, GatewayHost.GetValueStore().GetData(EnergyKey.COST_PER_KWH).Value, gid);
-                GatewayHost.GetDatapointRepository().PostValues(EnergyKey.CO2_PER_KWH, GatewayHost.GetValueStore().GetData(EnergyKey.CO2_PER_KWH).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).AutarkyValues, gid);
+                GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY_TOTAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SELF_SUFFICIENCY_QUALITY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_QUALITY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateDateTimeValue(EnergyKey.BILLING_INTERVAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BILLING_INTERVAL).Date, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_DAY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_DAY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_DAY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_DAY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_DAY).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_DAY).Value, gid);                    
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_SUM).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_SUM).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_SUM).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_SUM).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_SUM).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_SUM).Value, gid);                    
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_COST, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_COST).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_CO2, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_CO2).Value, gid);                    
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.COST_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.COST_PER_KWH).Value, gid);
+                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.CO2_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.CO2_PER_KWH).Value, gid);
 
                 // Aggregated values go after the per-key posts and before the timestamp reset, so
                 // a throw here stops the loop without updating the time.
-                GatewayHost.GetDatapointRepository().PostReadPribetorChange(GatewayHost.GetSettings().Project, GatewayHost.GetCloudSync().GetAggregatedValues());
+                GatewayHost.GetDatapointRepository().UpdateProject(GatewayHost.GetSettings().Project, GatewayHost.GetCloudSync().GetAccessToken());
                 // The interval counts from the end of the uploads, so upload time lengthens each
                 // cycle.
                 time = DateTime.UtcNow;

@@ -114,7 +114,7 @@ internal sealed class RegistrationService
         }
         catch (Exception ex)
         {
-            GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 0.0F);
+            GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 0.0F);
             SolarTelemetry.Log<RegistrationService>(ex.Message, LogLevel.Error, null, null, ex);
         }
     }
@@ -148,13 +148,13 @@ internal sealed class RegistrationService
             }
             else
             {
-                GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 0.0F);
+                GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 0.0F);
                 SolarTelemetry.Log<RegistrationService>(ResourceStrings.GetString(297070984), LogLevel.Warning);
             }
         }
         catch (Exception ex)
         {
-            GatewayHost.GetValueStore().UpdateValue(EnergyKey.CONNECTION_STATUS, 0.0F);
+            GatewayHost.GetValueStore().SetValueByTag(EnergyKey.CONNECTION_STATUS, 0.0F);
             SolarTelemetry.Log<RegistrationService>(ex.Message, LogLevel.Error, null, null, ex);
         }
     }
@@ -204,13 +204,13 @@ internal sealed class RegistrationService
         {
             SolarTelemetry.Log<RegistrationService>(ResourceStrings.GetString(297071083), LogLevel.Debug);
 
-            GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 2.0F);
+            GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 2.0F);
         }
         else
         {
             SolarTelemetry.Log<RegistrationService>(ResourceStrings.GetString(297071062), LogLevel.Debug);
 
-            GatewayHost.GetValueStore().UpdateValue(EnergyKey.REGISTRATION_STATUS, 1.0F);
+            GatewayHost.GetValueStore().SetValueByTag(EnergyKey.REGISTRATION_STATUS, 1.0F);
         }
     }
     #endregion

@@ -19,6 +19,6 @@ internal sealed class ResetEventHandler : EsfAEventHandler
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
         GatewayHost.ScheduleRestart();
-        GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
     }
 }

@@ -26,15 +26,15 @@ internal sealed class SavingsResetEventHandler : EsfAEventHandler
     /// <param name="eventData"></param>
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
-        Guid costGUID = GatewayHost.GetValueStore().SearchByKey(EnergyKey.SAVING_COST);
-        Guid co2GUID = GatewayHost.GetValueStore().SearchByKey(EnergyKey.SAVING_CO2);
+        Guid costGUID = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.SAVING_COST);
+        Guid co2GUID = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.SAVING_CO2);
 
-        GatewayHost.GetValueStore().UpdateValue(costGUID, 0.0F);
-        GatewayHost.GetValueStore().UpdateValue(co2GUID, 0.0F);
+        GatewayHost.GetValueStore().SetValue(costGUID, 0.0F);
+        GatewayHost.GetValueStore().SetValue(co2GUID, 0.0F);
 
-        GatewayHost.GetDataCollector().Enqueue(costGUID);
-        GatewayHost.GetDataCollector().Enqueue(co2GUID);
-        GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(costGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(co2GUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
 
         SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297064569), LogLevel.Debug);
     }

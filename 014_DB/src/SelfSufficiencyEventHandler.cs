@@ -26,13 +26,13 @@ internal sealed class SelfSufficiencyEventHandler : EsfAEventHandler
     /// <param name="eventData"></param>
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
-        Guid sssGUID = GatewayHost.GetValueStore().SearchByKey(EnergyKey.SELF_SUFFICIENCY_TOTAL);
+        Guid sssGUID = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.SELF_SUFFICIENCY_TOTAL);
 
-        GatewayHost.GetValueStore().UpdateValue(sssGUID, 0.0F);
-        GatewayHost.GetValueStore().UpdateValue(eventData.ValueGUID, 0.0F);
+        GatewayHost.GetValueStore().SetValue(sssGUID, 0.0F);
+        GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, 0.0F);
 
-        GatewayHost.GetDataCollector().Enqueue(sssGUID);
-        GatewayHost.GetDataCollector().Enqueue(eventData.ValueGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(sssGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
 
         SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297064663), LogLevel.Debug);
     }

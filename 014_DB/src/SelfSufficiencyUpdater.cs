@@ -49,15 +49,15 @@ using System.Threading.Tasks;
         /// <param name="milliSeconds"> set the refreshrate in milliseconds</param>
         internal SelfSufficiencyUpdater(int milliSeconds = 30000)
         {
-        AutarkyActual = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.SELF_SUFFICIENCY);
-        AutarkyTotal = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.SELF_SUFFICIENCY_TOTAL);
-        AutarkyQuality = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.SELF_SUFFICIENCY_QUALITY);
+        AutarkyActual = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY);
+        AutarkyTotal = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL);
+        AutarkyQuality = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_QUALITY);
 
-        DayHouseConsumption = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.HOUSECONSUMPTION_DAY);
-        DayGridFeedOut = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.GRID_FEEDOUT_DAY);
+        DayHouseConsumption = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_DAY);
+        DayGridFeedOut = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_DAY);
 
-        SumHouseConsumption = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.HOUSECONSUMPTION_SUM);
-        SumGridFeedOut = GatewayHost.GetValueStore().GetValueByKey(EnergyKey.GRID_FEEDOUT_SUM);
+        SumHouseConsumption = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_SUM);
+        SumGridFeedOut = GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_SUM);
 
 
         _ctokenSource = new CancellationTokenSource();
@@ -151,7 +151,7 @@ using System.Threading.Tasks;
         float dailyAutarky = GetAutarky(DayGridFeedOut.Value, DayHouseConsumption.Value);
         // The archive is reloaded from the repository every cycle, so the calculation works from
         // stored history and not from the field set in Start.
-        autarkyValues = GatewayHost.GetDatapointRepository().GetAutarkyById(EnergyKey.SELF_SUFFICIENCY, this._projectGid);
+        autarkyValues = GatewayHost.GetDatapointRepository().GetArchiveValue(EnergyKey.SELF_SUFFICIENCY, this._projectGid);
         autarkyValues.RemoveOlderThen30DaysAutarkys();
         autarkyValues.AddAutarkyOrReplaceAutarkyFromCurrentDay(dailyAutarky, DateTime.Now);
 
@@ -163,7 +163,7 @@ using System.Threading.Tasks;
     private void CalculateTotalAutarky()
     {
         float totalAutarky = GetAutarky(SumGridFeedOut.Value, SumHouseConsumption.Value);
-        autarkyValues = GatewayHost.GetDatapointRepository().GetAutarkyById(EnergyKey.SELF_SUFFICIENCY_TOTAL, this._projectGid);
+        autarkyValues = GatewayHost.GetDatapointRepository().GetArchiveValue(EnergyKey.SELF_SUFFICIENCY_TOTAL, this._projectGid);
         autarkyValues.AddOrReplaceIfTotalAutarkyExists(totalAutarky, DateTime.Now);
 
         AutarkyTotal.AutarkyValues = autarkyValues;

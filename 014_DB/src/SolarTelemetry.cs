@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -26,8 +27,8 @@ internal sealed class SolarTelemetry
     /// <summary>
     /// The static Log function for all logging
     /// </summary>
-    internal static void Log<T>(string strContext, LogLevel logLevel, string info, JObject oProps, Exception e,
-        StackTrace StackTrace, string strMethod, string strFile, int iLine) where T : class
+    internal static void Log<T>(string strContext, LogLevel logLevel, string info = null, JObject oProps = null, Exception e = null,
+        StackTrace StackTrace = null, [CallerMemberName] string strMethod = null, [CallerFilePath] string strFile = null, [CallerLineNumber] int iLine = 0) where T : class
     {
         // The service provider must be built before the first call, and ILogger<T> must be
         // registered for T.
@@ -231,25 +232,25 @@ internal sealed class SolarTelemetry
         var s = string.Empty;
         // Every value is followed by the same separator, so the line always has one field per key
         // in this order, and readers of the line depend on that order.
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_LEVEL_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_VOLTAGE_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_CURRENT_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_CHARGEOUT_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_CHARGEOUT_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_CHARGEIN_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.BATTERY_CHARGEIN_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.HOUSECONSUMPTION_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.HOUSECONSUMPTION_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.GRID_FEEDIN_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.GRID_FEEDIN_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.GRID_FEEDOUT_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.GRID_FEEDOUT_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.POWER_PRODUCTION_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.POWER_PRODUCTION_DAY).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.POWER_SURPLUS_ACTUAL).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.SAVING_COST).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.SAVING_CO2).Value + ResourceStrings.GetString(297062330);
-        s +=  GatewayHost.GetValueStore().a(EnergyKey.SELF_SUFFICIENCY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_LEVEL_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_VOLTAGE_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CURRENT_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_DAY).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_SURPLUS_ACTUAL).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_COST).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_CO2).Value + ResourceStrings.GetString(297062330);
+        s +=  GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).Value + ResourceStrings.GetString(297062330);
 
         return s;
     }

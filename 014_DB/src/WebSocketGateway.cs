@@ -148,7 +148,7 @@ internal sealed class WebSocketGateway
         if (esfAEvent.ValueGUID != Guid.Empty)
         {
             SolarTelemetry.Log<WebSocketGateway>("Handle Parameter Value stored in esfAEvent.ValueGUID with Key Parameter.GUID in Dictionary", LogLevel.Debug);
-            EnergyKey parameter = GatewayHost.GetValueStore().GetKeyByGuid(esfAEvent.ValueGUID);
+            EnergyKey parameter = GatewayHost.GetValueStore().GetTagForGuid(esfAEvent.ValueGUID);
             // The handler type for this key is created fresh for every event, so a handler cannot
             // keep state between messages.
             if (KeyTypeMap.GetKeyTypeMap().ContainsKey(parameter))
@@ -214,7 +214,7 @@ internal sealed class WebSocketGateway
         foreach (var parameter in initialParameters)
         {
             // Values go out through the data collector and not directly to this socket.
-            GatewayHost.GetDataCollector().SendParameterValueToBrowser(GatewayHost.GetValueStore().GetParameterByKey(parameter));
+            GatewayHost.GetDataCollector().SendParameterValueToBrowser(GatewayHost.GetValueStore().GetEntryByTag(parameter));
         }
     }
 
