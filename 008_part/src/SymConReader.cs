@@ -149,7 +149,7 @@ sealed class SymConReader {
 
 													if ( strGroupName != null && this.m_CurrentAttributeSource != null ) {
 														AttributeGroup group = new AttributeGroup ( strGroupName );
-														this.m_CurrentAttributeSource.yk ().Add ( strGroupName, group );
+														this.m_CurrentAttributeSource.GetAttributeGroups ().Add ( strGroupName, group );
 														this.m_CurrentAttributeGroup = group;
 
 														this.GoTo ( StringTable.LookupText20, StringTable.LookupText21, delegate () {
@@ -193,7 +193,7 @@ sealed class SymConReader {
 																	session.GetKeys ().Add ( strKey );
 																}
 																if ( this.m_CurrentAttributeGroup != null ) {
-																	this.m_CurrentAttributeGroup.yq ().Add ( session );
+																	this.m_CurrentAttributeGroup.GetRecords ().Add ( session );
 																}
 																this.GoTo ( StringTable.LookupText21, StringTable.LookupText22, this.ReadSessionScope );
 															}

@@ -2072,7 +2072,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
     /// <param name="pCompleteConnAttribute">A connection attribute.</param>
     private ConAttributeInfo CreateConnectionAttributeInfo(SessionRecord pCompleteConnAttribute)
     {
-        ConAttributeInfo connectionAttributeInfo = new ConAttributeInfo(pCompleteConnAttribute.Name, pCompleteConnAttribute.GetIsEnabled(), pCompleteConnAttribute.GetIsVisible(), pCompleteConnAttribute.GetCategory(), pCompleteConnAttribute.GetIsReadOnly(), pCompleteConnAttribute.GetDefaultValue(), pCompleteConnAttribute.GetDescription(), pCompleteConnAttribute.GetLabel(), pCompleteConnAttribute.GetItems(), pCompleteConnAttribute.GetKeys());
+        ConAttributeInfo connectionAttributeInfo = new ConAttributeInfo(pCompleteConnAttribute.Name, pCompleteConnAttribute.GetIsEnabled(), pCompleteConnAttribute.GetIsVisible(), pCompleteConnAttribute.GetIsLocked(), pCompleteConnAttribute.GetIsReadOnly(), pCompleteConnAttribute.GetTitle(), pCompleteConnAttribute.GetDescription(), pCompleteConnAttribute.GetLabel(), pCompleteConnAttribute.GetItems(), pCompleteConnAttribute.GetKeys());
 
         // The template is stored as the low value and the version as the high value.
         connectionAttributeInfo.SetLowValue(pCompleteConnAttribute.GetTemplate());

@@ -1,0 +1,415 @@
+/// <summary>
+/// A connection attribute of a sym con, as the provider reads it: its flags and texts, and the data
+/// point type, sub type, access right and revision set from the common attributes of its element.
+/// </summary>
+internal interface ConMember
+{
+	string Name { get; }
+
+	bool GetIsEnabled();
+
+	bool GetIsVisible();
+
+	/// <summary>
+	/// True when the attribute serves the status connection.
+	/// </summary>
+	bool GetCategory();
+
+	bool GetIsReadOnly();
+
+	/// <summary>
+	/// The name of the connection attribute used instead of this one for a status connection.
+	/// </summary>
+	string GetDefaultValue();
+
+	string GetDescription();
+
+	string GetLabel();
+
+	string GetDataPointType();
+
+	string GetDataPointSubType();
+
+	string GetAccessRight();
+
+	uint GetRevision();
+
+	void SetSignature(string value);
+
+	void SetAttributes(string value);
+
+	void SetKind(string value);
+
+	void SetToken(uint value);
+}
+
+/// <summary>
+/// Base of the pool's members: a name and the state a <see cref="ConMember"/> reports. Each kind of
+/// member sets the four flags and two texts through setters named after its own element; the
+/// common attributes (signature, attributes, kind, token) are set here and read back as data point
+/// type, data point sub type, access right and revision.
+/// </summary>
+internal abstract class NamedItem : ConMember
+{
+	protected bool m_Flag1;
+	protected bool m_Flag2;
+	protected bool m_Flag3;
+	protected bool m_Flag4;
+	protected string m_Text1;
+	protected string m_Text2;
+	protected string m_Label;
+	private string m_Signature;
+	private string m_Attributes;
+	private string m_Kind;
+	private uint m_Token;
+
+	protected NamedItem(string name)
+	{
+		Name = name;
+		m_Text1 = string.Empty;
+		m_Text2 = string.Empty;
+		m_Label = string.Empty;
+		m_Signature = string.Empty;
+		m_Attributes = string.Empty;
+		m_Kind = string.Empty;
+	}
+
+	public string Name { get; private set; }
+
+	public bool GetIsEnabled()
+	{
+		return m_Flag1;
+	}
+
+	public bool GetIsVisible()
+	{
+		return m_Flag2;
+	}
+
+	public bool GetCategory()
+	{
+		return m_Flag3;
+	}
+
+	public bool GetIsReadOnly()
+	{
+		return m_Flag4;
+	}
+
+	public string GetDefaultValue()
+	{
+		return m_Text1;
+	}
+
+	public string GetDescription()
+	{
+		return m_Text2;
+	}
+
+	public string GetLabel()
+	{
+		return m_Label;
+	}
+
+	public string GetDataPointType()
+	{
+		return m_Signature;
+	}
+
+	public string GetDataPointSubType()
+	{
+		return m_Attributes;
+	}
+
+	public string GetAccessRight()
+	{
+		return m_Kind;
+	}
+
+	public uint GetRevision()
+	{
+		return m_Token;
+	}
+
+	public void SetSignature(string value)
+	{
+		m_Signature = value;
+	}
+
+	public void SetAttributes(string value)
+	{
+		m_Attributes = value;
+	}
+
+	public void SetKind(string value)
+	{
+		m_Kind = value;
+	}
+
+	public void SetToken(uint value)
+	{
+		m_Token = value;
+	}
+}
+
+/// <summary>
+/// A connection attribute bound to an enum constant: the enum's base value is the main group and
+/// the constant's id the middle group of its group address.
+/// </summary>
+internal sealed class MemberBinding : NamedItem
+{
+	private EnumDefinition declaringType;
+	private ConstantEntry definition;
+
+	public MemberBinding(string name, EnumDefinition declaringType, ConstantEntry definition, string label, string key) : base(name)
+	{
+		this.declaringType = declaringType;
+		this.definition = definition;
+		m_Label = label;
+	}
+
+	public EnumDefinition GetDeclaringType()
+	{
+		return declaringType;
+	}
+
+	public ConstantEntry GetDefinition()
+	{
+		return definition;
+	}
+
+	internal void SetIsSealed(bool value)
+	{
+		m_Flag1 = value;
+	}
+
+	internal void SetIsAbstract(bool value)
+	{
+		m_Flag2 = value;
+	}
+
+	internal void SetIsVirtual(bool value)
+	{
+		m_Flag3 = value;
+	}
+
+	internal void SetIsFinal(bool value)
+	{
+		m_Flag4 = value;
+	}
+
+	internal void SetPrefix(string value)
+	{
+		m_Text1 = value;
+	}
+
+	internal void SetSuffix(string value)
+	{
+		m_Text2 = value;
+	}
+}
+
+/// <summary>
+/// A connection attribute with a fixed group address: major, minor and revision are its main,
+/// middle and sub group.
+/// </summary>
+internal sealed class VersionInfo : NamedItem
+{
+	private int major;
+	private int minor;
+	private int revision;
+
+	public VersionInfo(string name, int major, int minor, int revision, string label, string key) : base(name)
+	{
+		this.major = major;
+		this.minor = minor;
+		this.revision = revision;
+		m_Label = label;
+	}
+
+	public int GetMajor()
+	{
+		return major;
+	}
+
+	public int GetMinor()
+	{
+		return minor;
+	}
+
+	/// <summary>
+	/// The sub group; the revision a <see cref="ConMember"/> reports is the token of the common
+	/// attributes.
+	/// </summary>
+	public new int GetRevision()
+	{
+		return revision;
+	}
+
+	internal void SetIsSealed(bool value)
+	{
+		m_Flag1 = value;
+	}
+
+	internal void SetIsAbstract(bool value)
+	{
+		m_Flag2 = value;
+	}
+
+	internal void SetIsVirtual(bool value)
+	{
+		m_Flag3 = value;
+	}
+
+	internal void SetIsFinal(bool value)
+	{
+		m_Flag4 = value;
+	}
+
+	internal void SetPrefix(string value)
+	{
+		m_Text1 = value;
+	}
+
+	internal void SetSuffix(string value)
+	{
+		m_Text2 = value;
+	}
+}
+
+/// <summary>
+/// A connection attribute of an indexed sym con: line, column and offset are the three groups of
+/// its group address, and a negative one (a value that is not a number) is replaced by the index.
+/// </summary>
+internal sealed class MemberDefinition : NamedItem
+{
+	private int line;
+	private int column;
+	private int offset;
+
+	public MemberDefinition(string name, int line, int column, int offset, string label, string key) : base(name)
+	{
+		this.line = line;
+		this.column = column;
+		this.offset = offset;
+		m_Label = label;
+	}
+
+	public int GetLine()
+	{
+		return line;
+	}
+
+	public int GetColumn()
+	{
+		return column;
+	}
+
+	public int GetOffset()
+	{
+		return offset;
+	}
+
+	internal void SetVirtual(bool value)
+	{
+		m_Flag1 = value;
+	}
+
+	internal void SetAbstract(bool value)
+	{
+		m_Flag2 = value;
+	}
+
+	internal void SetSealed(bool value)
+	{
+		m_Flag3 = value;
+	}
+
+	internal void SetHidden(bool value)
+	{
+		m_Flag4 = value;
+	}
+
+	internal void SetDocumentation(string value)
+	{
+		m_Text1 = value;
+	}
+
+	internal void SetRemarks(string value)
+	{
+		m_Text2 = value;
+	}
+}
+
+/// <summary>
+/// A connection attribute of a sized sym con that has no group address of its own: it is found
+/// through the match names of its members.
+/// </summary>
+internal sealed class TypeDefinition : NamedItem
+{
+	private System.Collections.Generic.IList<SessionSnapshot> members = new System.Collections.Generic.List<SessionSnapshot>();
+
+	public TypeDefinition(string name) : base(name)
+	{
+	}
+
+	public System.Collections.Generic.IList<SessionSnapshot> GetMembers()
+	{
+		return members;
+	}
+
+	public bool IsPublic()
+	{
+		return m_Flag1;
+	}
+
+	public bool IsStatic()
+	{
+		return m_Flag2;
+	}
+
+	public bool IsInternal()
+	{
+		return m_Flag4;
+	}
+
+	public string BaseName()
+	{
+		return m_Text2;
+	}
+
+	public string FullName()
+	{
+		return Name;
+	}
+
+	internal void SetPublic(bool value)
+	{
+		m_Flag1 = value;
+	}
+
+	internal void SetStatic(bool value)
+	{
+		m_Flag2 = value;
+	}
+
+	internal void SetReadOnly(bool value)
+	{
+		m_Flag3 = value;
+	}
+
+	internal void SetInternal(bool value)
+	{
+		m_Flag4 = value;
+	}
+
+	internal void SetDeclaringName(string value)
+	{
+		m_Text1 = value;
+	}
+
+	internal void SetBaseName(string value)
+	{
+		m_Text2 = value;
+	}
+}
