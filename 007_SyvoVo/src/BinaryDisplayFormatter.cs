@@ -40,8 +40,8 @@ internal sealed class BinaryDisplayFormatter : BaseTemplateRenderer
             {
                 string statusKey = "device." + connection.ToLowerInvariant() + ".status.value";
                 string valueKey = "device." + connection.ToLowerInvariant() + ".value";
-                ((EldalorDocBinaryControl) display).SymbolZero = templateStore.Resolve(statusKey);
-                ((EldalorDocBinaryControl) display).SymbolOne = templateStore.Resolve(valueKey);
+                ((EldalorDocBinaryControl) display).SymbolZero = templateStore.RenderText(statusKey);
+                ((EldalorDocBinaryControl) display).SymbolOne = templateStore.RenderText(valueKey);
             }
         }
         else

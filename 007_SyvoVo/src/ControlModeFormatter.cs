@@ -45,7 +45,7 @@ internal sealed class ControlModeFormatter : BaseTemplateRenderer
         object[] args;
         string modeType = controlMode.ControlModeType;
         // The lookup key is the mode type with "&" appended.
-        string resolvedMode = templateStore.Resolve(modeType + "&");
+        string resolvedMode = templateStore.RenderText(modeType + "&");
         ((EldalorDocBinaryControl) controlMode).LabelZero = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).LabelZero);
         ((EldalorDocBinaryControl) controlMode).LabelOne = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).LabelOne);
         ((EldalorDocBinaryControl) controlMode).SymbolZero = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).SymbolZero);

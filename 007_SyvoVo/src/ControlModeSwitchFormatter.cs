@@ -60,10 +60,10 @@ internal sealed class ControlModeSwitchFormatter : BaseTemplateRenderer
 
         // Icons come from the template store by fixed keys, not from the element, so every
         // switch-over uses the same four icons.
-        string iconZero = templateStore.GetText(StringResources.GetString(47997535));
-        string iconOne = templateStore.GetText(StringResources.GetString(47997499));
-        string iconTwo = templateStore.GetText(StringResources.GetString(47997463));
-        string iconThree = templateStore.GetText(StringResources.GetString(47997681));
+        string iconZero = templateStore.RenderText(StringResources.GetString(47997535));
+        string iconOne = templateStore.RenderText(StringResources.GetString(47997499));
+        string iconTwo = templateStore.RenderText(StringResources.GetString(47997463));
+        string iconThree = templateStore.RenderText(StringResources.GetString(47997681));
 
         // Return html code
         return RenderWith(p1, p2, p3, new object[]

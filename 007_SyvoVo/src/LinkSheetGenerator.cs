@@ -65,15 +65,15 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
         }
 
         // This sheet always uses the fourth footer, whatever the name mapping setting is.
-        footer = AppServices.GetFooterFour();
-        string sheetName = AppServices.GetSheetName(container);
+        footer = context.GetFooterFour();
+        string sheetName = context.GetSheetName(container);
         if (sLogger.IsInfoEnabled) sLogger.Info(StringResources.GetString(47990252) + sheetName);
         string targetFullname = BuildSheetPath(targetDir, sheetName);
-        var reader = new ConversionFileReader(AppServices.GetConverterResult().Errors);
+        var reader = new ConversionFileReader(context.GetConverterResult().Errors);
         reader.LoadFile(targetFullname);
         // While manual changes are kept, an existing file that the reader reports as incomplete is
         // left untouched.
-        if (!AppServices.GetSettings().OverwriteManualChanges
+        if (!context.GetSettings().OverwriteManualChanges
             && reader.FileExists()
             && reader.IsIncomplete())
         {
@@ -83,7 +83,7 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
         /*
          * Get the sheet, headline, content and footer template.
          */
-        Template fileTemplate = TemplateFactory.GetSheetTemplate(sheetIndex);
+        Template fileTemplate = templateGroup.GetTemplate(sheetIndex);
         Template headlineTemplate = LoadTemplate(StringResources.GetString(47989762));
         Template contentTemplate = LoadTemplate(StringResources.GetString(47989997));
         Template footerTemplate = LoadTemplate(StringResources.GetString(47989977));
@@ -116,7 +116,7 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
         hasError = false;
         // While manual changes are kept, the content section of the existing file is reused. An
         // empty or absent section falls through to generation.
-        if (!AppServices.GetSettings().OverwriteManualChanges)
+        if (!context.GetSettings().OverwriteManualChanges)
         {
             if (reader.IsKindPresent(ConversionFileReader.ElementKind.Content))
             {
@@ -125,13 +125,13 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
         }
         if (string.IsNullOrEmpty(content))
         {
-            EldalorDocEmbeddedUrlSite site = AppServices.GetProject().EmbeddedUrlSites
+            EldalorDocEmbeddedUrlSite site = context.GetProject().EmbeddedUrlSites
                 .GetSiteByFunctionName(((EldalorDocControlBase)function).Type);
             if (site != null)
             {
                 int childCount = partElems.Count;
                 int preferredCount = Convert.ToInt32(site.PreferredCountOfVisibleElementsAtOnce);
-                IList<EmbeddedSiteConfs> confsList = TemplateFactory.GetSiteSettings().EmbeddedSiteConfsList;
+                IList<EmbeddedSiteConfs> confsList = templateGroup.GetSettings().EmbeddedSiteConfsList;
                 // The preferred count may fall back to a smaller layout; see FindSiteConfs.
                 EmbeddedSiteConfs siteConfs = FindSiteConfs(confsList, preferredCount);
                 if (siteConfs != null)
@@ -369,7 +369,7 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
         // A connector is rendered with the same template as background elements and gets the
         // backgrounds.
         clone.TemplateName = StringResources.GetString(47990744);
-        clone.SetBackgrounds(TemplateFactory.GetBackgrounds());
+        clone.SetBackgrounds(templateGroup.GetBackgrounds());
         object targetValue;
         object portValue;
         if (confElement.AttribValues.TryGetValue(StringResources.GetString(47990687), out targetValue)
@@ -402,7 +402,7 @@ internal sealed class LinkSheetGenerator : SheetGeneratorBase
     /// </summary>
     private void ApplyBackgrounds(TemplateElement clone)
     {
-        clone.SetBackgrounds(TemplateFactory.GetBackgrounds());
+        clone.SetBackgrounds(templateGroup.GetBackgrounds());
     }
 
     /// <summary>

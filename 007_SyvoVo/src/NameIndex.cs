@@ -126,4 +126,11 @@ internal sealed class NameIndex {
         }
         return result;
     }
+
+    /// <summary>
+    /// Number of symbolic connections (group addresses) in the model.
+    /// </summary>
+    public int GetEntryCount() {
+        return GetPrimaryItems().Count;
+    }
 }

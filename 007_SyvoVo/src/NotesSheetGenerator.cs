@@ -59,7 +59,7 @@ sealed class NotesSheetGenerator : SheetGeneratorBase
             return;                                                    // ..don't overwrite and skip generation
         }
 
-        Template tmplShell = this.templateGroup.GetSheetTemplate(this.sheetIndex);
+        Template tmplShell = this.templateGroup.GetTemplate(this.sheetIndex);
         Template tmplHeadline = this.LoadTemplate(StringResources.GetString(47992165));
         Template tmplNotes = this.LoadTemplate(StringResources.GetString(47992133));
         Template tmplFooter = this.LoadTemplate(StringResources.GetString(47992102));

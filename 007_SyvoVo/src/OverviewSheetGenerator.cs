@@ -63,7 +63,7 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
             if (actualParser.FileExists()
                 && actualParser.IsIncomplete())
                 return;
-        Template masterTemplate = templateGroup.GetMasterTemplate(sheetIndex);
+        Template masterTemplate = templateGroup.GetTemplate(sheetIndex);
         Template formatTemplate = this.LoadTemplate("format_breadcrumb");
         Template elementFormat = this.LoadTemplate("format_element");
         Template lastElementFormat = this.LoadTemplate("format_lastelement");
@@ -95,7 +95,7 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
     {
         // Stays empty when the template group has no "inner_minutestep" template.
         string myOutput = String.Empty;
-        Template myTemplate = templateGroup.GetInstanceOf("inner_minutestep");
+        Template myTemplate = templateGroup.GetTemplateByName("inner_minutestep");
         if (myTemplate != null)
         {
             myOutput = myTemplate.Render();

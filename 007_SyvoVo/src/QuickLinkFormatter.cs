@@ -67,16 +67,16 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
         if (isFirstQl(_celem))
         {
             if (_isLeft)
-                _hb = templateStore.GetTemplate(StringResources.GetString(47999045));
+                _hb = templateStore.GetTemplateByName(StringResources.GetString(47999045));
             else
-                _hb = templateStore.GetTemplate(StringResources.GetString(47999008));
+                _hb = templateStore.GetTemplateByName(StringResources.GetString(47999008));
         }
         else
         {
             if (_isLeft)
-                _hb = templateStore.GetTemplate(StringResources.GetString(47998983));
+                _hb = templateStore.GetTemplateByName(StringResources.GetString(47998983));
             else
-                _hb = templateStore.GetTemplate(StringResources.GetString(47999390));
+                _hb = templateStore.GetTemplateByName(StringResources.GetString(47999390));
         }
 
         string _html = string.Empty;
@@ -104,7 +104,7 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
             _html += renderRestSlots(_celem.Area);
         }
         else
-            templateStore.MarkMissing(StringResources.GetString(47999390));
+            templateStore.ReportMissingTemplate(StringResources.GetString(47999390));
         return _html;
     }
 
@@ -118,9 +118,9 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
         string _html = string.Empty;
         int _iMaxColumns = 0;
         if (_area == StringResources.GetString(47998820))
-            _iMaxColumns = context.GetOptionsSource().GetOptions().MaxQuicklinkSlotsLeft;
+            _iMaxColumns = context.GetOptionsSource().GetSettings().MaxQuicklinkSlotsLeft;
         else
-            _iMaxColumns = context.GetOptionsSource().GetOptions().MaxQuicklinkSlotsRight;
+            _iMaxColumns = context.GetOptionsSource().GetSettings().MaxQuicklinkSlotsRight;
 
         // Filler is added only once, at the last quicklink. Example: with 6 maximum columns and
         // mode 4, two empty slots follow. If mode is larger than the maximum, the loop runs zero
@@ -147,9 +147,9 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
 
         int _iMaxColumns = 0;
         if (_area == StringResources.GetString(47998820))
-            _iMaxColumns = context.GetOptionsSource().GetOptions().MaxQuicklinkSlotsLeft;
+            _iMaxColumns = context.GetOptionsSource().GetSettings().MaxQuicklinkSlotsLeft;
         else
-            _iMaxColumns = context.GetOptionsSource().GetOptions().MaxQuicklinkSlotsRight;
+            _iMaxColumns = context.GetOptionsSource().GetSettings().MaxQuicklinkSlotsRight;
 
         if (index == mode - 1) // only at last Quicklink
         {
@@ -162,7 +162,7 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
     private string renderRestSlotQuicklink(int p1)
     {
         // Filler slots reuse the plain left template, with a generated id in place of a page id.
-        StringTemplate _handlebar = templateStore.GetTemplate(StringResources.GetString(47998983));
+        StringTemplate _handlebar = templateStore.GetTemplateByName(StringResources.GetString(47998983));
         string _html = string.Empty;
         if (_handlebar != null)
         {
@@ -191,15 +191,15 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
         if ((type = pQl.Type) != null)
         {
             if (type == StringResources.GetString(47990122))
-                pQl.Symbol = templateStore.GetText(StringResources.GetString(47990076));
+                pQl.Symbol = templateStore.RenderText(StringResources.GetString(47990076));
             else if (type == StringResources.GetString(47998791))
-                pQl.Symbol = templateStore.GetText(StringResources.GetString(47990133));
+                pQl.Symbol = templateStore.RenderText(StringResources.GetString(47990133));
             else if (type == StringResources.GetString(47989490))
-                pQl.Symbol = templateStore.GetText(StringResources.GetString(47999143));
+                pQl.Symbol = templateStore.RenderText(StringResources.GetString(47999143));
             else if (type == StringResources.GetString(47999223))
-                pQl.Symbol = templateStore.GetText(StringResources.GetString(47999167));
+                pQl.Symbol = templateStore.RenderText(StringResources.GetString(47999167));
             else if (type == StringResources.GetString(47999183))
-                pQl.Symbol = templateStore.GetText(StringResources.GetString(47999844));
+                pQl.Symbol = templateStore.RenderText(StringResources.GetString(47999844));
         }
     }
 
@@ -247,7 +247,7 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
                         break;
                     case 1:
                         pQuicklinkStyle = StringResources.GetString(47999817);
-                        pQuicklinkClass = templateStore.GetText(StringResources.GetString(47999781));
+                        pQuicklinkClass = templateStore.RenderText(StringResources.GetString(47999781));
                         break;
                     case 2:
                         pQuicklinkStyle = StringResources.GetString(47999267);

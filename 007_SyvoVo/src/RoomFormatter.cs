@@ -25,7 +25,7 @@ sealed class RoomFormatter : RendererBase {
         var doc = (EldalorDocRoom)obj;
         // The control-group counter is used only when control groups are generated and the control
         // config has no right-side list; otherwise the button counter drives the render state.
-        if (context.GetSettings().GenerateControlGroups && !context.GetOptionsSource().GetControlConfig().HasRightSideList) {
+        if (context.GetSettings().GenerateControlGroups && !context.GetOptionsSource().GetSettings().HasRightSideList) {
             SetRenderState(context.GetControlGroupCounter());
         } else {
             SetRenderState(context.GetButtonCounter());

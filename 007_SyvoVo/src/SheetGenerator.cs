@@ -212,11 +212,11 @@ internal sealed class SheetGenerator {
         SetSucceeded(false);
         LOGGER.Info("===Check files existence at folder" + pBasisFolder.FullName);
         IList<string> generalFiles = BuildFilenamesFromFolder(pBasisFolder, generalTemplates);
-        SetSucceeded(TemplateValidator.ValidateAll(generalFiles, "GeneralTemplate Files:", pErrors));
+        SetSucceeded(TemplateValidator.ValidateAll(generalFiles, "1.0", pErrors));
         if (GetSucceeded()) {
             LOGGER.Info("===Check files existence at folder" + pExtendedFolder.FullName);
             IList<string> dtp4Files = BuildFilenamesFromFolder(pExtendedFolder, dtp4Templates);
-            SetSucceeded(TemplateValidator.ValidateAll(dtp4Files, "GeneralTemplate Files:", pErrors));
+            SetSucceeded(TemplateValidator.ValidateAll(dtp4Files, "1.0", pErrors));
         }
         if (GetSucceeded()) {
             // Only falls back to pExtendedFolder when LoadConfiguration set no configured
@@ -226,7 +226,7 @@ internal sealed class SheetGenerator {
             }
             LOGGER.Info("===Check files existence at folder" + pExtendedFolder.FullName);
             IList<string> defaultFiles = BuildFilenamesFromFolder(extendedFolder, defaultTemplates);
-            SetSucceeded(TemplateValidator.ValidateAll(defaultFiles, "GeneralTemplate Files:", pErrors));
+            SetSucceeded(TemplateValidator.ValidateAll(defaultFiles, "1.0", pErrors));
         }
         return GetSucceeded();
     }
@@ -468,5 +468,34 @@ internal sealed class SheetGenerator {
                 context.GetConverterResult().NotGeneratedSheetsBecauseOfErrors += 1;
             }
         }
+    }
+
+    /// <summary>
+    /// Font of text blocks, from the configuration constants; the project font when none is set.
+    /// </summary>
+    public string GetFont() {
+        string font = RenderText("Sheets/Configuration/constants/font");
+        if (String.IsNullOrEmpty(font) && context.GetProject() != null) {
+            font = context.GetProject().Settings.Font;
+        }
+        return font;
+    }
+
+    /// <summary>
+    /// Font size of text blocks in points, from the configuration constants; the label size when none is set.
+    /// </summary>
+    public string GetFontSizeInPoint() {
+        string size = RenderText("Sheets/Configuration/constants/fontSize");
+        if (String.IsNullOrEmpty(size)) {
+            size = Settings.Default_LabelFontSize.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+        return size;
+    }
+
+    /// <summary>
+    /// Path of the button backgrounds (e.g. '../Common/Generic/') from the configuration constants.
+    /// </summary>
+    public string GetBackgrounds() {
+        return RenderText("Sheets/Configuration/constants/buttonPath");
     }
 }

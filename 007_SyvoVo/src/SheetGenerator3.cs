@@ -60,7 +60,7 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
         string _pageIdParent = context.GetSheetName(p.Parent);
         // Outside PM mode, with level sheets enabled, the back link goes to this generator's sheet
         // instead of the parent's.
-        if (!context.GetSettings().IsPmMode() && context.GetSettings().GenerateLevelSheets)
+        if (!context.GetSettings().GetNamingEnabled() && context.GetSettings().GenerateLevelSheets)
         {
             _pageIdParent = GetSheetName();
         }

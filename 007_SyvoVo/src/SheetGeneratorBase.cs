@@ -173,7 +173,7 @@ internal abstract class SheetGeneratorBase : ISheetGenerator
 		// present.
 		if (queryResult.ContainsKey(StringResources.GetString(47991224)) && context.GetContentSource() != null)
 		{
-			xmlRootTemplate.Add(StringResources.GetString(47991224), StringResources.GetString(47991184) + context.GetContentSource().GetIdentifier().ToString() + StringResources.GetString(47991192));
+			xmlRootTemplate.Add(StringResources.GetString(47991224), StringResources.GetString(47991184) + context.GetContentSource().GetId().ToString() + StringResources.GetString(47991192));
 		}
 	}
 

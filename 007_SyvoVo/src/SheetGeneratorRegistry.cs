@@ -4,6 +4,7 @@ using Antlr4.StringTemplate;
 
 using SyvoVo.Converter;
 using SyvoVo.Converter.Generators;
+using DralaVo.Implementation;
 
 /**
  * Generator Lieferer. Stellt alle Generatoren zur Verfügung,

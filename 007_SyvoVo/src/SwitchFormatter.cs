@@ -51,8 +51,8 @@ internal sealed class SwitchFormatter : BaseTemplateRenderer
                 string queryValueConfig2 = StringResources.GetString(47995461) + _connectionName.ToLowerInvariant() +
                                            StringResources.GetString(47999656);
 
-                _celem.SymbolZero = templateStore.GetText(queryValueConfig);
-                _celem.SymbolOne = templateStore.GetText(queryValueConfig2);
+                _celem.SymbolZero = templateStore.RenderText(queryValueConfig);
+                _celem.SymbolOne = templateStore.RenderText(queryValueConfig2);
             }
         }
         else

@@ -35,7 +35,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
       return content;
     }
 
-    Template t = templateStore.GetTemplate("ConnectionAttributeDevice");
+    Template t = templateStore.GetTemplateByName("ConnectionAttributeDevice");
 
     if (t != null)
     {
@@ -66,7 +66,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   /// </summary>
   private string Handle_NoSchemaManager(Template t)
   {
-    return Resources.LOTSE_NoSch;
+    return LOTSE_NoSch;
   }
 
   /// <summary>
@@ -146,7 +146,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
           done = !done ? false : success;
           // Template.Add appends to an attribute already set, so t is fetched again after every
           // render rather than reused with values from the previous conf.
-          t = templateStore.GetTemplate("ConnectionAttributeDevice");
+          t = templateStore.GetTemplateByName("ConnectionAttributeDevice");
         }
       }
       result = resultBuilder.ToString();
@@ -199,7 +199,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
     _logger.InfoFormat("Handle_KnxGa: MainGroup: {0} MiddleGroup: {1} SubGroup: {2} Address: {3}", fdkGa.MainGroup, fdkGa.MiddleGroup, fdkGa.SubGroup, ConverterUtils.GetAddressInfo(fdkGa));
 
     string addressInfo = ConverterUtils.GetAddressInfo(fdkGa);
-    DocumentReference dummyGa = context.GetContentSource().GetSymCon(addressInfo);
+    DocumentReference dummyGa = context.GetContentSource().FindPrimaryItem(addressInfo);
 
     if (dummyGa != null)
     {
@@ -396,7 +396,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
 
     // The connection name is turned into a service address, for example "X 7" becomes "1.07". An
     // unparsable name gives an empty address.
-    DocumentReference ts = context.GetContentSource().GetTimeSwitchSymCon(FormatCSChartAddress(fdc.Name));
+    DocumentReference ts = context.GetContentSource().FindSecondaryItem(FormatCSChartAddress(fdc.Name));
 
     if (ts != null)
     {
@@ -417,7 +417,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   {
     string content = String.Empty;
 
-    DocumentReference ss = context.GetContentSource().GetStoreSceneSymCon(FormatStoreSceneAddress(fdc.Name));
+    DocumentReference ss = context.GetContentSource().FindTertiaryItem(FormatStoreSceneAddress(fdc.Name));
 
     if (ss != null)
     {
@@ -442,7 +442,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   {
     var resultBuilder = new System.Text.StringBuilder();
 
-    ControlNode csChart = context.GetContentSource().GetCsChart(FormatCSChartKey(index));
+    ControlNode csChart = context.GetContentSource().FindGroup(FormatCSChartKey(index));
 
     if (csChart != null)
     {
@@ -461,7 +461,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
           resultBuilder.Append(t.Render());
           // Fetched again after each render so Template.Add does not pile values onto the
           // attributes of the previous child.
-          t = templateStore.GetTemplate("ConnectionAttributeDevice");
+          t = templateStore.GetTemplateByName("ConnectionAttributeDevice");
         }
       }
 
@@ -507,7 +507,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
       dummyGa = FindDummyGaFromMatchNames(matchingConf);
     }
     else
-      dummyGa = context.GetContentSource().GetSymCon(matchingConf.AddressInfo);
+      dummyGa = context.GetContentSource().FindPrimaryItem(matchingConf.AddressInfo);
 
     if (dummyGa != null)
     {
@@ -556,7 +556,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
           matchNameWorkString = matchNameWorkString.Replace(MatchingConfVal.CHANNEL_IDENTIFIER, FormatDeviceIndex(matchingConf.Index));
         }
 
-        dummyGa = context.GetContentSource().GetSymConFromMatchingName(matchNameWorkString);
+        dummyGa = context.GetContentSource().FindLowerCaseItem(matchNameWorkString);
       }
     }
     return dummyGa;
@@ -589,7 +589,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   /// </summary>
   private void Handle_CSChart_FirstLine(System.Text.StringBuilder result, string entry, string subType, string color)
   {
-    Template t = templateStore.GetTemplate(StringResources.GetString(47997154));
+    Template t = templateStore.GetTemplateByName(StringResources.GetString(47997154));
     if (t != null)
     {
       t.Add("symbolicConnectionsCount", "\t" + context.GetContentSource().GetEntryCount().ToString() + "\t");
@@ -604,7 +604,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
 
   private void Handle_CSChart_LastLine(System.Text.StringBuilder result)
   {
-    Template t = templateStore.GetTemplate(StringResources.GetString(47997144));
+    Template t = templateStore.GetTemplateByName(StringResources.GetString(47997144));
     if (t != null)
     {
       result.Append(t.Render());

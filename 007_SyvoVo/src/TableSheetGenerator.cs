@@ -40,21 +40,21 @@ internal sealed class TableSheetGenerator : SheetGeneratorBase
         // The footer depends on whether user friendly names are used.
         if (humanReadableNames)
         {
-            footer = AppServices.GetFooterTwo();
+            footer = context.GetFooterTwo();
         }
         else
         {
-            footer = AppServices.GetFooterFour();
+            footer = context.GetFooterFour();
         }
         // Determine location of file to create...
-        string sheetName = AppServices.GetSheetName(container);
+        string sheetName = context.GetSheetName(container);
         if (sLogger.IsInfoEnabled) sLogger.Info(StringResources.GetString(47990252) + sheetName);
         string targetFullname = BuildSheetPath(targetDir, sheetName);
-        var reader = new ConversionFileReader(AppServices.GetConverterResult().Errors);
+        var reader = new ConversionFileReader(context.GetConverterResult().Errors);
         reader.LoadFile(targetFullname);
         // While manual changes are kept, an existing file that the reader reports as incomplete is
         // left untouched.
-        if (!AppServices.GetSettings().OverwriteManualChanges
+        if (!context.GetSettings().OverwriteManualChanges
             && reader.FileExists()
             && reader.IsIncomplete())
         {
@@ -64,7 +64,7 @@ internal sealed class TableSheetGenerator : SheetGeneratorBase
         /*
          * Get the sheet, headline, content and footer template.
          */
-        Template fileTemplate = TemplateFactory.GetSheetTemplate(sheetIndex);
+        Template fileTemplate = templateGroup.GetTemplate(sheetIndex);
         Template headlineTemplate = LoadTemplate(StringResources.GetString(47992070));
         Template contentTemplate = LoadTemplate(StringResources.GetString(47992305));
         Template footerTemplate = LoadTemplate(StringResources.GetString(47992285));
@@ -91,7 +91,7 @@ internal sealed class TableSheetGenerator : SheetGeneratorBase
         string content = string.Empty;
         // While manual changes are kept, the existing table is reused. An empty or absent content
         // section is generated again.
-        if (!AppServices.GetSettings().OverwriteManualChanges)
+        if (!context.GetSettings().OverwriteManualChanges)
         {
             if (reader.IsKindPresent(ConversionFileReader.ElementKind.Content))
             {

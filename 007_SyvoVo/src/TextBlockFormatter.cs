@@ -26,7 +26,7 @@ internal sealed class TextBlockFormatter : RendererBase
       eldalorDocFont = eldalorParent.Font;
     }
 
-    Template t = templateStore.GetTemplate("EldalorDocTextBlock");
+    Template t = templateStore.GetTemplateByName("EldalorDocTextBlock");
     if (t != null)
     {
       t.Add("fontContent", fdt.Text);

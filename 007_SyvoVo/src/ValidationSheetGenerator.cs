@@ -64,7 +64,7 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
       }
     }
 
-    Template symFileTemplate = templateGroup.GetInstanceOf(sheetIndex);
+    Template symFileTemplate = templateGroup.GetTemplate(sheetIndex);
     Template symFileHashCodePart = LoadTemplate(StringResources.GetString(47991344));
     Template weatherGridPart = LoadTemplate(StringResources.GetString(47991325));
     Template symFileContentPart = LoadTemplate(StringResources.GetString(47991499));
@@ -125,7 +125,7 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
       return;
     }
 
-    Int32 weatherGridVisibleColumnCount = context.GetOptionsSource().GetVisibilityForEveryElement().WeatherSheet_VisibleColumnCount;
+    Int32 weatherGridVisibleColumnCount = context.GetOptionsSource().GetSettings().WeatherSheet_VisibleColumnCount;
 
     // Pads the entry count up to a multiple of the column count. For example, 10 entries in 4
     // columns give 4 - 2 = 2. When the count divides evenly the result equals the column count, so

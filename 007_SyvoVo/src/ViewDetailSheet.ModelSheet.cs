@@ -59,7 +59,7 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
             return;                                                    // ..don't overwrite and skip generation
         }
 
-        Template tmplShell = this.templateGroup.GetSheetTemplate(this.sheetIndex);
+        Template tmplShell = this.templateGroup.GetTemplate(this.sheetIndex);
         Template tmplHeadline = this.LoadTemplate(StringResources.GetString(47991860));
         Template tmplControlGroups = this.LoadTemplate(StringResources.GetString(47991820));
         Template tmplFooter = this.LoadTemplate(StringResources.GetString(47992037));
@@ -142,7 +142,7 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
 
         // Rooms from all levels are listed only when there is a right-side list and no level
         // sheets. Otherwise the building's direct children are used.
-        if (this.context.GetOptionsSource().GetOptions().HasRightSideList && !this.context.GetSettings().GenerateLevelSheets)
+        if (this.context.GetOptionsSource().GetSettings().HasRightSideList && !this.context.GetSettings().GenerateLevelSheets)
         {
             items = this.CollectRooms(building.Children);
         }
@@ -183,7 +183,7 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
 
         if (this.context.GetSettings().GenerateControlGroups)
         {
-            if (this.templateGroup.GetOptions().SupportsOption_GenerateControlGroupList)
+            if (this.templateGroup.GetSettings().SupportsOption_GenerateControlGroupList)
             {
                 bool forced = this.HasForcedHeight(controlGroup.Children);
                 if (forced)
@@ -274,7 +274,7 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
     {
         string name = string.Empty;
 
-        if (this.context.GetSettings().GenerateControlGroups && this.context.GetOptionsSource().GetOptions().SupportsOption_GenerateControlGroupList)
+        if (this.context.GetSettings().GenerateControlGroups && this.context.GetOptionsSource().GetSettings().SupportsOption_GenerateControlGroupList)
         {
             name = this.context.GetSheetName(controlGroup);
         }
@@ -293,12 +293,12 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
     {
         // The order of checks matters. The control-group list case wins, then the case with
         // neither room nor level sheets. Past those two checks, level must be non-null.
-        if (this.context.GetSettings().GenerateControlGroups && this.context.GetOptionsSource().GetOptions().SupportsOption_GenerateControlGroupList)
+        if (this.context.GetSettings().GenerateControlGroups && this.context.GetOptionsSource().GetSettings().SupportsOption_GenerateControlGroupList)
         {
             return this.context.GetSheetName(room);
         }
 
-        if (!this.context.GetSettings().GenerateRoomSheets() && !this.context.GetSettings().GenerateLevelSheets)
+        if (!this.context.GetSettings().GetNamingEnabled() && !this.context.GetSettings().GenerateLevelSheets)
         {
             return this.GetSheetName();
         }

@@ -11,6 +11,11 @@ namespace BelviVel
     [Serializable]
     public abstract class EldalorDocBase
     {
+        /// <summary>
+        /// Attribute name under which a node's name is handed to the converter's templates.
+        /// </summary>
+        public const string C_TAG_NAME = "name";
+
         #region Abstract Members
 
         public abstract EldalorDocProject Project { get; }

@@ -63,5 +63,76 @@ public EldalorDocChannel(string name, EldalorDocBase parent)
     Connections      = new EldalorDocConnections(this);
 }
     //--------------------------------------------------------------------
+    /// <summary>
+/// A channel is a leaf: it has no child tree, so the container operations below throw
+/// NotImplementedException, as in EldalorDocGenericConnectionChannelConf.
+/// </summary>
+public override EldalorDocProject Project
+{
+    get { return Parent == null ? null : Parent.Project; }
+}
+    //--------------------------------------------------------------------
+public override void Add(EldalorDocBase eldalorDoc)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override void InsertAt(int index, EldalorDocBase eldalorDoc)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override void Remove(EldalorDocBase eldalorDoc)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override void RemoveByGuid(Guid guid)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override EldalorDocBase FindByGuid(Guid guid)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override EldalorDocBase FindByName(string name)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override EldalorDocBase CreateChild(string name)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override EldalorDocBase CreateChild(string ctrlXmlToken, string name)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+public override R Accept<R>(EldalorDocVisitor<R> visitor)
+{
+    throw new NotImplementedException();
+}
+    //--------------------------------------------------------------------
+    /// <summary>
+/// Returns the 1-based position in the parent's channel list, matched by GUID; 1 without a parent
+/// or when not found.
+/// </summary>
+public override int GetPosition()
+{
+    if (Parent != null) {
+        EldalorDocContainer container = Parent as EldalorDocContainer;
+        for (int i = 0; i < container.Children.Count; i++) {
+            if (container.Children[i].StrGUID == this.StrGUID) {
+                return i + 1;
+            }
+        }
+    }
+    return 1;
+}
+    //--------------------------------------------------------------------
 }
 } // end of namespace

@@ -8,6 +8,21 @@ namespace BelviVel
       #region [private/protected] ----------------------------- member variables
       #endregion [private/protected] -------------------- member variables
 
+      #region [public] ------------------------------------------ constants
+
+      // Function types of the sheet configuration's functions (the ids of the converter's
+      // function sheets); the prefixed ones are followed by the instance, e.g. "status_1".
+      public const string C_TAG_CONNECTION_TYPE_CALLSEVEDSCENE = "time_switch";
+      public const string C_TAG_CONNECTION_TYPE_CHART = "chart";
+      public const string C_TAG_CONNECTION_TYPE_SENSOR = "user_funcs";
+      public const string C_TAG_CONNECTION_TYPE_LOGIC = "scene_control";
+      public const string C_TAG_CONNECTION_TYPE_WEATHER = "weather";
+      public const string C_TAG_CONNECTION_TYPE_SITE_PREFIX = "status_";
+      public const string C_TAG_CONNECTION_CENTRAL_SITE_PREFIX = "central_";
+      public const string C_TAG_CONNECTION_EMBEDDED_URL_SITE_PREFIX = "camera_and_websites_";
+
+      #endregion [public] --------------------------------------- constants
+
       #region [public] ------------------------------------------ constructors
 
       public EldalorDocConnection ()

@@ -17,6 +17,14 @@ namespace BelviVel
         public const string RUNTIME_CHN_CON_TIMESWITCH_PROP_NAME = "RuntimeChannelConnections_TimeSwitch";
         public const string RUNTIME_CHN_CON_STORESCENE_PROP_NAME =  "RuntimeChannelConnections_StoreScene";
 
+        /// <summary>
+        /// Attribute names under which a control's connection, font and label font size are handed
+        /// to the converter's templates.
+        /// </summary>
+        public const string C_TAG_CONNECTION = "connection";
+        public const string C_TAG_FONT = "font";
+        public const string C_TAG_LABEL_FONT_SIZE = "labelFontSize";
+
         #endregion
 
         #region members

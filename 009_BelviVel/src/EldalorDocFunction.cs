@@ -8,6 +8,11 @@ namespace BelviVel
     [Serializable]
     public class EldalorDocFunction : EldalorDocControlBase
     {
+        /// <summary>
+        /// Type prefix of the user functions, e.g. "user_func_1".
+        /// </summary>
+        public const string C_DIM_PRE = "user_func_";
+
         private EldalorDocImageBlock m_ImageBlock;
         public EldalorDocImageBlock ImageBlock
         {

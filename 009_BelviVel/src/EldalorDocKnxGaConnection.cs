@@ -13,6 +13,13 @@ namespace BelviVel
   {
     public const string s_DirectDefault_Knx_0_Prefix = "@directdefault-knx-0";
 
+    /// <summary>
+    /// Connection attributes of a direct connection: the group address that outputs a value, and
+    /// the one a button sets a bit value on.
+    /// </summary>
+    public const string C_CONNECTION_ATTRIBUTE_KNX_VALUE_OUTPUT = "value_output";
+    public const string C_CONNECTION_ATTRIBUTE_KNX_E_BUTTON_SET_BIT_VALUE = "e_button_set_bit_value";
+
     public static EldalorDocKnxGaConnectionEqualityComparer EqualityComparerInstance
     {
       get

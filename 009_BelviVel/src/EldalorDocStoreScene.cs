@@ -13,6 +13,10 @@ public class EldalorDocStoreScene : EldalorDocControl {
 /// This is the symbolic control name prefix which starts a store scene.
 /// </summary>
 public const string s_ExecStoreSceneSymCon_Prefix = "@default-knx-0 SwitchControl exec_store_scene";
+    /// <summary>
+/// File name prefix of a store scene's connection sheet.
+/// </summary>
+public const string C_PREFIX_STORE_CONNECTION_FILENAME = "store_connection_";
     //---------------------------------------------
 public EldalorDocStoreScene()
     : this(string.Empty) {

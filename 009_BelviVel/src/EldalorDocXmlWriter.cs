@@ -41,6 +41,8 @@ namespace BelviVel
             // The file is written as UTF-16 with indentation.
             m_xmlWriterSettings.Encoding = Encoding.Unicode;
             m_xmlWriterSettings.Indent = true;
+            // Every element is closed with a full end tag (WriteFullEndElement): the reader's loops
+            // wait for the end tag of the element they read, which a self-closing element lacks.
             m_ns = "http://www.welletra.com/SyvoVo/1.3";
 
             FillControlTypeToWriteFctMap();
@@ -137,7 +139,7 @@ namespace BelviVel
             WriteCentralSites(m_docProject.CentralSites);
             WriteBuildings();
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -150,11 +152,11 @@ namespace BelviVel
             if (configurations == null) return;
 
             m_xmlWriter.WriteStartElement("CsChartsConfigurations", m_ns);
-            foreach (var configuration in configurations)
+            foreach (EldalorDocCsChartConfiguration configuration in configurations)
             {
                 if (configuration.IsActive) WriteCsChartConfiguration(configuration);
             }
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCsChartConfiguration(EldalorDocCsChartConfiguration configuration)
@@ -171,7 +173,7 @@ namespace BelviVel
                 WriteConnection(eldalorConnection);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteStoreSceneConfigurations(EldalorDocStoreSceneConfigurations configurations)
@@ -180,11 +182,11 @@ namespace BelviVel
             if (configurations == null) return;
 
             m_xmlWriter.WriteStartElement("StoreSceneConfigurations", m_ns);
-            foreach (var configuration in configurations)
+            foreach (EldalorDocStoreSceneConfiguration configuration in configurations)
             {
                 WriteStoreSceneConfiguration(configuration);
             }
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -204,7 +206,7 @@ namespace BelviVel
                 // Only store scene channels carry the Active flag; time switch channels are
                 // written without it.
                 WriteChannels(configuration, true);
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -214,11 +216,11 @@ namespace BelviVel
             if (configurations == null) return;
 
             m_xmlWriter.WriteStartElement("TimeSwitchConfigurations", m_ns);
-            foreach (var configuration in configurations)
+            foreach (EldalorDocTimeSwitchConfiguration configuration in configurations)
             {
                 WriteTimeSwitchConfiguration(configuration);
             }
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteTimeSwitchConfiguration(EldalorDocTimeSwitchConfiguration configuration)
@@ -231,7 +233,7 @@ namespace BelviVel
                 m_xmlWriter.WriteAttributeString("Connection", configuration.Connection);
                 WriteConnections(configuration);
                 WriteChannels(configuration, false);
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -246,7 +248,7 @@ namespace BelviVel
                 WriteChannel(genericConnectionChannel, writeActive);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteChannel(EldalorDocChannel channel, bool writeActive)
@@ -265,7 +267,7 @@ namespace BelviVel
                 WriteConnection(eldalorConnection);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCsChart(EldalorDocCsCharts eldalorDocCharts)
@@ -275,7 +277,7 @@ namespace BelviVel
 
             m_xmlWriter.WriteStartElement("CsChartControls", m_ns);
             WriteControls(eldalorDocCharts, false);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -297,9 +299,9 @@ namespace BelviVel
 
             m_xmlWriter.WriteStartElement("PlaceholderSiteText", m_ns);
             m_xmlWriter.WriteString(m_docProject.Settings.PlaceholderSiteText);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteProjectInfo()
@@ -310,7 +312,7 @@ namespace BelviVel
             WriteDateAttribute("CreationDate", m_docProject.Info.CreationDate);
 
             WriteDateAttribute("RevisionDate", m_docProject.Info.RevisionDate);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteBuilding(EldalorDocBuilding building)
@@ -321,7 +323,7 @@ namespace BelviVel
 
             WriteBuildingLevels(building);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteBuildingLevels(EldalorDocBuilding building)
@@ -331,7 +333,7 @@ namespace BelviVel
             {
                 WriteBuildingLevel(child);
             }
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteBuildingLevel(EldalorDocLevel level)
@@ -342,7 +344,7 @@ namespace BelviVel
 
             WriteRooms(level);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteBuildings()
@@ -354,7 +356,7 @@ namespace BelviVel
                 WriteBuilding(child);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteRooms(EldalorDocLevel level)
@@ -366,7 +368,7 @@ namespace BelviVel
                 WriteRoom(child);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteRoom(EldalorDocRoom room)
@@ -378,7 +380,7 @@ namespace BelviVel
 
             WriteControlGroups(room);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteControlGroups(EldalorDocRoom room)
@@ -389,7 +391,7 @@ namespace BelviVel
                 WriteControlGroup(eldalorControlGroup);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteControlGroup(EldalorDocControlGroup controlGroup)
@@ -400,7 +402,7 @@ namespace BelviVel
 
             WriteControls(controlGroup, false);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteControls(EldalorDocContainer ctrlsContainer, Boolean dontWriteControlsWithoutConnection)
@@ -424,7 +426,7 @@ namespace BelviVel
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteWeatherControls(EldalorDocContainer ctrlsContainer, Boolean dontWriteControlsWithoutConnection)
@@ -454,7 +456,7 @@ namespace BelviVel
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteControl(EldalorDocControl control)
@@ -484,7 +486,7 @@ namespace BelviVel
                     WriteConnections(control);
                 }
 
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -527,12 +529,12 @@ namespace BelviVel
                                 break;
                             default: break;
                         }
-                        m_xmlWriter.WriteEndElement();
+                        m_xmlWriter.WriteFullEndElement();
                     }
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private bool _ExistsChartConfiguration(string chartConnectionName)
@@ -748,7 +750,7 @@ namespace BelviVel
             {
                 WriteCtrlDisplayState(eldalorDocDisplayState);
             }
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCtrlDisplayState(EldalorDocCtrlDisplayState state)
@@ -761,7 +763,7 @@ namespace BelviVel
                 WriteCtrlDisplayElement(eldalorDocDisplayElement);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCtrlDisplayElement(EldalorDocCtrlDisplayElement element)
@@ -774,7 +776,7 @@ namespace BelviVel
                 WriteDisplayBlock(eldalorDocDisplayBlock);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteDisplayBlock(EldalorDocBase eldalorDocDisplayBlock)
@@ -803,14 +805,14 @@ namespace BelviVel
 
             m_xmlWriter.WriteAttributeString("Color", eldalorDocTextBlock.Color);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteTextImage(EldalorDocImageBlock eldalorDocImageBlock)
         {
             m_xmlWriter.WriteStartElement("ImageBlock", m_ns);
             m_xmlWriter.WriteAttributeString("Source", eldalorDocImageBlock.Source);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteConnections(IHasConnections control)
@@ -836,7 +838,7 @@ namespace BelviVel
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteKnxGaConnection(EldalorDocKnxGaConnection con)
@@ -851,7 +853,7 @@ namespace BelviVel
                 m_xmlWriter.WriteAttributeString("MainGroup", con.MainGroup.ToString(CultureInfo.InvariantCulture));
                 m_xmlWriter.WriteAttributeString("MiddleGroup", con.MiddleGroup.ToString(CultureInfo.InvariantCulture));
                 m_xmlWriter.WriteAttributeString("SubGroup", con.SubGroup.ToString(CultureInfo.InvariantCulture));
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -873,7 +875,7 @@ namespace BelviVel
                 {
                     WriteKnxGaConnection(knxGaConnection);
                 }
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -902,7 +904,7 @@ namespace BelviVel
 
             WritesFooter(m_docProject.SheetConfiguartion.Footer);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteGroupRanges(EldalorDocGroupRanges groupRanges)
@@ -914,7 +916,7 @@ namespace BelviVel
                 WriteGroupRange(mainGroup, true);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -945,7 +947,7 @@ namespace BelviVel
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteGroupAddress(EldalorDocGroupAddress groupAddress)
@@ -970,27 +972,27 @@ namespace BelviVel
             if (EldalorDocGroupAddress.eSourceToTokenMap.TryGetValue(groupAddress.Source, out tmpStr))
             {
                 m_xmlWriter.WriteAttributeString("Source", tmpStr);
-                if (groupAddress.Source == EldalorDocGroupAddress.eSource.Devices || groupAddress.Source == EldalorDocGroupAddress.eSource.ETS_IMPORT)
+                if (groupAddress.Source == EldalorDocGroupAddress.eSource.SYMBOLIC_CONNECTION || groupAddress.Source == EldalorDocGroupAddress.eSource.ETS_IMPORT)
                 {
                     m_xmlWriter.WriteAttributeString("SymbolicConnection", groupAddress.SymbolicConnection);
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteTimeSwitches(EldalorDocTimeSwitches eldalorDocTimeSwitches)
         {
             m_xmlWriter.WriteStartElement("TimeSwitchControls", m_ns);
             WriteControls_DependingOnGenericConnectionChannelConfs(eldalorDocTimeSwitches);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteStoreScenes(EldalorDocStoreScenes eldalorDocStoreScenes)
         {
             m_xmlWriter.WriteStartElement("StoreSceneControls", m_ns);
             WriteControls_DependingOnGenericConnectionChannelConfs(eldalorDocStoreScenes);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -1011,7 +1013,7 @@ namespace BelviVel
                 }
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         /// <summary>
@@ -1042,7 +1044,7 @@ namespace BelviVel
             // saved.
             m_xmlWriter.WriteStartElement("WeatherValues", m_ns);
             WriteWeatherControls(weatherValues, true);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteEmbeddedUrlSites(EldalorDocEmbeddedUrlSites embeddedUrlSites)
@@ -1053,7 +1055,7 @@ namespace BelviVel
                 WriteEmbeddedUrlSite(site);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteEmbeddedUrlSite(EldalorDocEmbeddedUrlSite site)
@@ -1067,7 +1069,7 @@ namespace BelviVel
                 WriteEmbeddedUrlControl(control);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteEmbeddedUrlControl(EldalorDocEmbeddedUrlControl control)
@@ -1093,7 +1095,7 @@ namespace BelviVel
                     }
                 }
 
-                m_xmlWriter.WriteEndElement();
+                m_xmlWriter.WriteFullEndElement();
             }
         }
 
@@ -1105,7 +1107,7 @@ namespace BelviVel
                 WriteStatusSite(site);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteStatusSite(EldalorDocStatusSite site)
@@ -1114,7 +1116,7 @@ namespace BelviVel
             m_xmlWriter.WriteAttributeString("Name", site.Name);
             m_xmlWriter.WriteAttributeString("FunctionName", site.FunctionName);
             WriteControls(site, true);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCentralSites(EldalorDocCentralSites centralSites)
@@ -1125,7 +1127,7 @@ namespace BelviVel
                 WriteCentralSite(site);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCentralSite(EldalorDocCentralSite site)
@@ -1134,7 +1136,7 @@ namespace BelviVel
             m_xmlWriter.WriteAttributeString("Name", site.Name);
             m_xmlWriter.WriteAttributeString("FunctionName", site.FunctionName);
             WriteControls(site, true);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WritesFooter(EldalorDocFooter eldalorDocFooter)
@@ -1145,28 +1147,28 @@ namespace BelviVel
             WriteCenterFooter(eldalorDocFooter.CenterQuickLinks);
             WriteRightFooter(eldalorDocFooter.RightQuickLinks);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteLeftFooter(EldalorDocQuickLinks eldalorDocQuickLinks)
         {
             m_xmlWriter.WriteStartElement("FooterLeft", m_ns);
             WriteQuickLinks(eldalorDocQuickLinks);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteCenterFooter(EldalorDocQuickLinks eldalorDocQuickLinks)
         {
             m_xmlWriter.WriteStartElement("FooterCenter", m_ns);
             WriteQuickLinks(eldalorDocQuickLinks);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteRightFooter(EldalorDocQuickLinks eldalorDocQuickLinks)
         {
             m_xmlWriter.WriteStartElement("FooterRight", m_ns);
             WriteQuickLinks(eldalorDocQuickLinks);
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteQuickLinks(EldalorDocContainer ctrlsContainer)
@@ -1177,7 +1179,7 @@ namespace BelviVel
                 WriteQuickLink(eldalorDocQuickLink);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteQuickLink(EldalorDocQuickLink quickLink)
@@ -1198,7 +1200,7 @@ namespace BelviVel
 
             WriteCtrlDisplayStates(quickLink.CtrlDisplayStates);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteHeader(EldalorDocHeader eldalorDocHeader)
@@ -1209,7 +1211,7 @@ namespace BelviVel
             m_xmlWriter.WriteAttributeString("BackButtonLabel", eldalorDocHeader.BackButtonLabel);
             m_xmlWriter.WriteAttributeString("ShowDate", XmlConvert.ToString(eldalorDocHeader.IsShowDateSelected));
             m_xmlWriter.WriteAttributeString("ShowTime", XmlConvert.ToString(eldalorDocHeader.IsShowTimeSelected));
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteFavourites(EldalorDocFavourites eldalorDocFavourites)
@@ -1219,7 +1221,7 @@ namespace BelviVel
 
             WriteControls(eldalorDocFavourites, false);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteFunctions(EldalorDocFunctions functions)
@@ -1232,7 +1234,7 @@ namespace BelviVel
                 WriteFunction(eldalorFunction);
             }
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
 
         private void WriteFunction(EldalorDocFunction function)
@@ -1243,7 +1245,7 @@ namespace BelviVel
 
             WriteCtrlDisplayStates(function.CtrlDisplayStates);
 
-            m_xmlWriter.WriteEndElement();
+            m_xmlWriter.WriteFullEndElement();
         }
     }
 }

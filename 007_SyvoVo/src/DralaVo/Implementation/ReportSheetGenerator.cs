@@ -52,7 +52,7 @@ namespace DralaVo.Implementation
         {
             // With no level path and no level sheets, the container path falls back to this
             // generator's own sheet name.
-            if (!context.GetSettings().IncludeLevelPath() && !context.GetSettings().GenerateLevelSheets)
+            if (!context.GetSettings().GetNamingEnabled() && !context.GetSettings().GenerateLevelSheets)
             {
                 return GetSheetName();
             }

@@ -10,7 +10,6 @@ using Vis.Lotse.SymConSchemas;
 using BelviVel;
 using SyvoVo.Converter.Generators;
 using SyvoVo.Converter.Renderers;
-using BelviVel.Common;
 
 namespace SyvoVo.Converter
 {
@@ -726,11 +725,11 @@ namespace SyvoVo.Converter
                                         EldalorDocRenderBase.C_KEY_SHEET_OUTPUT,
                                         converter_environment.GetOptionsSource().RenderText(StringResources.GetString(47988762)),
                                        
-                                        BelviVel.Common.EldalorDocBase.C_TAG_NAME,
+                                        EldalorDocBase.C_TAG_NAME,
                                         ssc.Name,
-                                        BelviVel.Common.EldalorDocControl.C_TAG_FONT,
+                                        EldalorDocControl.C_TAG_FONT,
                                         ssc.Font,
-                                        BelviVel.Common.EldalorDocControl.C_TAG_LABEL_FONT_SIZE,
+                                        EldalorDocControl.C_TAG_LABEL_FONT_SIZE,
                                         ssc.LabelFontSize,
                                         EldalorDocControl.C_TAG_CONNECTION,
                                         this.getConnectionInfoForEldalorDocStoreScene(ssc.ConnectionName)}

@@ -16,6 +16,22 @@ namespace SyvoVo.Converter
         }
 
         /// <summary>
+        /// Schema type of the device symbolic connections (SymConSchemaPool.GetSchemaForSymCon): the
+        /// pools of the SymCon directory.
+        /// </summary>
+        public static readonly string TYPE_DEVICE = Vis.Lotse.SymConSchemas.SymConSchemaPool.e_GeneralSchema;
+
+        /// <summary>
+        /// Category of the chart (CS chart) symbolic connections in a schema.
+        /// </summary>
+        public const string TYPE_STRCHART = "chart";
+
+        /// <summary>
+        /// Start of a chart connection name that is configured in the project instead of a schema.
+        /// </summary>
+        public const string DEVICE = "@device";
+
+        /// <summary>
         /// Returns the KNX address information from the KnxGaConnection and coverts it into a form to
         /// display it.
         /// </summary>

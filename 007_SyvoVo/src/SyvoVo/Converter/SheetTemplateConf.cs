@@ -15,7 +15,7 @@ namespace SyvoVo.Converter
         {
             // Every template defaults to the sheet XML file name defined in Settings, unless its
             // configuration overrides it.
-            TargetSheetXmlName = Converter.Settings.s_SheetXmlName_3_2_x;
+            TargetSheetXmlName = Settings.s_SheetXmlName_3_2_x;
             Folder = s_DefaultFolder;
             SupportsOption_GenerateControlGroupList = false;
             // Zero quicklink slots means no quicklinks on either side until the template

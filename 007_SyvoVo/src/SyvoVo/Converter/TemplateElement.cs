@@ -520,12 +520,12 @@ namespace SyvoVo.Converter
         {
             // For a URL control the Url goes into AttribValues; for an image control it becomes
             // the background instead. Other types change nothing.
-            if (ctrl.Type == EldalorDocEmbeddedUrlControl.eType.URL)
+            if (ctrl.Type == EldalorDocEmbeddedUrlControl.eType.EMBEDDED_URL)
             {
                 this.TemplateName = "TemplateEmbeddedUrlControl";
                 this.AttribValues["Url"] = ctrl.Url;
             }
-            else if (ctrl.Type == EldalorDocEmbeddedUrlControl.eType.IMG)
+            else if (ctrl.Type == EldalorDocEmbeddedUrlControl.eType.DYNAMIC_IMAGE)
             {
                 this.TemplateName = TemplateElement.s_TemplateImageControl;
                 this.NormalBackground = ctrl.Url;
