@@ -24,10 +24,12 @@ dotnet test tests/Net10Tests/Net10Tests.csproj --no-build -nologo --logger "trx;
 
 NET48_DIR="$ROOT/tests/Net48Tests/bin/Debug/net48"
 XUNIT_CONSOLE="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+# The Mono registry (LocalMachine and CurrentUser) of the net48 tests lies in the results folder.
 export MONO_REGISTRY_PATH="$RESULTS/registry"
+mkdir -p "$RESULTS/home"
 XVFB=""
 if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then XVFB="xvfb-run -a"; fi
-(cd "$NET48_DIR" && $XVFB mono "$XUNIT_CONSOLE" Net48Tests.dll -noshadow -parallel none -xml "$RESULTS/net48.xml")
+(cd "$NET48_DIR" && HOME="$RESULTS/home" $XVFB mono "$XUNIT_CONSOLE" Net48Tests.dll -noshadow -parallel none -xml "$RESULTS/net48.xml")
 
 python3 - "$RESULTS" <<'PY'
 import sys, os, glob, xml.etree.ElementTree as ET

@@ -28,6 +28,15 @@ public sealed class AppException : System.Exception
     public static int StateError;
     public static int DataError;
     public static int LimitError;
+    public static int td;
+    public static int te;
+    public static int tf;
+    public static int sq;
+    public static int sr;
+    public static int ss;
+    public static int st;
+    public static int su;
+    public static int sv;
 
     public static Dictionary<int, string> MessageTable;
 
@@ -54,6 +63,15 @@ public sealed class AppException : System.Exception
         StateError = 21;
         DataError = 22;
         LimitError = 30;
+        td = 4;
+        te = 5;
+        tf = 6;
+        sq = 23;
+        sr = 24;
+        ss = 25;
+        st = 26;
+        su = 27;
+        sv = 28;
 
         // The table is keyed by the code values set just above. BuildMessage reads it from the
         // constructor initializers, so every instance depends on it.

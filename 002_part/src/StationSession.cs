@@ -215,6 +215,26 @@ public sealed partial class StationSession
     }
 
     /// <summary>
+    /// Selects every project contained in the package, with its name and identifier
+    /// </summary>
+    /// <param name="listOfinfoProjDefFile">List of projects</param>
+    /// <param name="objPacketProject">Package of projects</param>
+    private static void extractedNameFromPacketOfProjects(List<DomainItem> listOfinfoProjDefFile,
+        IEsfAPacket objPacketProject)
+    {
+        Guid myiid = typeof(IEsfADomInfo).GUID;
+        int nbProject = objPacketProject.EsfGetCount();
+        for (int packetSize = 0; packetSize < nbProject; packetSize++)
+        {
+            IEsfADomInfo objDomInfo = objPacketProject.EsfGetAt(packetSize, ref myiid) as IEsfADomInfo;
+            if (objDomInfo != null)
+            {
+                listOfinfoProjDefFile.Add(new DomainItem(objDomInfo.EsfGetName(), objDomInfo.EsfGetID()));
+            }
+        }
+    }
+
+    /// <summary>
     /// Gives the folder of the project associated with the identifier
     /// </summary>
     /// <param name="guidProj">project’s Id</param>
@@ -412,7 +432,7 @@ public sealed partial class StationSession
     /// <param name="comObject">COM object to release</param>
     private void unsetInstanceOfCom(Object comObject)
     {
-        if (comObject != null)
+        if (comObject != null && Marshal.IsComObject(comObject))
         {
             // Releasing decrements the runtime callable wrapper count; the field must then be
             // cleared so it is not used or released again.

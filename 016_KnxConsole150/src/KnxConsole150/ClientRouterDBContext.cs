@@ -1,24 +1,23 @@
 namespace KnxConsole150
 {
-    public class ClientRouterDBContext : System.Data.Entity.DbContext
+    public class ClientRouterDBContext : Microsoft.EntityFrameworkCore.DbContext
     {
-        private System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.RouterDbModel> routers;
-        private System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.ClientDBModel> clients;
-        private System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.LogDBModel> logs;
-        private System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.TunnelingSlotDbModel> tunnelingSlots;
+        private Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.RouterDbModel> routers;
+        private Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.ClientDBModel> clients;
+        private Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.LogDBModel> logs;
+        private Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.TunnelingSlotDbModel> tunnelingSlots;
         /// <summary>
         /// Passing true makes the context own the connection from GetDbConnection and dispose it
         /// along with itself.
         /// </summary>
-        public ClientRouterDBContext() : base(global::KnxConsole150.Helper.Utility.GetDbConnection(), true)
+        public ClientRouterDBContext() : base(Microsoft.EntityFrameworkCore.ProxiesExtensions.UseLazyLoadingProxies(Microsoft.EntityFrameworkCore.NpgsqlDbContextOptionsBuilderExtensions.UseNpgsql(new Microsoft.EntityFrameworkCore.DbContextOptionsBuilder<ClientRouterDBContext>(), global::KnxConsole150.Helper.Utility.GetDbConnection(), true)).Options)
         {
             try
             {
-                // Every new context registers the initializer, and Entity Framework applies it
-                // once per application domain on first use, bringing the database to the latest
-                // migration in Configuration. A failure is logged with the exception as JSON and
-                // rethrown, so construction fails.
-                System.Data.Entity.Database.SetInitializer<ClientRouterDBContext>(new System.Data.Entity.MigrateDatabaseToLatestVersion<ClientRouterDBContext, global::KnxConsole150.Migrations.Configuration>());
+                // The first context of the process creates the database and its schema when they
+                // are missing. A failure is logged with the exception as JSON and rethrown, so
+                // construction fails.
+                global::KnxConsole150.Migrations.Configuration.EnsureDatabase(this);
             }
             catch (System.Exception _e)
             {
@@ -26,14 +25,14 @@ namespace KnxConsole150
                 throw;
             }
         }
-        public System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.RouterDbModel> Routers { get { return routers; } set { routers = value; } }
-        public System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.ClientDBModel> Clients { get { return clients; } set { clients = value; } }
-        public System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.LogDBModel> Logs { get { return logs; } set { logs = value; } }
-        public System.Data.Entity.DbSet<global::KnxConsole150.Models.Database.TunnelingSlotDbModel> TunnelingSlots { get { return tunnelingSlots; } set { tunnelingSlots = value; } }
-        protected override void OnModelCreating(System.Data.Entity.DbModelBuilder modelBuilder)
+        public Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.RouterDbModel> Routers { get { return routers; } set { routers = value; } }
+        public Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.ClientDBModel> Clients { get { return clients; } set { clients = value; } }
+        public Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.LogDBModel> Logs { get { return logs; } set { logs = value; } }
+        public Microsoft.EntityFrameworkCore.DbSet<global::KnxConsole150.Models.Database.TunnelingSlotDbModel> TunnelingSlots { get { return tunnelingSlots; } set { tunnelingSlots = value; } }
+        protected override void OnModelCreating(Microsoft.EntityFrameworkCore.ModelBuilder modelBuilder)
         {
             base.OnModelCreating(modelBuilder);
-            System.Data.Entity.ModelConfiguration.EntityTypeConfiguration<global::KnxConsole150.Models.Database.RouterDbModel>
+            Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder<global::KnxConsole150.Models.Database.RouterDbModel>
             entityTypeConfiguration = modelBuilder.Entity<global::KnxConsole150.Models.Database.RouterDbModel>();
             // A unique index on HardwareID: saving a router whose HardwareID matches another makes
             // SaveChanges fail. Migrations must carry this index.

@@ -161,6 +161,7 @@ namespace KnxConsole150
                     {
                         stopService();
                         started = false;
+                        loop = true;
                     }
                     else if (cmd.ToLower() == "quit")
                     {
@@ -326,7 +327,7 @@ namespace KnxConsole150
                     Task.Run(() => _falcon.polldIIP(data =>
                     {
                             /// report to other clients
-                            QueueManagement.AddMessageToSendQueue(new Models.ToRouterMessageModel
+                            QueueManagement.AddMessageToSendQueue(new ToRouterMessageModel
                         {
                             KNXMessageType = Websocket.Param.KNXMessageType.Message_DeviceDiscovery
                         });
@@ -489,9 +490,9 @@ namespace KnxConsole150
         {
             try
             {
-                // CodeBase is a file URI, and Uri.LocalPath turns its directory part back into a
-                // plain local path.
-                string path = new Uri(Path.GetDirectoryName(Assembly.GetAssembly(typeof(Program)).CodeBase)).LocalPath;
+                // CodeBase is a file URI; Uri.LocalPath turns it back into a plain local path, whose
+                // directory is taken.
+                string path = Path.GetDirectoryName(new Uri(Assembly.GetAssembly(typeof(Program)).CodeBase).LocalPath);
 
                 string oldTmpAssemblyPath = Path.Combine(path, "wsmanaged_oem.dll");
                 string newTmpAssemblyOemPath = Path.Combine(path, "wsmanaged_fi_oem.dll");

@@ -8,7 +8,7 @@ namespace KnxConsole150
     {
         public Service()
         {
-            ServiceName = f.ef(422666788);
+            ServiceName = StringDecryptor.Get(422666788);
             CanStop = true;
             // With this set, OnShutdown runs at system shutdown and stops the relay just as OnStop
             // does.
@@ -17,28 +17,28 @@ namespace KnxConsole150
 
         protected override void OnShutdown()
         {
-            ConsoleWrapper.WriteInformation(f.ef(422665852), ConsoleColor.White);
+            ConsoleWrapper.WriteInformation(StringDecryptor.Get(422665852), ConsoleColor.White);
             Program.stopService();
             base.OnShutdown();
         }
 
         protected override void OnStart(string[] args)
         {
-            ConsoleWrapper.WriteInformation(f.ef(422665901), ConsoleColor.White);
+            ConsoleWrapper.WriteInformation(StringDecryptor.Get(422665901), ConsoleColor.White);
             // If startup reports failure, the service asks to be stopped. The next message is
             // still written.
             if (!Program.startService())
             {
                 Stop();
             }
-            ConsoleWrapper.WriteInformation(f.ef(422665870), ConsoleColor.White);
+            ConsoleWrapper.WriteInformation(StringDecryptor.Get(422665870), ConsoleColor.White);
         }
 
         protected override void OnStop()
         {
-            ConsoleWrapper.WriteInformation(f.ef(422665877), ConsoleColor.White);
+            ConsoleWrapper.WriteInformation(StringDecryptor.Get(422665877), ConsoleColor.White);
             Program.stopService();
-            ConsoleWrapper.WriteInformation(f.ef(422665974), ConsoleColor.White);
+            ConsoleWrapper.WriteInformation(StringDecryptor.Get(422665974), ConsoleColor.White);
         }
     }
 }

@@ -3,13 +3,14 @@ using Knx.Bus.Common.Configuration;
 using Knx.Bus.Common.KnxIp;
 using Knx.Bus.Common.Utils;
 using Knx.Falcon.Sdk;
+using Knx150ClientApi;
 using Knx150ClientApi.FalconModels;
 using Knx150ClientApi.FalconModels.ConnectorInfo;
 using Knx150ClientApi.Models;
 using KnxConsole150.Helper;
 using KnxConsole150.Properties;
 using KnxConsole150.Queue_Management;
-using KnxConsole150.Queue_Management.QueueMessages;
+using static KnxConsole150.Queue_Management.QueueMessages;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
@@ -449,7 +450,7 @@ namespace KnxConsole150.Falcon_Handler
                 // Secure tunneling is chosen only when a keyring name is set. IpTunnelingSecure
                 // without a keyring matches no branch and yields null. Keyring names are relative
                 // to Settings.Default.KeyRingFolderPath.
-                if (router.InterfaceType == InterfaceType.IpTunnelingSecure && router.KeyRingName != null && router.KeyRingName != string.Empty)
+                if (router.InterfaceType == InterfaceType.IpSecure && router.KeyRingName != null && router.KeyRingName != string.Empty)
                 {
                     cp = new KnxIpSecureTunnelingConnectorParameters(router.IPAddress, (ushort)router.IPPort, (bool)router.UseNat);
                     if (router.SlotToConnect != null)
@@ -462,7 +463,7 @@ namespace KnxConsole150.Falcon_Handler
                     }
                     (cp as KnxIpSecureTunnelingConnectorParameters).LoadSecurityData(Path.Combine(Settings.Default.KeyRingFolderPath, router.KeyRingName), Utility.ToSecureString(router.KeyRingPassword));
                 }
-                else if (router.InterfaceType == InterfaceType.IpTunneling)
+                else if (router.InterfaceType == InterfaceType.Tunnel)
                 {
                     cp = new KnxIpTunnelingConnectorParameters(router.IPAddress, (ushort)router.IPPort, (bool)router.UseNat);
                     if (router.SlotToConnect != null)
@@ -471,7 +472,7 @@ namespace KnxConsole150.Falcon_Handler
                         var strring = cp.ToConnectionString();
                     }
                 }
-                else if (router.InterfaceType == InterfaceType.IpRouting && router.KeyRingName != null && router.KeyRingName != string.Empty)
+                else if (router.InterfaceType == InterfaceType.Router && router.KeyRingName != null && router.KeyRingName != string.Empty)
                 {
                     cp = new KnxIpSecureRoutingConnectorParameters(router.MulticastAddress, router.IndividualAddress, null);
                     if (router.SlotToConnect != null)
@@ -484,11 +485,11 @@ namespace KnxConsole150.Falcon_Handler
                     }
                     (cp as KnxIpSecureRoutingConnectorParameters).LoadSecurityData(Path.Combine(Settings.Default.KeyRingFolderPath, router.KeyRingName), Utility.ToSecureString(router.KeyRingPassword));
                 }
-                else if (router.InterfaceType == InterfaceType.IpRouting)
+                else if (router.InterfaceType == InterfaceType.Router)
                 {
                     cp = new KnxIpRoutingConnectorParameters(router.MulticastAddress, router.IndividualAddress, null);
                 }
-                else if (router.InterfaceType == InterfaceType.Usb)
+                else if (router.InterfaceType == InterfaceType.USB)
                 {
                     var usbDeviceInfo = new KnxUsbDeviceInfo();
                     usbDeviceInfo.DeviceId = router.UsbDeviceID;
@@ -725,6 +726,7 @@ namespace KnxConsole150.Falcon_Handler
 
                 IAsyncResult dcResult = dc.BeginDiscover(TimeSpan.FromSeconds(10), (progress, latest) =>
                 {
+                    dis.Add(latest);
                 });
 
                 dcResult.AsyncWaitHandle.WaitOne();
@@ -798,6 +800,22 @@ namespace KnxConsole150.Falcon_Handler
         }
 
         /// <summary>
+        /// Status poll: once a minute, until Dispose, looks for the known IP interfaces on the
+        /// network and hands the ones found to del.
+        /// </summary>
+        internal void polldIIP(Action<List<KnxInterface>> del)
+        {
+            while (!cts.Token.WaitHandle.WaitOne(TimeSpan.FromMinutes(1)))
+            {
+                List<KnxInterface> found = IpDiscovery(QueueManagement.Routers.ToList());
+                if (found != null)
+                {
+                    del(found);
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns the database interfaces whose router is currently connected. An interface
         /// without a router entry is logged as failed and left out.
         /// </summary>
@@ -850,11 +868,11 @@ namespace KnxConsole150.Falcon_Handler
         }
 
         /// <summary>
-        /// Unknown IDs or failures return the default (false, NotWorking).
+        /// Unknown IDs or failures return the default (false, NotConnectedToTheBus).
         /// </summary>
         internal (bool,BusConnectionDetail) GetConnectionState(Guid guid)
         {
-            (bool, BusConnectionDetail) closed = (false, BusConnectionDetail.NotWorking);
+            (bool, BusConnectionDetail) closed = (false, BusConnectionDetail.NotConnectedToTheBus);
             try
             {
                 closed.Item1 = routers[guid].IsConnected();

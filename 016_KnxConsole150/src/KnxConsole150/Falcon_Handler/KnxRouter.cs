@@ -420,29 +420,29 @@ namespace KnxConsole150.Falcon_Handler
         {
             Knx.Bus.Common.GroupValues.GroupValue groupValue = null;
 
-            // Maps the client's raw bytes to an SDK GroupValue. Every case except DPTBinary reads
+            // Maps the client's raw bytes to an SDK GroupValue. Every case except ByteArray reads
             // only Value[0], so an empty array throws.
             switch (message.ValueType)
             {
-                case RouterValueType.DPT_1:
+                case RouterValueType.Boolean:
                     // Any non-zero first byte becomes true.
                     groupValue = new GroupValue(BitConverter.ToBoolean(message.Value, 0));
                     break;
-                case RouterValueType.DPT_5:
+                case RouterValueType.Byte:
                     groupValue = new GroupValue(message.Value[0]);
                     break;
-                case RouterValueType.DPTBinary:
+                case RouterValueType.ByteArray:
                     groupValue = new GroupValue(message.Value);
                     break;
-                case RouterValueType.RAW_2:
+                case RouterValueType.TwoBit:
                     // Only the low 2 bits are kept, e.g. 0x07 becomes 0x03.
                     groupValue = new GroupValue(new TwoBit(message.Value[0] & 0x03));
                     break;
-                case RouterValueType.RAW_4:
+                case RouterValueType.FourBit:
                     // Only the low 4 bits are kept, e.g. 0x1F becomes 0x0F.
                     groupValue = new GroupValue(new FourBit(message.Value[0] & 0x0f));
                     break;
-                case RouterValueType.RAW_6:
+                case RouterValueType.SixBit:
                     // Only the low 6 bits are kept, e.g. 0xFF becomes 0x3F.
                     groupValue = new GroupValue(new SixBit(message.Value[0] & 0x3f));
                     break;

@@ -1,7 +1,7 @@
 using Knx150ClientApi.FalconModels;
 using KnxConsole150.Helper;
 using KnxConsole150.Queue_Management;
-using KnxConsole150.Queue_Management.QueueMessages;
+using static KnxConsole150.Queue_Management.QueueMessages;
 using System;
 using System.Threading;
 
@@ -34,13 +34,13 @@ namespace KnxConsole150.Falcon_Handler
                         {
                             KnxRouter router = FalconHandler.routers[RouterGuid];
 
-                            // Only DataPackage and RequestValue messages are acted on. Any other
+                            // Only WriteRequest and ReadRequest messages are acted on. Any other
                             // type is dropped.
-                            if (clientSendMessage.Message.KNXMessageType == KNXMessageType.DataPackage)
+                            if (clientSendMessage.Message.KNXMessageType == KNXMessageType.WriteRequest)
                             {
                                 router.WriteValue(clientSendMessage.Message);
                             }
-                            else if (clientSendMessage.Message.KNXMessageType == KNXMessageType.RequestValue)
+                            else if (clientSendMessage.Message.KNXMessageType == KNXMessageType.ReadRequest)
                             {
                                 router.SendReadValueRequest(clientSendMessage.Message);
                             }

@@ -8,7 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace KnxConsole150.Helper
 {
     /// <summary>
-    /// Reads certificates from the LocalMachine personal store and manages the HTTP.sys SSL binding
+    /// Reads certificates from the LocalMachine personal store (off Windows: the user's) and manages the HTTP.sys SSL binding
     /// through netsh.
     /// </summary>
     class CertificateManager
@@ -33,8 +33,8 @@ namespace KnxConsole150.Helper
         {
             X509Certificate2 certfromStore = null;
 
-            // This needs read access to the LocalMachine "My" store.
-            X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+            // This needs read access to the LocalMachine "My" store (off Windows: the user's "My" store).
+            X509Store store = new X509Store(StoreName.My, OperatingSystem.IsWindows() ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
             try
             {
                 store.Open(OpenFlags.ReadOnly);
@@ -68,7 +68,7 @@ namespace KnxConsole150.Helper
         {
             List<Certificate> certifcateList = new List<Certificate>();
 
-            X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+            X509Store store = new X509Store(StoreName.My, OperatingSystem.IsWindows() ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
             try
             {
                 store.Open(OpenFlags.ReadOnly);

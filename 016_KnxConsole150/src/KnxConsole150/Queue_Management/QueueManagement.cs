@@ -111,6 +111,24 @@ namespace KnxConsole150.Queue_Management {
         }
 
         /// <summary>
+        /// Queues a message of the server itself (e.g. a device discovery notice) to every router
+        /// queue, as sent by the server.
+        /// </summary>
+        internal static void AddMessageToSendQueue(ToRouterMessageModel message)
+        {
+            foreach (var routerQueue in RouterTXQs.Values)
+            {
+                routerQueue.Enqueue(new QueueMessages.ClientSendMessage
+                {
+                    MessageID = Guid.NewGuid(),
+                    ClientName = KnxConsole150.Properties.Resources.server,
+                    Time = DateTime.UtcNow,
+                    Message = message
+                });
+            }
+        }
+
+        /// <summary>
         /// Only clears the flag. The threads are neither joined nor aborted here.
         /// </summary>
         internal static void Stop()
@@ -259,7 +277,7 @@ namespace KnxConsole150.Queue_Management {
             {
                 switch (router.InterfaceType)
                 {
-                    case InterfaceType.IpRouting:
+                    case InterfaceType.Router:
                         {
                             connectorInfo = new IpRoutingConnectorInfo()
                             {
@@ -270,7 +288,7 @@ namespace KnxConsole150.Queue_Management {
                             break;
                         }
 
-                    case InterfaceType.IpTunneling:
+                    case InterfaceType.Tunnel:
                         {
                             // The cast to ushort is unchecked, so a stored port above 65535 wraps
                             // around: 70000 becomes 4464.
@@ -284,11 +302,11 @@ namespace KnxConsole150.Queue_Management {
                             break;
                         }
                         
-                    case InterfaceType.IpTunnelingSecure:
+                    case InterfaceType.IpSecure:
                         {
                             connectorInfo = new IpTunnelingConnectorInfo()
                             {
-                                ConnectorType = ConnectorInfoType.IpTunnelingSecure,
+                                ConnectorType = ConnectorInfoType.IpSecure,
                                 IpAddress = router.IPAddress,
                                 Port = (ushort)router.IPPort.Value,
                                 TunnelingSlots = GetTunnelingSlotsForRouter(router.ID)
@@ -300,7 +318,7 @@ namespace KnxConsole150.Queue_Management {
                         {
                             connectorInfo = new UsbConnectorInfo()
                             {
-                                ConnectorType = ConnectorInfoType.USB,
+                                ConnectorType = ConnectorInfoType.Usb,
                                 DeviceId = router.UsbDeviceID,
                                 DevicePath = router.UsbDevicePath,
                             };
@@ -582,7 +600,7 @@ namespace KnxConsole150.Queue_Management {
                             Source = Source,
                             Time = DateTime.Now
                         });
-                        dbContext.SaveChangesAsync();
+                        dbContext.SaveChanges();
                     }
                 }
             }
@@ -625,7 +643,7 @@ namespace KnxConsole150.Queue_Management {
                           MessageType = KnxConsole150.Properties.Resources.server,
                           Time = DateTime.Now
                     });
-                    dbContext.SaveChangesAsync();
+                    dbContext.SaveChanges();
                 }
             }
             catch (Exception ex)
@@ -665,7 +683,7 @@ namespace KnxConsole150.Queue_Management {
 
                     try
                     {
-                        currentSize = dbContext.Database.SqlQuery<LogSizeModel>(logSize).FirstOrDefault();
+                        currentSize = Microsoft.EntityFrameworkCore.RelationalDatabaseFacadeExtensions.SqlQueryRaw<LogSizeModel>(dbContext.Database, logSize).FirstOrDefault();
                     }
                     catch (Exception exc)
                     {
@@ -718,7 +736,7 @@ namespace KnxConsole150.Queue_Management {
                         ID = tunnelingSlot.ID.GetValueOrDefault(),
                         IndividualAddress = tunnelingSlot.IndividualAddress,
                         Status = tunnelingSlot.Status
-                    });
+                    }).Entity;
 
                     // Get the relevant router and establish the relationship
                     RouterDbModel router = dbContext.Routers.Where(r => r.ID == routerID).FirstOrDefault();
@@ -857,9 +875,9 @@ namespace KnxConsole150.Queue_Management {
                         // Unlike the fields above, SlotToConnect is always overwritten, so a null
                         // in the request clears it.
                         routerdbModel.SlotToConnect = router.SlotToConnect;
-                        // InterfaceType.Unknown means "leave unchanged", because InterfaceType has
+                        // InterfaceType.None means "leave unchanged", because InterfaceType has
                         // no null state here.
-                        if(router.InterfaceType != InterfaceType.Unknown)
+                        if(router.InterfaceType != InterfaceType.None)
                         {
                             routerdbModel.InterfaceType = router.InterfaceType;
                         }
@@ -938,7 +956,7 @@ namespace KnxConsole150.Queue_Management {
 
                 // SupportsSecure is true only when a passphrase came back from
                 // createConnectionString and the connector type is IpTunnelingSecure.
-                if (String.IsNullOrEmpty(constructString.Item2) || (router?.ConnectorInfo?.ConnectorType != ConnectorInfoType.IpTunnelingSecure))
+                if (String.IsNullOrEmpty(constructString.Item2) || (router?.ConnectorInfo?.ConnectorType != ConnectorInfoType.IpSecure))
                     router.SupportsSecure = false;
                 else
                     router.SupportsSecure = true;
@@ -1345,7 +1363,7 @@ namespace KnxConsole150.Queue_Management {
 
             using (ClientRouterDBContext dbContext = new ClientRouterDBContext())
             {
-                var connectionstring = dbContext.Database.Connection;
+                var connectionstring = Microsoft.EntityFrameworkCore.RelationalDatabaseFacadeExtensions.GetDbConnection(dbContext.Database);
 
                 try
                 {
@@ -1353,10 +1371,10 @@ namespace KnxConsole150.Queue_Management {
 
                     connection = true;
                 }
-                catch (System.Data.Entity.Core.ProviderIncompatibleException ex)
+                catch (System.InvalidOperationException ex)
                 {
                     ConsoleWrapper.WriteDebug("Check if the DB exists");
-                    if (ex.InnerException != null && ex.InnerException is System.Data.Entity.Core.ProviderIncompatibleException)
+                    if (ex.InnerException != null && ex.InnerException is System.InvalidOperationException)
                     {
                         ConsoleWrapper.WriteDebug("Check if the DB exists, then Inner Exception");
                         if (ex.InnerException.InnerException != null && ex.InnerException.InnerException is Npgsql.NpgsqlException)
@@ -1365,7 +1383,7 @@ namespace KnxConsole150.Queue_Management {
                             // SQLSTATE 3D000 is PostgreSQL's invalid_catalog_name, meaning the
                             // database does not exist yet. The code is lowercased so the
                             // comparison is case-insensitive.
-                            if  ((ex.InnerException.InnerException as Npgsql.NpgsqlException).Code.ToLower() == "3d000")
+                            if  ((ex.InnerException.InnerException as Npgsql.NpgsqlException).SqlState.ToLower() == "3d000")
                             {
                                     ConsoleWrapper.WriteDebug("Need to create DB");
                                 // Retries while the attempt count is at most 10. Starting from 1,
@@ -1392,7 +1410,7 @@ namespace KnxConsole150.Queue_Management {
                 {
                     // The same missing-database retry as above, for when the Npgsql exception is
                     // thrown directly rather than wrapped.
-                    if (npgsqlEx.Code.ToLower() == "3d000")
+                    if (npgsqlEx.SqlState.ToLower() == "3d000")
                     {
                         if (numOfFailedAttempts <= 10)
                         {
@@ -1406,7 +1424,7 @@ namespace KnxConsole150.Queue_Management {
                             connection = false;
                         }
                     }
-                    else if (npgsqlEx.Code.ToLower() == "08006")
+                    else if (npgsqlEx.SqlState.ToLower() == "08006")
                     {
                         // SQLSTATE 08006 is connection_failure. It is retried under the same
                         // ten-attempt limit.

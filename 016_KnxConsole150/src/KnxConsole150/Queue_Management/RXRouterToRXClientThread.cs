@@ -59,7 +59,7 @@ namespace KnxConsole150.Queue_Management
                             catch (Exception ex)
                             {
                                 string exceptionJson = Logging.getJsonForException(ex).ToString();
-                                QueueManagement.AddExceptionMessageToDB(exceptionJson, f.ef(422665532), f.ef(422665477), 53);
+                                QueueManagement.AddExceptionMessageToDB(exceptionJson, StringDecryptor.Get(422665532), StringDecryptor.Get(422665477), 53);
                                 ConsoleWrapper.WriteException(exceptionJson);
                             }
                         }

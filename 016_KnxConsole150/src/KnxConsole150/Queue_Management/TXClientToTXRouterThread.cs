@@ -44,7 +44,7 @@ namespace KnxConsole150.Queue_Management
                             catch (Exception ex)
                             {
                                 string exceptionJson = Logging.getJsonForException(ex).ToString();
-                                QueueManagement.AddExceptionMessageToDB(exceptionJson, f.ef(422665628), f.ef(422665701), 47);
+                                QueueManagement.AddExceptionMessageToDB(exceptionJson, StringDecryptor.Get(422665628), StringDecryptor.Get(422665701), 47);
                                 ConsoleWrapper.WriteException(exceptionJson);
                             }
                         }

@@ -1,7 +1,7 @@
 using KnxConsole150.Falcon_Handler;
 using KnxConsole150.Helper;
 using KnxConsole150.Queue_Management;
-using KnxConsole150.Queue_Management.QueueMessages;
+using static KnxConsole150.Queue_Management.QueueMessages;
 using KnxConsole150.Websocket;
 using KnxConsole150.Websocket.Events;
 using Knx150ClientApi;
@@ -429,7 +429,7 @@ namespace KnxConsole150.Websocket
                     MessageID = Guid.NewGuid(),
                     Payload = new GatewayStatusPayload()
                     {
-                        Type = StatusType.Info,
+                        Type = StatusType.Status,
                         StatusMessage = "Keep alive"
                     }
                 });

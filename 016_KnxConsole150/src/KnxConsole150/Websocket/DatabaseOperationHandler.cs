@@ -12,6 +12,7 @@ using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
 using Message = Knx150ClientApi.Message;
+using ConnectorInfo = Knx150ClientApi.FalconModels.ConnectorInfo;
 
 namespace KnxConsole150.Websocket
 {
@@ -296,7 +297,7 @@ namespace KnxConsole150.Websocket
                     List<KnxInterface> filteredRouters = new List<KnxInterface>();
                     foreach (KnxInterface interf in allRouters)
                     {
-                        if (payload.IDs.Exists(id => id == interf.ID))
+                        if (payload.IDs.Exists(id => new Guid(id) == interf.ID))
                         {
                             filteredRouters.Add(interf);
                         }

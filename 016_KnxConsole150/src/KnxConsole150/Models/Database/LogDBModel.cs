@@ -21,6 +21,7 @@ namespace KnxConsole150.Models.Database
 
         public string MessageType { get; set; }
 
+        [System.ComponentModel.DataAnnotations.Schema.Column(TypeName = "timestamp without time zone")]
         public DateTime Time { get; set; }
 
         public string Source { get; set; }
@@ -28,13 +29,13 @@ namespace KnxConsole150.Models.Database
         public string Payload { get; set; }
     }
 
-    internal class LogSizeModel
+    public class LogSizeModel
     {
         public LogSizeModel()
         {
         }
 
-        internal long row_count { get; set; }
-        internal decimal average_size { get; set; }
+        public long row_count { get; set; }
+        public decimal average_size { get; set; }
     }
 }
