@@ -150,33 +150,6 @@ internal abstract class NamedItem : ConMember
 	{
 		m_Token = value;
 	}
-}
-
-/// <summary>
-/// A connection attribute bound to an enum constant: the enum's base value is the main group and
-/// the constant's id the middle group of its group address.
-/// </summary>
-internal sealed class MemberBinding : NamedItem
-{
-	private EnumDefinition declaringType;
-	private ConstantEntry definition;
-
-	public MemberBinding(string name, EnumDefinition declaringType, ConstantEntry definition, string label, string key) : base(name)
-	{
-		this.declaringType = declaringType;
-		this.definition = definition;
-		m_Label = label;
-	}
-
-	public EnumDefinition GetDeclaringType()
-	{
-		return declaringType;
-	}
-
-	public ConstantEntry GetDefinition()
-	{
-		return definition;
-	}
 
 	internal void SetIsSealed(bool value)
 	{
@@ -206,6 +179,33 @@ internal sealed class MemberBinding : NamedItem
 	internal void SetSuffix(string value)
 	{
 		m_Text2 = value;
+	}
+}
+
+/// <summary>
+/// A connection attribute bound to an enum constant: the enum's base value is the main group and
+/// the constant's id the middle group of its group address.
+/// </summary>
+internal sealed class MemberBinding : NamedItem
+{
+	private EnumDefinition declaringType;
+	private ConstantEntry definition;
+
+	public MemberBinding(string name, EnumDefinition declaringType, ConstantEntry definition, string label, string key) : base(name)
+	{
+		this.declaringType = declaringType;
+		this.definition = definition;
+		m_Label = label;
+	}
+
+	public EnumDefinition GetDeclaringType()
+	{
+		return declaringType;
+	}
+
+	public ConstantEntry GetDefinition()
+	{
+		return definition;
 	}
 }
 
@@ -244,36 +244,6 @@ internal sealed class VersionInfo : NamedItem
 	public new int GetRevision()
 	{
 		return revision;
-	}
-
-	internal void SetIsSealed(bool value)
-	{
-		m_Flag1 = value;
-	}
-
-	internal void SetIsAbstract(bool value)
-	{
-		m_Flag2 = value;
-	}
-
-	internal void SetIsVirtual(bool value)
-	{
-		m_Flag3 = value;
-	}
-
-	internal void SetIsFinal(bool value)
-	{
-		m_Flag4 = value;
-	}
-
-	internal void SetPrefix(string value)
-	{
-		m_Text1 = value;
-	}
-
-	internal void SetSuffix(string value)
-	{
-		m_Text2 = value;
 	}
 }
 
