@@ -6,7 +6,7 @@ using System.Reflection;
 using BelviVel;
 using Ionic.Zip;
 using SyvoVo.Converter;
-using SyvoVo.Converter.GuiApplication;
+using GuiProgram = SyvoVo.Converter.GuiApplication.Program;
 using Xunit;
 
 namespace Tests.P006
@@ -45,7 +45,7 @@ namespace Tests.P006
         [Fact]
         public void SelectionChainDecidesWhenTheViewIsReadyToConvert()
         {
-            ConverterState state = Program.CreateState(this.projects, this.output, this.root);
+            ConverterState state = GuiProgram.CreateState(this.projects, this.output, this.root);
             List<ConverterView.ViewState> changes = new List<ConverterView.ViewState>();
             using (ConverterView view = new ConverterView(state))
             {
@@ -85,7 +85,7 @@ namespace Tests.P006
             Assert.Equal("NotReady Ready NotReady Ready Hidden", string.Join(" ", changes));
 
             // Detached: a project file alone, without a listed project or output folder.
-            ConverterState detached = Program.CreateState(this.projects, this.output, this.root);
+            ConverterState detached = GuiProgram.CreateState(this.projects, this.output, this.root);
             using (ConverterView view = new ConverterView(detached))
             {
                 view.Show();
@@ -101,7 +101,7 @@ namespace Tests.P006
         {
             this.MakeArchive(Path.Combine(this.projects, "demo.zip"));
             // The program's folder holds the converter's resources/templates/sheets, as in the start.
-            ConverterState state = Program.CreateState(this.projects, this.output, AppDomain.CurrentDomain.BaseDirectory);
+            ConverterState state = GuiProgram.CreateState(this.projects, this.output, AppDomain.CurrentDomain.BaseDirectory);
             using (ConverterView view = new ConverterView(state))
             {
                 view.Show();
