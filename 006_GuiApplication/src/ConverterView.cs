@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using log4net;
 
 /// <summary>
 /// The conversion dialog. Shows what ConverterState holds, passes the user's choices to it and
@@ -34,6 +35,8 @@ public class ConverterView : Form
     /// File name of the template configuration in a sheet template folder
     /// </summary>
     private const string SheetConfigFileName = "SheetConfig.xml";
+
+    private static readonly ILog log = LogManager.GetLogger(typeof(ConverterView));
 
     #region Events
     public event ListChangedHandler CandidatesChanged;
@@ -200,7 +203,7 @@ public class ConverterView : Form
     /// <summary>
     /// Runs the converter with the chosen project file, output folder and templates
     /// </summary>
-    /// <returns>the converter's result, or null when not ready or busy</returns>
+    /// <returns>the converter's result, or null when not ready, busy or the converter threw</returns>
     public ConverterResult RunConversion()
     {
         if (!this.state.IsReadyToConvert() || this.state.GetIsBusy())
@@ -212,14 +215,27 @@ public class ConverterView : Form
         this.state.SetIsBusy(true);
         this.ShowStatus("Converting " + settings.InputFile.FullName + " ...");
         this.UpdateViewState();
-        ConverterResult result;
+        ConverterResult result = null;
         try
         {
             result = new Converter(settings).Convert();
         }
+        catch (Exception e)
+        {
+            // Where the converter throws (e.g. on a template group it cannot load), the dialog
+            // stays open and shows where the conversion stopped.
+            log.Error("Conversion stopped", e);
+            this.ShowStatus("Conversion stopped: " + e.Message);
+        }
         finally
         {
             this.state.SetIsBusy(false);
+        }
+
+        if (result == null)
+        {
+            this.UpdateViewState();
+            return null;
         }
 
         this.lastResult = result;
@@ -462,7 +478,7 @@ public class ConverterView : Form
         sourcePanel.Controls.Add(this.sourceBox);
         sourcePanel.Controls.Add(this.browseButton);
 
-        TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(8) };
+        TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2, Padding = new Padding(8) };
         table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
         table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
         AddRow(table, "Projects", this.candidatesList);
@@ -535,19 +551,7 @@ public class ConverterView : Form
                 this.ChooseGrandchild((string)this.grandchildBox.SelectedItem);
             }
         };
-        this.convertButton.Click += (sender, e) =>
-        {
-            // A conversion that stops with an exception is shown in the status line; the dialog stays open.
-            try
-            {
-                this.RunConversion();
-            }
-            catch (Exception ex)
-            {
-                this.ShowStatus("Conversion stopped: " + ex.Message);
-                this.UpdateViewState();
-            }
-        };
+        this.convertButton.Click += (sender, e) => this.RunConversion();
 
         this.Controls.Add(table);
         this.Text = "SyvoVo Converter";

@@ -110,12 +110,15 @@ namespace Tests.P006
                 Assert.Equal(ConverterView.ViewState.Ready, view.GetViewState());
 
                 // The converter stops while it registers its renderers: their template groups are named by hidden
-                // strings, which lack the .stg ending StringTemplate requires. It got there with the chosen templates.
-                ArgumentException stop = Assert.Throws<ArgumentException>(() => view.RunConversion());
+                // strings, which lack the .stg ending StringTemplate requires. It got there with the chosen templates,
+                // and the dialog shows that in its status line and stays ready.
+                Assert.Null(view.RunConversion());
 
-                Assert.Contains(state.GetSelectedGrandchild().GetPath(), stop.Message);
-                Assert.StartsWith("Converting " + Path.Combine(this.projects, "demo.zip"), state.GetStatusMessage());
+                Assert.StartsWith("Conversion stopped: ", state.GetStatusMessage());
+                Assert.Contains(state.GetSelectedGrandchild().GetPath(), state.GetStatusMessage());
+                Assert.Contains(".stg", state.GetStatusMessage());
                 Assert.False(state.GetIsBusy());
+                Assert.Equal(ConverterView.ViewState.Ready, view.GetViewState());
                 Assert.False(Directory.Exists(Path.Combine(this.output, "s47989092")));
             }
         }
