@@ -21,17 +21,12 @@ internal interface IPatternSet
 }
 
 /// <summary>
-/// A share group of fixed sym cons: each pattern is a whole sym con string after the schema prefix,
-/// e.g. "light BL 1 OG-WZ".
+/// The patterns and the schema prefix both kinds of share group keep.
 /// </summary>
-internal sealed class ObjectBinding : IPatternSet
+internal abstract class PatternSet : IPatternSet
 {
-	private List<string> patterns = new List<string>();
-	private string prefix = string.Empty;
-
-	public ObjectBinding(string name)
-	{
-	}
+	protected List<string> patterns = new List<string>();
+	protected string prefix = string.Empty;
 
 	public void AddPattern(string pattern)
 	{
@@ -43,7 +38,20 @@ internal sealed class ObjectBinding : IPatternSet
 		this.prefix = prefix;
 	}
 
-	public HashSet<string> GetGaSet(string ga)
+	public abstract HashSet<string> GetGaSet(string ga);
+}
+
+/// <summary>
+/// A share group of fixed sym cons: each pattern is a whole sym con string after the schema prefix,
+/// e.g. "light BL 1 OG-WZ".
+/// </summary>
+internal sealed class ObjectBinding : PatternSet
+{
+	public ObjectBinding(string name)
+	{
+	}
+
+	public override HashSet<string> GetGaSet(string ga)
 	{
 		HashSet<string> gaSet = new HashSet<string>();
 		List<string> members = patterns.ConvertAll(pattern => prefix + " " + pattern);
@@ -60,26 +68,13 @@ internal sealed class ObjectBinding : IPatternSet
 /// a sym con, e.g. "light BL", and the number and variant of the queried sym con string are added
 /// to every pattern.
 /// </summary>
-internal sealed class PatternExpander : IPatternSet
+internal sealed class PatternExpander : PatternSet
 {
-	private List<string> patterns = new List<string>();
-	private string prefix = string.Empty;
-
 	public PatternExpander(string name)
 	{
 	}
 
-	public void AddPattern(string pattern)
-	{
-		patterns.Add(pattern);
-	}
-
-	public void SetPrefix(string prefix)
-	{
-		this.prefix = prefix;
-	}
-
-	public HashSet<string> GetGaSet(string ga)
+	public override HashSet<string> GetGaSet(string ga)
 	{
 		HashSet<string> gaSet = new HashSet<string>();
 		// prefix, category, sym con, then the rest (number and variant)
