@@ -65,11 +65,12 @@ namespace Knx.Bus.Common.Configuration
         internal static string Get(IDictionary<string, string> fields, string key) => fields.TryGetValue(key, out string v) ? v : null;
     }
 
-    public class KnxIpTunnelingConnectorParameters : ConnectorParameters
+    /// <summary>What the plain and the secure tunneling parameters share (the stand-in's own base).</summary>
+    public abstract class KnxIpTunnelingConnectorParametersBase : ConnectorParameters
     {
-        internal KnxIpTunnelingConnectorParameters() { }
+        internal KnxIpTunnelingConnectorParametersBase() { }
 
-        public KnxIpTunnelingConnectorParameters(string ipAddress, ushort port, bool useNat)
+        protected KnxIpTunnelingConnectorParametersBase(string ipAddress, ushort port, bool useNat)
         {
             IpAddress = IPAddress.Parse(ipAddress);
             IpPort = port;
@@ -80,10 +81,8 @@ namespace Knx.Bus.Common.Configuration
         public ushort IpPort { get; set; }
         public bool UseNat { get; set; }
         public IndividualAddress IndividualAddress { get; set; }
-        public bool FallbackToAnyIndividualAddress { get; set; }
 
         internal override string LineKey => "ip:" + IpAddress + ":" + IpPort;
-        protected override string Kind => "IpTunneling";
 
         protected override IEnumerable<KeyValuePair<string, string>> Fields()
         {
@@ -102,21 +101,23 @@ namespace Knx.Bus.Common.Configuration
         }
     }
 
-    public class KnxIpSecureTunnelingConnectorParameters : ConnectorParameters
+    public class KnxIpTunnelingConnectorParameters : KnxIpTunnelingConnectorParametersBase
+    {
+        internal KnxIpTunnelingConnectorParameters() { }
+
+        public KnxIpTunnelingConnectorParameters(string ipAddress, ushort port, bool useNat) : base(ipAddress, port, useNat) { }
+
+        public bool FallbackToAnyIndividualAddress { get; set; }
+
+        protected override string Kind => "IpTunneling";
+    }
+
+    public class KnxIpSecureTunnelingConnectorParameters : KnxIpTunnelingConnectorParametersBase
     {
         internal KnxIpSecureTunnelingConnectorParameters() { }
 
-        public KnxIpSecureTunnelingConnectorParameters(string ipAddress, ushort port, bool useNat)
-        {
-            IpAddress = IPAddress.Parse(ipAddress);
-            IpPort = port;
-            UseNat = useNat;
-        }
+        public KnxIpSecureTunnelingConnectorParameters(string ipAddress, ushort port, bool useNat) : base(ipAddress, port, useNat) { }
 
-        public IPAddress IpAddress { get; set; }
-        public ushort IpPort { get; set; }
-        public bool UseNat { get; set; }
-        public IndividualAddress IndividualAddress { get; set; }
         public string KeyringFile { get; private set; }
         public override bool IsSecure => true;
 
@@ -128,24 +129,16 @@ namespace Knx.Bus.Common.Configuration
             return true;
         }
 
-        internal override string LineKey => "ip:" + IpAddress + ":" + IpPort;
         protected override string Kind => "IpSecureTunneling";
 
         protected override IEnumerable<KeyValuePair<string, string>> Fields()
         {
-            yield return new KeyValuePair<string, string>("HostAddress", IpAddress?.ToString());
-            yield return new KeyValuePair<string, string>("Port", IpPort.ToString());
-            yield return new KeyValuePair<string, string>("UseNat", UseNat.ToString());
-            yield return new KeyValuePair<string, string>("IndividualAddress", IndividualAddress?.ToString());
-            yield return new KeyValuePair<string, string>("Keyring", KeyringFile);
+            return base.Fields().Append(new KeyValuePair<string, string>("Keyring", KeyringFile));
         }
 
         protected override void Read(IDictionary<string, string> fields)
         {
-            IpAddress = IPAddress.Parse(Get(fields, "HostAddress"));
-            IpPort = ushort.Parse(Get(fields, "Port") ?? "3671");
-            UseNat = bool.Parse(Get(fields, "UseNat") ?? "false");
-            IndividualAddress = Get(fields, "IndividualAddress");
+            base.Read(fields);
             KeyringFile = Get(fields, "Keyring");
         }
     }
