@@ -45,7 +45,6 @@ namespace Tests.P016
                 psi.Environment["XDG_DATA_HOME"] = Path.Combine(home, "data");
                 psi.Environment["NETSH_LOG"] = Path.Combine(home, "netsh.log");
                 psi.Environment["PATH"] = KnxConsoleFixture.StubsBin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
-                Directory.CreateDirectory(Path.Combine(home, "data"));
                 Process = Process.Start(psi);
                 Process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
                 Process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
@@ -92,7 +91,9 @@ namespace Tests.P016
         [Fact]
         public void PortArgument_ReservesAndSavesThePort_ExitEndsBeforeTheLoop()
         {
+            // A new user: the local data folder that holds user.config does not exist yet.
             string home = NewHome();
+            Assert.False(Directory.Exists(Path.Combine(home, "data")));
             ushort port = KnxConsoleFixture.FreePort();
             using (var console = new Console150(home, "port=" + port, "exit"))
             {

@@ -170,6 +170,28 @@ namespace Tests.P016
         }
 
         [Fact]
+        public async Task SetKeyRing_StoresTheNameOnThatRouterOnly()
+        {
+            using (TestClient admin = await Admin())
+            {
+                Guid id = await CreateRouter(admin, "keyring-test");
+                JObject before = (await Routers(admin, id)).Single();
+                await admin.Send(MessageTypes.SetKeyRing, new SetKeyRingPayload { RouterID = id, KeyRingName = "office.knxkeys" });
+                JObject after = before;
+                for (int i = 0; i < 100 && (string)after["KeyRingName"] == null; i++)
+                {
+                    await Task.Delay(50);
+                    after = (await Routers(admin, id)).Single();
+                }
+
+                Assert.Equal("office.knxkeys", (string)after["KeyRingName"]);
+                before["KeyRingName"] = "office.knxkeys";
+                Assert.True(JToken.DeepEquals(before, after), after.ToString());
+                Assert.True(await ConnectRouter(admin, id));
+            }
+        }
+
+        [Fact]
         public async Task ConnectRouter_AndDisconnectRouter_ChangeTheBusState()
         {
             using (TestClient admin = await Admin())

@@ -8,6 +8,13 @@ namespace KnxConsole150.Properties
     {
         private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
 
+        public Settings()
+        {
+            // user.config lies below the user's local data folder; off Windows .NET gives no path
+            // for that folder while it does not exist, and Save() then throws.
+            global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.LocalApplicationData, global::System.Environment.SpecialFolderOption.Create);
+        }
+
         public static Settings Default
         {
             get

@@ -28,7 +28,7 @@ namespace KnxConsole150.Queue_Management
                 // The index k pairs this snapshot with the key list read later in the loop, so
                 // both must list the dictionary in the same order.
                 var routerQueues = QueueManagement.RouterRXQs.Values.ToList();
-                for (int k = 0; k < QueueManagement.RouterRXQs.Count; k++)
+                for (int k = 0; k < routerQueues.Count; k++)
                 {
                     // Only one message per router queue is taken on each pass, so a busy router
                     // cannot hold up the others. The flag is checked again so a stop takes effect

@@ -795,7 +795,12 @@ namespace KnxConsole150.Websocket
 
         private void setKeyRing(WebSocket sender, JToken jToken)
         {
-
+            // The running router is handed on whole, so UpdateRouter keeps its other fields and
+            // SlotToConnect; an unknown ID reaches UpdateRouter as a router that no one has.
+            SetKeyRingPayload payload = jToken[Keys.PAYLOAD].ToObject<SetKeyRingPayload>();
+            KnxInterface router = QueueManagement.Routers.Find(r => r.ID == payload.RouterID) ?? new KnxInterface() { ID = payload.RouterID };
+            router.KeyRingName = payload.KeyRingName;
+            QueueManagement.UpdateRouter(router);
         }
     }
 }
