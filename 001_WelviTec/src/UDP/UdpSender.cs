@@ -57,11 +57,11 @@ namespace WelviTec.UDP
                 {
                     lock (m_MessageLock)
                     {
-                        // Get last message and convert to raw bytes
-                        bytes = Encoding.UTF8.GetBytes(m_Messages.Last());
+                        // Get oldest message and convert to raw bytes
+                        bytes = Encoding.UTF8.GetBytes(m_Messages[0]);
 
                         // Remove the message from the buffer
-                        m_Messages.Remove(m_Messages.Last());
+                        m_Messages.RemoveAt(0);
                     }
                 }
 

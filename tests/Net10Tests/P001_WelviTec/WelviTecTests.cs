@@ -94,12 +94,16 @@ namespace Tests.P001
             receiver.MessageReceived += (s, e) => messages.Add(e.Message);
             receiver.StartListen();
             UdpSender sender = new UdpSender(new IPEndPoint(IPAddress.Loopback, port));
+            // Messages added before the sender runs go out in the order they were added.
+            sender.AddMessage("first");
+            sender.AddMessage("second");
             Task running = Task.Run(() => sender.Run());
             try
             {
-                sender.AddMessage("first");
                 Assert.True(messages.TryTake(out string message, 10000));
                 Assert.Equal("first", message);
+                Assert.True(messages.TryTake(out message, 10000));
+                Assert.Equal("second", message);
             }
             finally
             {
