@@ -75,7 +75,13 @@ namespace WelviTec.Websocket.Client
                 await Socket.ConnectAsync(ServerUri, CancellationToken.None);
 
                 receiveCancelationTokenSource = new CancellationTokenSource();
-                StartReceiving(receiveCancelationTokenSource.Token);
+                var socket = Socket;
+                StartReceiving(receiveCancelationTokenSource.Token).ContinueWith(t =>
+                {
+                    // observe the error and abort so state listeners and autoreconnect take over
+                    var error = t.Exception;
+                    socket.Abort();
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
@@ -90,7 +96,7 @@ namespace WelviTec.Websocket.Client
                 if (Socket != null)
                 {
                     // if this is not here you will get an exception because of invalid state while re-initializing the websocket
-                    if (Socket.State == WebSocketState.Aborted)
+                    if (Socket.State == WebSocketState.Aborted || Socket.State == WebSocketState.Closed)
                     {
                         // dispose the websocket
                         Socket.Dispose();
