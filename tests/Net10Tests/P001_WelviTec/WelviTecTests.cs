@@ -53,6 +53,36 @@ namespace Tests.P001
         }
 
         [Fact]
+        public async Task ServerAcceptsAfterAFailedHandshake()
+        {
+            ushort port = (ushort)TestEnvironment.FreeTcpPort();
+            WebSocketServer server = new WebSocketServer(port);
+            var connected = new TaskCompletionSource<bool>();
+            server.SocketConnected += (s, socket) => connected.TrySetResult(true);
+            await server.start();
+            try
+            {
+                // An upgrade request without a websocket key fails the handshake.
+                using (var tcp = new System.Net.Sockets.TcpClient("localhost", port))
+                {
+                    byte[] request = Encoding.ASCII.GetBytes("GET / HTTP/1.1\r\nHost: localhost\r\nConnection: Upgrade\r\nUpgrade: websocket\r\n\r\n");
+                    await tcp.GetStream().WriteAsync(request, 0, request.Length);
+                    await Task.Delay(500);
+                }
+                using (ClientWebSocket client = new ClientWebSocket())
+                using (var timeout = new CancellationTokenSource(10000))
+                {
+                    await client.ConnectAsync(new Uri("ws://localhost:" + port + "/"), timeout.Token);
+                    Assert.True(await Within(connected.Task));
+                }
+            }
+            finally
+            {
+                server.stop();
+            }
+        }
+
+        [Fact]
         public async Task ClientSendsAndReceivesThroughServer()
         {
             ushort port = (ushort)TestEnvironment.FreeTcpPort();

@@ -182,7 +182,6 @@ namespace WelviTec.Websocket.Server
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
                     }
                 }
             }
