@@ -41,8 +41,14 @@ export HOME="$state/home"
 export PATH="$bin:$PATH"
 export STUBS_LOG="${STUBS_LOG:-$state/stubs-calls.log}"
 export ESFC_STATION_PROJECTS="${ESFC_STATION_PROJECTS:-$out/station/station-projects.txt}"
+# The station runtime's process, which the launcher looks for before it activates: a copy of sleep under its name.
+runtime="$state/$(key -222779941)"
+cp "$(command -v sleep)" "$runtime"
+"$runtime" infinity &
+trap "kill $!" EXIT
 cd "$out"
 if [ -n "$DISPLAY" ]; then
-  exec mono AoStarter.exe "$@"
+  mono AoStarter.exe "$@"
+else
+  xvfb-run -a mono AoStarter.exe "$@"
 fi
-exec xvfb-run -a mono AoStarter.exe "$@"

@@ -342,6 +342,9 @@ public sealed class AppHost : MainForm.IAppHost
             if (countdownActive)
             {
                 countdownActive = false;
+                countdown.RemoveHandler(OnInitialCountdown);
+                countdown.RemoveHandler(OnLaunchCountdown);
+                countdown.RemoveHandler(OnSecondaryCountdown);
                 countdown.Stop();
             }
             // Without abort the sequence continues with the step after the paused one, as if the
@@ -509,7 +512,7 @@ public sealed class AppHost : MainForm.IAppHost
             Log.Debug(StringDecoder.Lookup(-222780887));
             return;
         }
-        runtimeAvailable = true;
+        runtimeAvailable = false;
         Log.Debug(StringDecoder.Lookup(-222780903));
     }
 
@@ -698,9 +701,15 @@ public sealed class AppHost : MainForm.IAppHost
         Log.Debug(StringDecoder.Lookup(-222780584));
         if (countdownActive)
         {
-            // During a countdown, Activate skips the wait: the countdown stops and the sequence
-            // starts from the first step, connecting first if needed.
+            // During a countdown, Activate skips the wait: the countdown stops and a paused
+            // sequence continues; otherwise the sequence starts from the first step, connecting
+            // first if needed.
+            bool resuming = sequenceRunning;
             StopCountdown(false);
+            if (resuming)
+            {
+                return;
+            }
             if (!session.IsOpen())
             {
                 ConnectAndStart();
@@ -889,6 +898,7 @@ public sealed class AppHost : MainForm.IAppHost
         if (MessageCatalog.GetMessagesByKind().TryGetValue(level, out key) && key != settings.GetLabel())
         {
             settings.SetLabel(key);
+            editedSettings.SetLabel(key);
             SaveSettings();
             Restart();
         }
@@ -1019,7 +1029,14 @@ public sealed class AppHost : MainForm.IAppHost
             process.StartInfo.FileName = StringDecoder.Lookup(-222781015);
             process.StartInfo.Arguments = StringDecoder.Lookup(-222781024) + Messages.Message47();
             process.StartInfo.Verb = StringDecoder.Lookup(-222781005);
-            process.Start();
+            try
+            {
+                process.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return;
+            }
             process.WaitForExit();
             try
             {
@@ -1070,7 +1087,14 @@ public sealed class AppHost : MainForm.IAppHost
             process.StartInfo.FileName = StringDecoder.Lookup(-222781015);
             process.StartInfo.Arguments = StringDecoder.Lookup(-222781025) + Messages.Message47();
             process.StartInfo.Verb = StringDecoder.Lookup(-222781005);
-            process.Start();
+            try
+            {
+                process.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return;
+            }
             process.WaitForExit();
             try
             {
@@ -1118,7 +1142,14 @@ public sealed class AppHost : MainForm.IAppHost
             process.StartInfo.FileName = StringDecoder.Lookup(-222781015);
             process.StartInfo.Arguments = StringDecoder.Lookup(-222781024) + Messages.Message48();
             process.StartInfo.Verb = StringDecoder.Lookup(-222781005);
-            process.Start();
+            try
+            {
+                process.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return;
+            }
             process.WaitForExit();
             try
             {
@@ -1166,7 +1197,14 @@ public sealed class AppHost : MainForm.IAppHost
             process.StartInfo.FileName = StringDecoder.Lookup(-222781015);
             process.StartInfo.Arguments = StringDecoder.Lookup(-222781025) + Messages.Message48();
             process.StartInfo.Verb = StringDecoder.Lookup(-222781005);
-            process.Start();
+            try
+            {
+                process.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return;
+            }
             process.WaitForExit();
             try
             {

@@ -67,6 +67,19 @@ namespace Tests.P002
         }
 
         [Fact]
+        public void WithoutTheStationRuntimeActivateStartsNothing()
+        {
+            this.window.StopRuntime();
+            this.window.Start(false);
+            SaveChoice("Plant North", "Archive 2025", 0);
+
+            this.window.Click("activateButton");
+            LauncherWindow.WaitFor(() => this.window.State() == "Project inactive");
+            Assert.Empty(this.window.Calls());
+            Assert.False(LocalStation.Current.IsActive(LauncherWindow.PlantNorth));
+        }
+
+        [Fact]
         public void SavedSettingsComeBackFromTheDatabaseAndResetDropsEdits()
         {
             this.window.Start(false);

@@ -32,6 +32,7 @@ namespace Tests.P002
         public readonly string Root;
         public MainForm Form;
         private Thread thread;
+        private Process runtime;
 
         public LauncherWindow()
         {
@@ -66,6 +67,24 @@ namespace Tests.P002
             }
             WriteProgram(Key(-222788213), "registration");
             Registry.CurrentUser.CreateSubKey(Key(-222789084)).Close();
+            StartRuntime();
+        }
+
+        /// <summary>
+        /// Starts the station runtime's process: a copy of sleep under the runtime's process name, which the
+        /// launcher looks for before it activates.
+        /// </summary>
+        private void StartRuntime()
+        {
+            string file = Path.Combine(this.Root, "bin", Key(-222779941));
+            File.Copy("/bin/sleep", file, true);
+            this.runtime = Process.Start(file, "600");
+        }
+
+        public void StopRuntime()
+        {
+            this.runtime.Kill();
+            this.runtime.WaitForExit();
         }
 
         /// <summary>The launcher's key for a hidden string (the stand-in's).</summary>
@@ -184,6 +203,10 @@ namespace Tests.P002
             if (this.thread != null && this.thread.IsAlive && this.Form != null)
             {
                 Close();
+            }
+            if (!this.runtime.HasExited)
+            {
+                StopRuntime();
             }
             Registry.CurrentUser.DeleteSubKeyTree(AutoStartRegistry.BuildKeyPath(Key(-222780366)), false);
             Registry.CurrentUser.DeleteSubKeyTree(Key(-222789084), false);
