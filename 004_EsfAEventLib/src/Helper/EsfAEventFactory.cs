@@ -97,7 +97,7 @@ namespace EsfAEventLib.Helper
 
                 Reason = reason,
 
-                TimeStamp = DateTime.UtcNow,
+                TimeStamp = timeStamp == default ? DateTime.UtcNow : timeStamp,
                 ValueDWORD = valueDWORD,
                 ValueIdentifier = valueIdentifier,
 
