@@ -68,12 +68,12 @@ internal sealed class BinaryDisplayFormatter : BaseTemplateRenderer
             object target = value;
             string targetFormat = format;
             CultureInfo targetCulture = culture;
-            // The order pairs each state with its symbol: "1" with SymbolZero, then "0" with
+            // The order pairs each state with its symbol: "0" with SymbolZero, then "1" with
             // SymbolOne.
             args = new object[4];
-            args[0] = "1";
+            args[0] = "0";
             args[1] = ((EldalorDocBinaryControl) display).SymbolZero;
-            args[2] = "0";
+            args[2] = "1";
             args[3] = ((EldalorDocBinaryControl) display).SymbolOne;
             result = RenderWith(target, targetFormat, targetCulture, args);
         }
