@@ -46,18 +46,33 @@ internal sealed class ControlModeFormatter : BaseTemplateRenderer
         string modeType = controlMode.ControlModeType;
         // The lookup key is the mode type with "&" appended.
         string resolvedMode = templateStore.RenderText(modeType + "&");
+        EldalorDocBinaryControl binary = (EldalorDocBinaryControl) controlMode;
+        var labelZero = binary.LabelZero;
+        var labelOne = binary.LabelOne;
+        var symbolZero = binary.SymbolZero;
+        var symbolOne = binary.SymbolOne;
         ((EldalorDocBinaryControl) controlMode).LabelZero = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).LabelZero);
         ((EldalorDocBinaryControl) controlMode).LabelOne = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).LabelOne);
         ((EldalorDocBinaryControl) controlMode).SymbolZero = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).SymbolZero);
         ((EldalorDocBinaryControl) controlMode).SymbolOne = RendererBase.EscapeXml(((EldalorDocBinaryControl) controlMode).SymbolOne);
-        // Labels and symbols are escaped in place before rendering, so repeated calls on the same
-        // object escape them again.
+        // Labels and symbols are escaped in place for rendering and restored afterwards, so repeated
+        // calls on the same object start from the original values.
         object target = value;
         string targetFormat = format;
         CultureInfo targetCulture = culture;
         args = new object[2];
         args[0] = "01";
         args[1] = resolvedMode;
-        return RenderWith(target, targetFormat, targetCulture, args);
+        try
+        {
+            return RenderWith(target, targetFormat, targetCulture, args);
+        }
+        finally
+        {
+            binary.LabelZero = labelZero;
+            binary.LabelOne = labelOne;
+            binary.SymbolZero = symbolZero;
+            binary.SymbolOne = symbolOne;
+        }
     }
 }
