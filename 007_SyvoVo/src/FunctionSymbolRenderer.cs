@@ -25,16 +25,24 @@ internal sealed class FunctionSymbolRenderer : BaseTemplateRenderer
 	public override string ToString(object value, string formatString, CultureInfo culture)
 	{
 		EldalorDocFunction function = (EldalorDocFunction)value;
+		string originalSymbol = function.Symbol;
 		if (!string.IsNullOrEmpty(function.Symbol))
 		{
-			// Writes the escaped symbol back into the function object. A second render of the same
-			// object therefore escapes an already escaped symbol again.
+			// Writes the escaped symbol into the function object for this render only; the
+			// original symbol is restored afterwards.
 			function.Symbol = RendererBase.EscapeXml(PlaceholderReplacer.ApplyPlaceholder(templateStore, function.Symbol));
 		}
-		object[] args = new object[2];
-		args[0] = StringResources.GetString(47995391);
-		args[1] = context.GetSheetName(value);
-		return RenderWith(value, formatString, culture, args);
+		try
+		{
+			object[] args = new object[2];
+			args[0] = StringResources.GetString(47995391);
+			args[1] = context.GetSheetName(value);
+			return RenderWith(value, formatString, culture, args);
+		}
+		finally
+		{
+			function.Symbol = originalSymbol;
+		}
 	}
 
 	/// <summary>
