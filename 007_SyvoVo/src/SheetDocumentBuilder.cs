@@ -784,6 +784,10 @@ internal sealed class SheetDocumentBuilder
 		for (int index = 0; index < gr.Children.Count; index++)
 		{
 			ql = gr.Children[index] as EldalorDocQuickLink;
+			if (ql == null)
+			{
+				continue;
+			}
 			var name = ql.Name;
 			//Dummy, cause a headerless footer element must have a key too
 			if (string.IsNullOrEmpty(name))
@@ -826,7 +830,7 @@ internal sealed class SheetDocumentBuilder
 		foreach (EldalorDocBase item in this.GetProject().SheetConfiguartion.Functions.Children)
 		{
 			var ctrl__ = item as EldalorDocFunction;
-			if (ctrl__.Type == qll.Function)
+			if (ctrl__ != null && ctrl__.Type == qll.Function)
 			{
 				qll.Name = ctrl__.Name;
 			}
