@@ -433,9 +433,8 @@ internal sealed class SheetGenerator {
             StreamWriter writer = new StreamWriter(pFileName);
             count = pBaseTemplate.Write(writer, errorBuffer);
 
-            // Rendering errors are recorded only when info logging is enabled, so with info
-            // logging off they are neither counted nor added to Errors.
-            if (LOGGER.IsInfoEnabled && errorBuffer.Errors.Count > 0) {
+            // Rendering errors are always counted and added to Errors, whatever the log level.
+            if (errorBuffer.Errors.Count > 0) {
                 LOGGER.Info("Rendering error in file: " + pFileName + "\n" + errorBuffer.ToString());
                 if (count > 0) {
                     context.GetConverterResult().GeneratedSheetsWithErrors += 1;
