@@ -1169,7 +1169,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
         FieldDefinition confName = null;
 
-        if (parseSymCon(pSymCon, out symCon, out baseSymCon, out confIndex, out confName))
+        if (parseSymCon(pSymCon, out symCon, out baseSymCon, out confIndex, out confName) && confName != null)
         {
             foreach (ConMember connAttribute in baseSymCon.GetMembers())
             {
@@ -1337,8 +1337,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
             int mainGroup = groupAddressConnectionAttribute.GetDeclaringType().GetBaseValue();
             int middleGroup = groupAddressConnectionAttribute.GetDefinition().GetId();
             // The sub group starts at the variant's size and moves by the one-based index, so with
-            // a size of 20 and an index of 3 the sub group is 22; this throws if pConfName is
-            // null, which happens whenever the parsed symcon has no variant part.
+            // a size of 20 and an index of 3 the sub group is 22; callers pass a variant only.
             int subGroup = pConfName.GetSize() + pConfIndex - 1;
 
             symConTag = ConstructSymConTag(mainGroup, middleGroup, subGroup);
