@@ -49,7 +49,7 @@ namespace BelviVel
             {
                 base.CopySettings(sourceControl);
                 // The guard covers controls built without a value element.
-                if (null != m_ValueTextBlock)
+                if (null != m_ValueTextBlock && null != minMaxSource.m_ValueTextBlock)
                 {
                     this.ValueColor = minMaxSource.ValueColor;
                 }
