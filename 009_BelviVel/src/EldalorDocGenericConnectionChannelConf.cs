@@ -89,10 +89,9 @@ namespace BelviVel
         }
 
         /// <summary>
-        /// The parent argument is dropped and null is passed on, so Project stays null until Parent
-        /// is set elsewhere.
+        /// The parent argument is passed on, so Project follows the given parent.
         /// </summary>
-        public EldalorDocGenericConnectionChannelConf(string name, string connectionName, EldalorDocBase parent):this(name, null)
+        public EldalorDocGenericConnectionChannelConf(string name, string connectionName, EldalorDocBase parent):this(name, parent)
         {
             Connection = connectionName;
         }
