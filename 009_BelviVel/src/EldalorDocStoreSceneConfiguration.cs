@@ -10,7 +10,7 @@ namespace BelviVel
         }
 
         public EldalorDocStoreSceneConfiguration(string name, string connectionName, EldalorDocBase parent)
-            : base(name, connectionName, null)
+            : base(name, connectionName, parent)
         {
         }
 
