@@ -14,7 +14,7 @@ public EldalorDocTimeSwitchConfiguration()
 }
     //--------------------------------------------------------------------
 public EldalorDocTimeSwitchConfiguration(string name, string connectionName, EldalorDocBase parent)
-  : base(name, connectionName, null)
+  : base(name, connectionName, parent)
 {
 }
     //--------------------------------------------------------------------
