@@ -1,5 +1,6 @@
 using EsfAEventLib;
 using Microsoft.Extensions.Logging;
+using System.Globalization;
 
 /// <summary>
 /// Klasse zur Verarbeitung eines Events mit einem Fließkommawert.
@@ -26,7 +27,7 @@ internal sealed class FloatEventHandler : EsfAEventHandler
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
         float sssScheduledValue = 0.0F;
-        if (float.TryParse(eventData.ValueVariants[0].Value, out sssScheduledValue))
+        if (float.TryParse(eventData.ValueVariants[0].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sssScheduledValue))
         {
             GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, sssScheduledValue);
             SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297065281), LogLevel.Debug);
