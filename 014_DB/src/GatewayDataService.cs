@@ -284,7 +284,7 @@ sealed class GatewayDataService
 
     /// <summary>
     /// Inserts the project if it is missing, otherwise updates it; on any failure returns null. A
-    /// new project never gets the auth token.
+    /// new project is stored with the given auth token.
     /// </summary>
     internal Project SaveProject(PluginManifest project, string authToken)
     {
@@ -304,7 +304,8 @@ sealed class GatewayDataService
                         ID = project.GID.ToString(),
                         Author = project.Author,
                         Description = project.Description,
-                        Name = project.Name
+                        Name = project.Name,
+                        AuthToken = authToken
                     };
                     context.Projects.Add(proj);
                 }
