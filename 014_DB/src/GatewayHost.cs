@@ -778,6 +778,7 @@ internal sealed class GatewayHost
         catch (Exception e)
         {
             SolarTelemetry.Log<GatewayHost>(e.Message, LogLevel.Critical, null, null, e, null);
+            dataLoading = false;
         }
     }
 
