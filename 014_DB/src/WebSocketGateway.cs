@@ -116,8 +116,14 @@ internal sealed class WebSocketGateway
         _webSocket.stop();
         // Open sockets are closed before the token is cancelled, so the send loop may still run
         // briefly and log errors for sockets that are closing.
-        _webSocketClientCollection.CloseAllAsync(Constants.WEBSOCKETNAME).Wait();
-        _ctokenSource.Cancel();
+        try
+        {
+            _webSocketClientCollection.CloseAllAsync(Constants.WEBSOCKETNAME).Wait();
+        }
+        finally
+        {
+            _ctokenSource.Cancel();
+        }
     }
 
     /// <summary>
