@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 /// <summary>
@@ -108,7 +109,7 @@ internal class XmlConfigReader
     /// <returns></returns>
     protected virtual float ReadCostPerKWh(XElement priceConfig)
     {
-        return float.Parse(priceConfig.Attribute(ResourceStrings.GetString(297069933)).Value);
+        return float.Parse(priceConfig.Attribute(ResourceStrings.GetString(297069933)).Value, CultureInfo.InvariantCulture);
     }
 
 
@@ -119,7 +120,7 @@ internal class XmlConfigReader
     /// <returns></returns>
     protected virtual float ReadCo2PerKWh(XElement co2Config)
     {
-        return float.Parse(co2Config.Attribute(ResourceStrings.GetString(297069933)).Value);
+        return float.Parse(co2Config.Attribute(ResourceStrings.GetString(297069933)).Value, CultureInfo.InvariantCulture);
     }
 
 
