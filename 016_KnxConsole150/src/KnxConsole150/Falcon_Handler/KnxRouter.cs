@@ -370,8 +370,9 @@ namespace KnxConsole150.Falcon_Handler
                     logCreateRouter("Key file load for Router \"" + FriendlyName + "\" (" + HardwareID + ")");
 
                     bus.GroupCommunicationSecurity = groupComSec;
-                    // Sequence counters are saved right after the keyring loads, without a
-                    // password.
+                    // Stored sequence counters are loaded and then saved right after the keyring
+                    // loads, without a password.
+                    LoadSequenceCounter();
                     SaveSequenceCounter();
                 }
                 else
@@ -566,7 +567,8 @@ namespace KnxConsole150.Falcon_Handler
                 foreach (var found in progress.Result)
                 {
                     // With secure parameters only endpoints with an InterNetwork address family
-                    // match. Otherwise the family of the configured IP is used.
+                    // match. Otherwise the family of the configured IP is used, and nothing
+                    // matches when no IP is configured.
                     if (usesSecure() && found.ControlEndpoint.AddressFamily.HasFlag(AddressFamily.InterNetwork))
                     {
                         // Later matches never replace the first one found.
@@ -575,7 +577,7 @@ namespace KnxConsole150.Falcon_Handler
                             Device = found;
                         }
                     }
-                    if (!usesSecure() && found.ControlEndpoint.AddressFamily.HasFlag(getIp().AddressFamily))
+                    if (!usesSecure() && getIp() != null && found.ControlEndpoint.AddressFamily.HasFlag(getIp().AddressFamily))
                     {
                         if (Device == null)
                         {
