@@ -34,11 +34,14 @@ namespace KnxConsole150
         private static extern bool SetConsoleCtrlHandler(ConsoleEventDelegate callback, bool add);
 
         /// <summary>
-        /// Windows calls this on its own thread for every console control event, whatever eventType
-        /// is. It stops all jobs, then ends the process with exit code -1.
+        /// Windows calls this on its own thread for console control events. Except for a user logoff
+        /// while running as a service, it stops all jobs, then ends the process with exit code -1.
         /// </summary>
         private static bool handler1(int eventType)
         {
+            // 5 is CTRL_LOGOFF_EVENT, which a service receives whenever any user logs off.
+            if (eventType == 5 && !Environment.UserInteractive)
+                return false;
             ensureServiceStopped();
             isExiting = true;
             Environment.Exit(-1);
@@ -113,6 +116,12 @@ namespace KnxConsole150
                         try
                         {
                             cmd = Console.ReadLine();
+                            if (cmd == null)
+                            {
+                                // End of input: no command can come any more, so the gateway goes on
+                                // as it is until the process ends.
+                                Thread.Sleep(Timeout.Infinite);
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -162,6 +171,7 @@ namespace KnxConsole150
                         stopService();
                         started = false;
                         loop = true;
+                        autostart = true;
                     }
                     else if (cmd.ToLower() == "quit")
                     {

@@ -106,7 +106,7 @@ namespace Tests.P016
         }
 
         [Fact]
-        public async Task StartRestartQuit_StartStopAndEndTheGateway()
+        public async Task StartRestartQuit_StartRestartAndEndTheGateway()
         {
             string home = NewHome();
             ushort port = KnxConsoleFixture.FreePort();
@@ -119,7 +119,6 @@ namespace Tests.P016
 
                 console.Type("restart");
                 Assert.True(console.WaitFor("successfully stopped all internal jobs"));
-                console.Type("start");
                 Assert.True(console.WaitFor("successfully started router connections"));
                 await AssertServes(port);
 
