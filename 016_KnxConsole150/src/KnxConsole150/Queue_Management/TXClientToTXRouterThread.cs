@@ -17,8 +17,9 @@ namespace KnxConsole150.Queue_Management
         {
             while (QueueManagement.QueueThreadsRunning)
             {
-                var clientQueues = QueueManagement.ClientTXQs.Values.ToList();
-                for (int k = 0; k < QueueManagement.ClientTXQs.Count; k++)
+                var clientEntries = QueueManagement.ClientTXQs.ToArray();
+                var clientQueues = clientEntries.Select(e => e.Value).ToList();
+                for (int k = 0; k < clientQueues.Count; k++)
                 {
                     // One message per client queue is taken on each pass. The flag is checked
                     // again so a stop takes effect partway through the pass.
@@ -26,9 +27,9 @@ namespace KnxConsole150.Queue_Management
                     {
                         QueueMessages.ClientQueueMessage clientQueueMessage;
                         clientQueues[k].TryDequeue(out clientQueueMessage);
-                        // Index k must point to the same entry in this key list as in the value
-                        // snapshot above.
-                        string clientName = QueueManagement.ClientTXQs.Keys.ToList()[k];
+                        // Index k points to the same entry in the entry snapshot as in the value
+                        // list above.
+                        string clientName = clientEntries[k].Key;
                         QueueMessages.ClientSendMessage clientSendMessage = new QueueMessages.ClientSendMessage();
                         clientSendMessage.ClientName = clientName;
                         clientSendMessage.Message = clientQueueMessage.Message;
