@@ -409,7 +409,10 @@ namespace KnxConsole150.Websocket
                 IEnumerable<WebSocket> listOfWebSockets = _wsManager.GetAll().Values;
                 foreach (WebSocket ws in listOfWebSockets)
                 {
-                    await SendMsgClientQueue(ws);
+                    lock (listLock)
+                    {
+                        SendMsgClientQueue(ws).Wait();
+                    }
                 }
                 await Task.Delay(60000);
             }
@@ -458,9 +461,10 @@ namespace KnxConsole150.Websocket
             {
                 lock (listLock)
                 {
-                    var routerRxQueues = QueueManagement.ClientRXQs.Values.ToList();
-                    var routerNames = QueueManagement.ClientRXQs.Keys.ToList();
-                    for (int i = 0; i < QueueManagement.ClientRXQs.Count; i++)
+                    var routerSnapshot = QueueManagement.ClientRXQs.ToList();
+                    var routerRxQueues = routerSnapshot.Select(kv => kv.Value).ToList();
+                    var routerNames = routerSnapshot.Select(kv => kv.Key).ToList();
+                    for (int i = 0; i < routerRxQueues.Count; i++)
                     {
                         if (routerRxQueues[i].Count != 0 && QueueManagement.QueueThreadsRunning)
                         {
@@ -483,7 +487,7 @@ namespace KnxConsole150.Websocket
                                     (routerMessage.Payload as ReceiveFromRouterPayload).Time = message.Time;
                                     (routerMessage.Payload as ReceiveFromRouterPayload).Message = message.Message;
                                     string jsonString = JsonConvert.SerializeObject(routerMessage);
-                                    clientToSendTo.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(jsonString)), WebSocketMessageType.Text, true, CancellationToken.None);
+                                    clientToSendTo.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(jsonString)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
                                 }
                                 catch (Exception exception)
                                 {
