@@ -23,6 +23,28 @@ namespace KnxConsole150.Websocket
 
         }
 
+        private static readonly object sendLock = new object();
+
+        private static void sendResponse(WebSocket webSocket, Message responseMessage)
+        {
+            try
+            {
+                lock (sendLock)
+                {
+                    webSocket.SendAsync(
+                            new ArraySegment<byte>(
+                                Encoding.UTF8.GetBytes(JToken.FromObject(responseMessage).ToString())),
+                            WebSocketMessageType.Text,
+                            true,
+                            new System.Threading.CancellationToken()).Wait();
+                }
+            }
+            catch (Exception e)
+            {
+                QueueManagement.AddExceptionMessageToDB(e.Message, nameof(DatabaseOperationHandler), nameof(sendResponse));
+            }
+        }
+
         internal void handle(WebSocket webSocket, JToken jToken)
         {
             string messageType = null;
@@ -266,12 +288,7 @@ namespace KnxConsole150.Websocket
                 }
 
                 responseMessage.Payload = responsePayload;
-                webSocket.SendAsync(
-                            new ArraySegment<byte>(
-                                Encoding.UTF8.GetBytes(JToken.FromObject(responseMessage).ToString())),
-                            WebSocketMessageType.Text,
-                            true,
-                            new System.Threading.CancellationToken());
+                sendResponse(webSocket, responseMessage);
             }
         }
 
@@ -319,12 +336,7 @@ namespace KnxConsole150.Websocket
                 }
 
                 responseMessage.Payload = responsePayload;
-                webSocket.SendAsync(
-                            new ArraySegment<byte>(
-                                Encoding.UTF8.GetBytes(JToken.FromObject(responseMessage).ToString())),
-                            WebSocketMessageType.Text,
-                            true,
-                            new System.Threading.CancellationToken());
+                sendResponse(webSocket, responseMessage);
             }
         }
 
@@ -343,12 +355,7 @@ namespace KnxConsole150.Websocket
                 responsePayload.AvailableLogs = QueueManagement.GetLogCount();
 
                 responseMessage.Payload = responsePayload;
-                webSocket.SendAsync(
-                            new ArraySegment<byte>(
-                                Encoding.UTF8.GetBytes(JToken.FromObject(responseMessage).ToString())),
-                            WebSocketMessageType.Text,
-                            true,
-                            new System.Threading.CancellationToken());
+                sendResponse(webSocket, responseMessage);
             }
         }
     }
