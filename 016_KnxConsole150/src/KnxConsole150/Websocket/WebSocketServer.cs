@@ -133,7 +133,6 @@ namespace KnxConsole150.Websocket {
 						if (webSocket.State == WebSocketState.CloseReceived) {
 							ConsoleWrapper.WriteDebug(Resources.WSCloseReceived);
 							await webSocket.CloseAsync(WebSocketCloseStatus.Empty, string.Empty, CancellationToken.None);
-							OnClosed(new ClosedEventArgs(webSocket));
 						}
 					}
 
