@@ -51,7 +51,10 @@ namespace WebConfigConverter
             XDocument oldWebConf = XDocument.Load(oldWebConfigPath);
             XDocument template = XDocument.Load(templatePath);
 
-            _ConvertToNewWebCOnfig(oldWebConf, template);
+            if (_IsOldWebConfig(oldWebConf))
+            {
+                _ConvertToNewWebCOnfig(oldWebConf, template);
+            }
         }
 
         private void _ConvertToNewWebCOnfig(XDocument oldWebConfDoc, XDocument templateDoc)

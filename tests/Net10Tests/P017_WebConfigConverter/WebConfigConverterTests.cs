@@ -44,6 +44,19 @@ namespace Tests.P017
         }
 
         [Fact]
+        public void ConfigWithTheRemoteAccessSettingIsLeftAsItIs()
+        {
+            string template = Write("template.config", "<configuration><appSettings><add key=\"RemoteAccessURL\" value=\"new\" /></appSettings></configuration>");
+            string config = "<configuration><appSettings><add key=\"RemoteAccessURL\" value=\"mine\" /><add key=\"Db\" value=\"server1\" /></appSettings></configuration>";
+            string old = Write("web.config", config);
+
+            var result = TestEnvironment.RunProgram("WebConfigConverter.dll", folder, null, template, old);
+
+            Assert.Equal(0, result.ExitCode);
+            Assert.Equal(config, File.ReadAllText(old));
+        }
+
+        [Fact]
         public void FileWithoutAppSettingsIsReported()
         {
             string template = Write("template.config", "<configuration><appSettings /></configuration>");
