@@ -83,6 +83,18 @@ namespace Tests.P009
         }
 
         [Fact]
+        public void GroupAddressesAreInsertedInAscendingOrder()
+        {
+            var range = new EldalorDocGroupRange(null);
+            foreach (uint address in new uint[] { 5, 9, 7, 1 })
+            {
+                Assert.True(range.SortedInsert(new EldalorDocGroupAddress(range) { Address = address }));
+            }
+
+            Assert.Equal(new uint[] { 1, 5, 7, 9 }, range.Children.Select(a => ((EldalorDocGroupAddress)a).Address));
+        }
+
+        [Fact]
         public void ProjectInfoReaderReadsOnlyTheInfo()
         {
             var reader = new EldalorDocXmlProjectInfoReader(SchemaDir, Path.Combine(DataDir, "house.xml"));
