@@ -25,9 +25,9 @@ namespace KnxConsole150.Queue_Management
         {
             while (QueueManagement.QueueThreadsRunning)
             {
-                // The index k pairs this snapshot with the key list read later in the loop, so
-                // both must list the dictionary in the same order.
-                var routerQueues = QueueManagement.RouterRXQs.Values.ToList();
+                // The index k pairs each queue with its router id in this one snapshot.
+                var routerEntries = QueueManagement.RouterRXQs.ToArray();
+                var routerQueues = routerEntries.Select(e => e.Value).ToList();
                 for (int k = 0; k < routerQueues.Count; k++)
                 {
                     // Only one message per router queue is taken on each pass, so a busy router
@@ -37,7 +37,7 @@ namespace KnxConsole150.Queue_Management
                     {
                         QueueMessages.RouterQueueMessage routerQueueMessage;
                         routerQueues[k].TryDequeue(out routerQueueMessage);
-                        Guid routerID = QueueManagement.RouterRXQs.Keys.ToList()[k];
+                        Guid routerID = routerEntries[k].Key;
                         // Subscriptions are read for every message, so a subscription change
                         // applies from the next message on.
                         List<string> clients = GetClientsForRouters(routerID);
