@@ -50,7 +50,7 @@ internal sealed class SheetGeneratorRegistry {
 		t = 1;
 		template = nst.GetTemplate(t);
 		if(null != template) {
-			ISheetGenerator generator = new SheetGenerator2(t, context);
+			ISheetGenerator generator = new LevelSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
@@ -58,7 +58,7 @@ internal sealed class SheetGeneratorRegistry {
 		t = 2;
 		template = nst.GetTemplate(t);
 		if(null != template) {
-			ISheetGenerator generator = new SheetGenerator3(t, context);
+			ISheetGenerator generator = new BuildingSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
@@ -139,23 +139,20 @@ internal sealed class SheetGeneratorRegistry {
 		ISheetGenerator generator = null;
 		if (!generators.TryGetValue(pTaskGroupID,out generator)) {
 
-			// The name lookup, the log entry and the recorded converter error all happen only
-			// while info logging is enabled.
-			if (mLog.IsInfoEnabled) {
-				string taskGroupName;
+			// The missing generator is logged and recorded as a converter error whatever the log
+			// level.
+			string taskGroupName;
 
-				if (ErrorMessages2.GetInstance().HasMessage(pTaskGroupID)) {
-					taskGroupName = ErrorMessages2.GetInstance().GetMessage(pTaskGroupID);
-				} else {
-					// Fallback when no message exists for the id, e.g. "ID: 5".
-					taskGroupName = "ID: " + pTaskGroupID;
-				}
-				mLog.Info("There is no generator for taskGroupName: " + taskGroupName);
-
-				IList<ConverterError> errors = context.GetConverterResult().Errors;
-				errors.Add(new ConverterError(ConverterError.ERROR_SHEET_GENERATOR_NOT_FOUND_ARG0_NAME, taskGroupName));
-
+			if (ErrorMessages2.GetInstance().HasMessage(pTaskGroupID)) {
+				taskGroupName = ErrorMessages2.GetInstance().GetMessage(pTaskGroupID);
+			} else {
+				// Fallback when no message exists for the id, e.g. "ID: 5".
+				taskGroupName = "ID: " + pTaskGroupID;
 			}
+			mLog.Info("There is no generator for taskGroupName: " + taskGroupName);
+
+			IList<ConverterError> errors = context.GetConverterResult().Errors;
+			errors.Add(new ConverterError(ConverterError.ERROR_SHEET_GENERATOR_NOT_FOUND_ARG0_NAME, taskGroupName));
 
 		}
 
