@@ -28,20 +28,20 @@ public sealed class AppException : System.Exception
     public static int StateError;
     public static int DataError;
     public static int LimitError;
-    public static int td;
-    public static int te;
-    public static int tf;
-    public static int sq;
-    public static int sr;
-    public static int ss;
-    public static int st;
-    public static int su;
-    public static int sv;
+    public static int LogLaunchError;
+    public static int LaunchError;
+    public static int AutoStartError;
+    public static int SessionOpenError;
+    public static int SessionCloseError;
+    public static int ControllerError;
+    public static int ActivateError;
+    public static int DeactivateError;
+    public static int NoLogControllerError;
 
     public static Dictionary<int, string> MessageTable;
 
     public readonly int Code;
-    private bool flag;
+    private bool logged;
 
     static AppException() {
         UnknownError = 1;
@@ -63,15 +63,15 @@ public sealed class AppException : System.Exception
         StateError = 21;
         DataError = 22;
         LimitError = 30;
-        td = 4;
-        te = 5;
-        tf = 6;
-        sq = 23;
-        sr = 24;
-        ss = 25;
-        st = 26;
-        su = 27;
-        sv = 28;
+        LogLaunchError = 4;
+        LaunchError = 5;
+        AutoStartError = 6;
+        SessionOpenError = 23;
+        SessionCloseError = 24;
+        ControllerError = 25;
+        ActivateError = 26;
+        DeactivateError = 27;
+        NoLogControllerError = 28;
 
         // The table is keyed by the code values set just above. BuildMessage reads it from the
         // constructor initializers, so every instance depends on it.
@@ -98,20 +98,20 @@ public sealed class AppException : System.Exception
     }
 
     /// <summary>
-    /// prot sets the fatal flag that IsFatal returns.
+    /// logged tells that the error was already written to the log; IsLogged returns it.
     /// </summary>
-    public AppException(int errCode, bool prot, params string[] args)
+    public AppException(int errCode, bool logged, params string[] args)
         : base(BuildMessage(errCode, args))
     {
         Code = errCode;
-        SetFatal(prot);
+        SetLogged(logged);
     }
 
-    public AppException(int errCode, bool prot, System.Exception cause, params string[] args)
+    public AppException(int errCode, bool logged, System.Exception cause, params string[] args)
         : base(BuildMessage(errCode, args), cause)
     {
         Code = errCode;
-        SetFatal(prot);
+        SetLogged(logged);
     }
 
     /// <summary>
@@ -124,7 +124,7 @@ public sealed class AppException : System.Exception
         if (info != null)
         {
             Code = info.GetInt32("Id");
-            SetFatal(info.GetBoolean("Flag"));
+            SetLogged(info.GetBoolean("Flag"));
         }
     }
 
@@ -169,14 +169,14 @@ public sealed class AppException : System.Exception
         return Code;
     }
 
-    public bool IsFatal()
+    public bool IsLogged()
     {
-        return flag;
+        return logged;
     }
 
-    public void SetFatal(bool f)
+    public void SetLogged(bool value)
     {
-        flag = f;
+        logged = value;
     }
 
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -186,7 +186,7 @@ public sealed class AppException : System.Exception
         if (info != null)
         {
             info.AddValue("Id", Code);
-            info.AddValue("Flag", IsFatal());
+            info.AddValue("Flag", IsLogged());
         }
     }
 }

@@ -534,17 +534,17 @@ public sealed class AppHost : MainForm.IAppHost
     {
         try
         {
-            database.Open2();
+            database.Open();
         }
         catch (AppException ex)
         {
             // An AppException is logged only once: the first handler logs it and sets the flag,
             // and any later handler that sees the flag skips the log. The same pattern is used
             // throughout this class.
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             MessageBox.Show(ex.Message, Messages.Message01());
         }
@@ -573,10 +573,10 @@ public sealed class AppHost : MainForm.IAppHost
         }
         catch (AppException ex)
         {
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, Messages.Message08());
             form.ShowDisconnectedState();
@@ -608,10 +608,10 @@ public sealed class AppHost : MainForm.IAppHost
         }
         catch (AppException ex)
         {
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, ex.Message);
         }
@@ -635,7 +635,7 @@ public sealed class AppHost : MainForm.IAppHost
     private void LoadSecondaryDomains()
     {
         settings.GetSecondaryItems().Clear();
-        settings.SetSecondaryItems(session.GetDomainEntries());
+        settings.SetSecondaryItems(session.GetClockDomains());
         IEnumerable<DomainItem> sorted = settings.GetSecondaryItems().OrderBy(item => item.GetName());
         settings.SetSecondaryItems(sorted.ToList());
         SecondaryDomainsLoaded(this, settings.GetSecondaryItems());
@@ -660,10 +660,10 @@ public sealed class AppHost : MainForm.IAppHost
         catch (AppException ex)
         {
             settings.SetDefaultItem(previous);
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, ex.Message);
         }
@@ -687,7 +687,7 @@ public sealed class AppHost : MainForm.IAppHost
             AbortSequence();
             DeactivateDomain();
             session.Close();
-            database.Close2();
+            database.Close();
         }
         catch (Exception ex)
         {
@@ -760,10 +760,10 @@ public sealed class AppHost : MainForm.IAppHost
         }
         catch (AppException ex)
         {
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, ex.Message);
             form.ShowInactiveState();
@@ -788,10 +788,10 @@ public sealed class AppHost : MainForm.IAppHost
         }
         catch (AppException ex)
         {
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, ex.Message);
         }
@@ -815,10 +815,10 @@ public sealed class AppHost : MainForm.IAppHost
         }
         catch (AppException ex)
         {
-            if (!ex.IsFatal())
+            if (!ex.IsLogged())
             {
                 Log.Error(ex.Message, ex);
-                ex.SetFatal(true);
+                ex.SetLogged(true);
             }
             StatusMessage(this, ex.Message);
         }

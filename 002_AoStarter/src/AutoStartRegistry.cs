@@ -151,7 +151,7 @@ public sealed class AutoStartRegistry
     /// <returns>Path of the executable, empty if not found</returns>
     public static string GetAppPath(string projCode)
     {
-        string strMethod = string.Empty;
+        string appPath = string.Empty;
         // The program key and a fixed suffix are joined directly, so projCode must not carry its
         // own delimiters.
         RegistryKey local = Registry.LocalMachine.OpenSubKey(StringDecoder.Lookup(-222788367) + projCode + StringDecoder.Lookup(-222788239));
@@ -161,10 +161,10 @@ public sealed class AutoStartRegistry
 
             if (value != null)
             {
-                strMethod = value.ToString();
+                appPath = value.ToString();
             }
         }
-        return strMethod;
+        return appPath;
     }
 
     /// <summary>
@@ -258,7 +258,7 @@ public sealed class AutoStartRegistry
             log.Error(error);
             // Any failure, including a tool that cannot be found, is logged and rethrown as an
             // application error, so callers of ApplyAutoStart must expect it.
-            throw new AppException(AppException.tf, true, error, new string[0]);
+            throw new AppException(AppException.AutoStartError, true, error, new string[0]);
         }
     }
 

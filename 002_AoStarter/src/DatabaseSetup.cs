@@ -10,10 +10,10 @@ using log4net;
 /// </summary>
 public sealed class DatabaseSetup
 {
-    private string fName = null;
+    private string fileName = null;
     private SQLiteConnectionStringBuilder cs = null;
     private SQLiteConnection link = null;
-    private SqliteStateStore h = null;
+    private SqliteStateStore stateStore = null;
 
     /// <summary>
     /// The index is the schema revision a step upgrades from. The array length must equal the
@@ -21,13 +21,13 @@ public sealed class DatabaseSetup
     /// </summary>
     private RecoveryStep[] ddls = new RecoveryStep[2];
 
-    public DatabaseSetup(string _name)
+    public DatabaseSetup(string databaseFile)
     {
         // Revision 0 to 1 needs no change, but the slot keeps the indexes aligned with revisions.
         ddls[0] = new RecoveryStep(() => { });
-        ddls[1] = new RecoveryStep(pd_2);
+        ddls[1] = new RecoveryStep(AddTimeoutColumn);
 
-        fName = _name;
+        fileName = databaseFile;
 
         CreateConnectionString();
         CreateStore();
@@ -42,12 +42,12 @@ public sealed class DatabaseSetup
 
     public SqliteStateStore GetStore()
     {
-        return h;
+        return stateStore;
     }
 
     public void SetStore(SqliteStateStore store)
     {
-        h = store;
+        stateStore = store;
     }
 
     private void CreateStore()
@@ -58,7 +58,7 @@ public sealed class DatabaseSetup
     private void CreateConnectionString()
     {
         cs = new SQLiteConnectionStringBuilder();
-        cs.DataSource = fName;
+        cs.DataSource = fileName;
         cs.Version = 3;
 
         /* 5 сек должно хватить и для немеренного компа. */
@@ -74,7 +74,7 @@ public sealed class DatabaseSetup
     /// <summary>
     /// Открыть сеанс работы с базой.
     /// </summary>
-    public void Open2()
+    public void Open()
     {
         log.Info("icss.otk.yesod.down: Open PSR database.");
 
@@ -133,7 +133,7 @@ public sealed class DatabaseSetup
         // -1 means no usable version, so the session is closed before throwing.
         if (revision == -1)
         {
-            Close2();
+            Close();
             throw new AppException(AppException.IndexError, false);
         }
 
@@ -163,7 +163,7 @@ public sealed class DatabaseSetup
     /// <summary>
     /// Закрыть сеанс работы с базой.
     /// </summary>
-    public void Close2()
+    public void Close()
     {
         log.Info("icss.otk.yesod.down: Close this PSR database.");
         ClosePsrFile();
@@ -182,7 +182,7 @@ public sealed class DatabaseSetup
 
     private void CreatePsrFile()
     {
-        if (!File.Exists(fName))
+        if (!File.Exists(fileName))
         {
             log.Info("icss.otk.yesod:  Schemes placement record file is not found.");
             CreatePsrFileNow();
@@ -196,9 +196,9 @@ public sealed class DatabaseSetup
         try
         {
             // ensure path exists
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fName));
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
             // create dummy file
-            SQLiteConnection.CreateFile(fName);
+            SQLiteConnection.CreateFile(fileName);
         }
         catch (System.Exception ex)
         {
@@ -208,11 +208,10 @@ public sealed class DatabaseSetup
         }
     }
 
-    private void pd_2()
+    private void AddTimeoutColumn()
     {
-        SqliteStateStore store = GetStore();
         // Existing rows receive the column default.
-        store.ExecuteScript("ALTER TABLE " + SqliteStateStore.TableName + " ADD COLUMN " + SqliteStateStore.FourthUIntColumn + " INTEGER DEFAULT " + 2000);
+        GetStore().ExecuteScript("ALTER TABLE " + SqliteStateStore.TableName + " ADD COLUMN " + SqliteStateStore.FourthUIntColumn + " INTEGER DEFAULT " + 2000);
     }
 
     public delegate void RecoveryStep();

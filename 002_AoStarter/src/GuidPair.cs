@@ -77,9 +77,8 @@ public sealed class GuidPair
     /// <returns>String </returns>
     public override string ToString()
     {
-        Guid guidArchiveID = this.GetFirstId();
         // The two identifiers are joined with a fixed separator, archive first and project second.
-        return guidArchiveID.ToString() + StringDecoder.Lookup(-222780563) + this.GetSecondId().ToString();
+        return this.GetFirstId().ToString() + StringDecoder.Lookup(-222780563) + this.GetSecondId().ToString();
     }
     #endregion
 }

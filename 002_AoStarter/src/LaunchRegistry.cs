@@ -23,11 +23,11 @@ internal sealed class LaunchRegistry
         /// <summary>
         /// Registry name of the program to execute
         /// </summary>
-        private string mPathComServer;
+        private string mExecutableKey;
         /// <summary>
         /// Format of the arguments of the program
         /// </summary>
-        private string mStartCmd;
+        private string mArgumentFormat;
         #endregion
         #region Accessors and mutators
         /// <summary>
@@ -36,16 +36,16 @@ internal sealed class LaunchRegistry
         /// <returns>Registry name of the program</returns>
         public string GetExecutableKey()
         {
-            return this.mPathComServer;
+            return this.mExecutableKey;
         }
 
         /// <summary>
         /// Defines the registry name of the program to execute
         /// </summary>
-        /// <param name="pathComServer">Registry name of the program</param>
-        public void SetExecutableKey(string pathComServer)
+        /// <param name="executableKey">Registry name of the program</param>
+        public void SetExecutableKey(string executableKey)
         {
-            this.mPathComServer = pathComServer;
+            this.mExecutableKey = executableKey;
         }
 
         /// <summary>
@@ -54,16 +54,16 @@ internal sealed class LaunchRegistry
         /// <returns>Format of the arguments</returns>
         public string GetArgumentFormat()
         {
-            return this.mStartCmd;
+            return this.mArgumentFormat;
         }
 
         /// <summary>
         /// Defines the format of the arguments
         /// </summary>
-        /// <param name="startCmd">Format of the arguments</param>
-        public void SetArgumentFormat(string startCmd)
+        /// <param name="argumentFormat">Format of the arguments</param>
+        public void SetArgumentFormat(string argumentFormat)
         {
-            this.mStartCmd = startCmd;
+            this.mArgumentFormat = argumentFormat;
         }
         #endregion
     }
@@ -116,30 +116,30 @@ internal sealed class LaunchRegistry
     /// <summary>
     /// Starts the program registered for the identifier
     /// </summary>
-    /// <param name="guidArchiveProj">Identifier passed to the program</param>
-    /// <param name="guidProj">Identifier of the program to start</param>
-    public static void Launch(Guid guidArchiveProj, Guid guidProj)
+    /// <param name="archiveId">Identifier passed to the program</param>
+    /// <param name="programId">Identifier of the program to start</param>
+    public static void Launch(Guid archiveId, Guid programId)
     {
         try
         {
             LaunchTarget cmdVal = null;
             // An unknown program identifier or a program with no registered path only logs a
             // warning and starts nothing.
-            if (mCmdCollection.TryGetValue(guidProj, out cmdVal))
+            if (mCmdCollection.TryGetValue(programId, out cmdVal))
             {
-                string pathComServer = AutoStartRegistry.GetAppPath(cmdVal.GetExecutableKey());
-                if (!string.IsNullOrEmpty(pathComServer))
+                string executablePath = AutoStartRegistry.GetAppPath(cmdVal.GetExecutableKey());
+                if (!string.IsNullOrEmpty(executablePath))
                 {
                     // The format receives the archive identifier as its only argument, so it may
                     // use only the placeholder {0}.
-                    string startCmd = string.Format(cmdVal.GetArgumentFormat(), guidArchiveProj.ToString());
-                    Process procRegComponent = new Process();
-                    procRegComponent.StartInfo.FileName = pathComServer;
-                    procRegComponent.StartInfo.Arguments = startCmd;
+                    string arguments = string.Format(cmdVal.GetArgumentFormat(), archiveId.ToString());
+                    Process process = new Process();
+                    process.StartInfo.FileName = executablePath;
+                    process.StartInfo.Arguments = arguments;
                     log.Info(StringDecoder.Lookup(-222788430)
-                        + procRegComponent.StartInfo.FileName + StringDecoder.Lookup(-222780563) + procRegComponent.StartInfo.Arguments);
+                        + process.StartInfo.FileName + StringDecoder.Lookup(-222780563) + process.StartInfo.Arguments);
                     // The process is started without waiting, unlike the registration tool.
-                    procRegComponent.Start();
+                    process.Start();
                 }
                 else
                 {
@@ -149,20 +149,20 @@ internal sealed class LaunchRegistry
             }
             else
             {
-                log.Warn(StringDecoder.Lookup(-222788379) + guidProj + StringDecoder.Lookup(-222774550));
+                log.Warn(StringDecoder.Lookup(-222788379) + programId + StringDecoder.Lookup(-222774550));
             }
         }
         catch (Exception error)
         {
             // The log program gets its own error so its launch failure can be reported separately
             // from the others.
-            if (guidProj == AppPaths.LogGuid)
+            if (programId == AppPaths.LogGuid)
             {
-                throw new AppException(AppException.td, false, error, new string[0]);
+                throw new AppException(AppException.LogLaunchError, false, error, new string[0]);
             }
             else
             {
-                throw new AppException(AppException.te, false, error, new string[0]);
+                throw new AppException(AppException.LaunchError, false, error, new string[0]);
             }
         }
     }

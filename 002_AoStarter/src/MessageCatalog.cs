@@ -10,18 +10,18 @@ public sealed partial class MessageCatalog
     /// <summary>
     /// Dictionary which takes for key the kind of message and gives its text
     /// </summary>
-    private static IDictionary<MessageLevel, string> mNumCmbLogMethodCollectionSource;
+    private static IDictionary<MessageLevel, string> mMessagesByKind;
 
     /// <summary>
     /// Dictionary which takes for key the text of the message
     /// Each value of the dictionary contains the kind and the description of the message
     /// </summary> 
-    private static IDictionary<string, MessageInfo> mLogMethodCollection;
+    private static IDictionary<string, MessageInfo> mMessagesByKey;
 
     /// <summary>
     /// Default key to be applied
     /// </summary>
-    private static string mPageCmbLogMethodCollectionSourceDefaut;
+    private static string mDefaultKey;
     #endregion
     #region Class Ctor
     /// <summary>
@@ -31,21 +31,21 @@ public sealed partial class MessageCatalog
     {
         // Both dictionaries are filled once in the static constructor and are returned directly by
         // the getters, so any caller change is shared by all users.
-        setNumCmbLogMethodCollectionSource(new Dictionary<MessageLevel, string>());
+        setMessagesByKind(new Dictionary<MessageLevel, string>());
         // Only the LocalMachine and CurrentUser kinds get an entry; there is no text for an
         // inactive kind, so lookups for it fail.
         GetMessagesByKind().Add(MessageLevel.LocalMachine, StringDecoder.Lookup(-222779171));
         GetMessagesByKind().Add(MessageLevel.CurrentUser, StringDecoder.Lookup(-222779180));
 
         //Locals strings to display to the user
-        setLogMethodCollection(new Dictionary<string, MessageInfo>());
+        setMessagesByKey(new Dictionary<string, MessageInfo>());
         // The keys here must be the same strings used in GetMessagesByKind so the two dictionaries
         // can be mapped both ways.
         GetMessagesByKey().Add(StringDecoder.Lookup(-222779171), new MessageInfo(MessageLevel.LocalMachine, StringDecoder.Lookup(-222779093)));
         GetMessagesByKey().Add(StringDecoder.Lookup(-222779180), new MessageInfo(MessageLevel.CurrentUser, StringDecoder.Lookup(-222779084)));
 
         //Default key
-        defineDefaultTxtMethodCollectionSource(StringDecoder.Lookup(-222779171));
+        setDefaultKey(StringDecoder.Lookup(-222779171));
     }
     #endregion
     #region Public Static methods
@@ -55,7 +55,7 @@ public sealed partial class MessageCatalog
     /// <returns>Dictionary of texts by kind</returns>
     public static IDictionary<MessageLevel, string> GetMessagesByKind()
     {
-        return mNumCmbLogMethodCollectionSource;
+        return mMessagesByKind;
     }
 
     /// <summary>
@@ -64,7 +64,7 @@ public sealed partial class MessageCatalog
     /// <returns>Dictionary of descriptors by text</returns>
     public static IDictionary<string, MessageInfo> GetMessagesByKey()
     {
-        return MessageCatalog.mLogMethodCollection;
+        return MessageCatalog.mMessagesByKey;
 
     }
 
@@ -74,22 +74,22 @@ public sealed partial class MessageCatalog
     /// <returns>Default key</returns>
     public static string GetDefaultKey()
     {
-        return MessageCatalog.mPageCmbLogMethodCollectionSourceDefaut;
+        return MessageCatalog.mDefaultKey;
     }
     #endregion
     #region Private static methods
-    private static void defineDefaultTxtMethodCollectionSource(string pageCmbLogMethodCollectionSourceDefaut)
+    private static void setDefaultKey(string defaultKey)
     {
-        MessageCatalog.mPageCmbLogMethodCollectionSourceDefaut = pageCmbLogMethodCollectionSourceDefaut;
+        MessageCatalog.mDefaultKey = defaultKey;
     }
-    private static void setNumCmbLogMethodCollectionSource(IDictionary<MessageLevel, string> numCmbLogMethodCollectionSource)
+    private static void setMessagesByKind(IDictionary<MessageLevel, string> messagesByKind)
     {
-        MessageCatalog.mNumCmbLogMethodCollectionSource = numCmbLogMethodCollectionSource;
+        MessageCatalog.mMessagesByKind = messagesByKind;
     }
 
-    private static void setLogMethodCollection(IDictionary<string, MessageInfo> logMethodCollection)
+    private static void setMessagesByKey(IDictionary<string, MessageInfo> messagesByKey)
     {
-        MessageCatalog.mLogMethodCollection = logMethodCollection;
+        MessageCatalog.mMessagesByKey = messagesByKey;
     }
     #endregion
     #region Inner class

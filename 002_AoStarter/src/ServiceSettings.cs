@@ -30,32 +30,32 @@ public sealed class ServiceSettings
     /// <summary>
     /// Where the automatic start is registered
     /// </summary>
-    private AutoStartRegistry.AutoStartMode mMethod;
+    private AutoStartRegistry.AutoStartMode mMode;
 
     /// <summary>
     /// Start delay
     /// </summary>
-    private uint mCoupleUserProject;
+    private uint mStartDelay;
 
     /// <summary>
     /// Stop delay
     /// </summary>
-    private uint mTimeout;
+    private uint mStopDelay;
 
     /// <summary>
     /// Retry count
     /// </summary>
-    private uint mHeartbeatFrequency;
+    private uint mRetryCount;
 
     /// <summary>
     /// Timeout
     /// </summary>
-    private uint mHeartbeatTspan;
+    private uint mTimeout;
 
     /// <summary>
     /// Label of the settings
     /// </summary>
-    private string mSERVICENAME;
+    private string mLabel;
 
     #endregion
 
@@ -186,16 +186,16 @@ public sealed class ServiceSettings
     /// <returns>Where the automatic start is registered</returns>
     public AutoStartRegistry.AutoStartMode GetMode()
     {
-        return this.mMethod;
+        return this.mMode;
     }
 
     /// <summary>
     /// Defines where the automatic start is registered
     /// </summary>
-    /// <param name="method">Where the automatic start is registered</param>
-    public void SetMode(AutoStartRegistry.AutoStartMode method)
+    /// <param name="mode">Where the automatic start is registered</param>
+    public void SetMode(AutoStartRegistry.AutoStartMode mode)
     {
-        this.mMethod = method;
+        this.mMode = mode;
     }
 
     /// <summary>
@@ -204,16 +204,16 @@ public sealed class ServiceSettings
     /// <returns>Start delay</returns>
     public uint GetStartDelay()
     {
-        return this.mCoupleUserProject;
+        return this.mStartDelay;
     }
 
     /// <summary>
     /// Defines the start delay
     /// </summary>
-    /// <param name="coupleUserProject">Start delay</param>
-    public void SetStartDelay(uint coupleUserProject)
+    /// <param name="startDelay">Start delay</param>
+    public void SetStartDelay(uint startDelay)
     {
-        this.mCoupleUserProject = coupleUserProject;
+        this.mStartDelay = startDelay;
     }
 
     /// <summary>
@@ -222,16 +222,16 @@ public sealed class ServiceSettings
     /// <returns>Stop delay</returns>
     public uint GetStopDelay()
     {
-        return this.mTimeout;
+        return this.mStopDelay;
     }
 
     /// <summary>
     /// Defines the stop delay
     /// </summary>
-    /// <param name="timeout">Stop delay</param>
-    public void SetStopDelay(uint timeout)
+    /// <param name="stopDelay">Stop delay</param>
+    public void SetStopDelay(uint stopDelay)
     {
-        this.mTimeout = timeout;
+        this.mStopDelay = stopDelay;
     }
 
     /// <summary>
@@ -240,16 +240,16 @@ public sealed class ServiceSettings
     /// <returns>Retry count</returns>
     public uint GetRetryCount()
     {
-        return this.mHeartbeatFrequency;
+        return this.mRetryCount;
     }
 
     /// <summary>
     /// Defines the retry count
     /// </summary>
-    /// <param name="heartbeatFrequency">Retry count</param>
-    public void SetRetryCount(uint heartbeatFrequency)
+    /// <param name="retryCount">Retry count</param>
+    public void SetRetryCount(uint retryCount)
     {
-        this.mHeartbeatFrequency = heartbeatFrequency;
+        this.mRetryCount = retryCount;
     }
 
     /// <summary>
@@ -258,16 +258,16 @@ public sealed class ServiceSettings
     /// <returns>Timeout</returns>
     public uint GetTimeout()
     {
-        return this.mHeartbeatTspan;
+        return this.mTimeout;
     }
 
     /// <summary>
     /// Defines the timeout
     /// </summary>
-    /// <param name="heartbeatTspan">Timeout</param>
-    public void SetTimeout(uint heartbeatTspan)
+    /// <param name="timeout">Timeout</param>
+    public void SetTimeout(uint timeout)
     {
-        this.mHeartbeatTspan = heartbeatTspan;
+        this.mTimeout = timeout;
     }
 
     /// <summary>
@@ -276,16 +276,16 @@ public sealed class ServiceSettings
     /// <returns>Label of the settings</returns>
     public string GetLabel()
     {
-        return this.mSERVICENAME;
+        return this.mLabel;
     }
 
     /// <summary>
     /// Defines the label of the settings
     /// </summary>
-    /// <param name="servicename">Label of the settings</param>
-    public void SetLabel(string servicename)
+    /// <param name="label">Label of the settings</param>
+    public void SetLabel(string label)
     {
-        this.mSERVICENAME = servicename;
+        this.mLabel = label;
     }
 
 
@@ -332,14 +332,13 @@ public sealed class ServiceSettings
     {
         // Items are compared by identifier only, so a name difference alone does not make the
         // settings differ; the label is not compared.
-        bool same = this.GetDefaultItem().GetId() == other.GetDefaultItem().GetId()
+        return this.GetDefaultItem().GetId() == other.GetDefaultItem().GetId()
             && this.GetSecondaryDefaultItem().GetId() == other.GetSecondaryDefaultItem().GetId()
             && this.GetMode() == other.GetMode()
             && this.GetStartDelay() == other.GetStartDelay()
             && this.GetTimeout() == other.GetTimeout()
             && this.GetStopDelay() == other.GetStopDelay()
             && this.GetRetryCount() == other.GetRetryCount();
-        return same;
     }
 
     #endregion

@@ -51,7 +51,7 @@ public sealed partial class StationSession
     /// <summary>
     /// Project’s identifier activated
     /// </summary>
-    private Guid mInitialProjGuid;
+    private Guid mActiveProjGuid;
 
     /// <summary>
     /// Interface to manage the journal of the activated project
@@ -128,7 +128,7 @@ public sealed partial class StationSession
             // A partial open releases whatever was already obtained, so a failed Open leaves the
             // session closed and can be retried.
             unsetInstancesOfObjects();
-            throw new AppException(AppException.sq, false, error, new string[0]);
+            throw new AppException(AppException.SessionOpenError, false, error, new string[0]);
         }
     }
 
@@ -146,7 +146,7 @@ public sealed partial class StationSession
             if (this.mTopDom != null && this.mStdoms != null)
             {
                 IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
-                extractedNameFromPacketOfProjects(listOfinfoProjDefFile, objPacketProject);
+                extractAllProjects(listOfinfoProjDefFile, objPacketProject);
             }
         }
         catch (Exception exception)
@@ -157,10 +157,10 @@ public sealed partial class StationSession
     }
 
     /// <summary>
-    /// Gets the list of the projects of the station with their identifiers
+    /// Gets the list of the projects of the station that offer the clock project interface
     /// </summary>
-    /// <returns>List of the projects with their identifiers</returns>
-    public IList<DomainItem> GetDomainEntries()
+    /// <returns>List of the clock projects</returns>
+    public IList<DomainItem> GetClockDomains()
     {
         var listOfinfoProjDefFile = new List<DomainItem>();
         try
@@ -168,7 +168,7 @@ public sealed partial class StationSession
             if (this.mTopDom != null && this.mStdoms != null)
             {
                 IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
-                extractedFromPacketOfProjects(listOfinfoProjDefFile, objPacketProject);
+                extractClockProjects(listOfinfoProjDefFile, objPacketProject);
             }
         }
         catch (Exception exception)
@@ -183,10 +183,10 @@ public sealed partial class StationSession
     /// </summary>
     /// <param name="listOfinfoProjDefFile">List of projects</param>
     /// <param name="objPacketProject">Package of projects</param>
-    private static void extractedFromPacketOfProjects(List<DomainItem> listOfinfoProjDefFile,
+    private static void extractClockProjects(List<DomainItem> listOfinfoProjDefFile,
         IEsfAPacket objPacketProject)
     {
-        int packetSize;
+        int index;
         IEsfADomInfo objDomInfo;
         int nbProject;
         ESFCCLOCKOBJECTSLib.IEsfAClockProjectInfo objClockProjInfo;
@@ -194,10 +194,10 @@ public sealed partial class StationSession
 
         Guid myiid = typeof(IEsfADomInfo).GUID;
         nbProject = objPacketProject.EsfGetCount();
-        for (packetSize = 0; packetSize < nbProject; packetSize++)
+        for (index = 0; index < nbProject; index++)
         {
             objDomInfo =
-                objPacketProject.EsfGetAt(packetSize, ref myiid) as IEsfADomInfo;
+                objPacketProject.EsfGetAt(index, ref myiid) as IEsfADomInfo;
             if (objDomInfo != null)
             {
                 // Only projects that also expose the clock project interface are kept; other
@@ -219,14 +219,14 @@ public sealed partial class StationSession
     /// </summary>
     /// <param name="listOfinfoProjDefFile">List of projects</param>
     /// <param name="objPacketProject">Package of projects</param>
-    private static void extractedNameFromPacketOfProjects(List<DomainItem> listOfinfoProjDefFile,
+    private static void extractAllProjects(List<DomainItem> listOfinfoProjDefFile,
         IEsfAPacket objPacketProject)
     {
         Guid myiid = typeof(IEsfADomInfo).GUID;
         int nbProject = objPacketProject.EsfGetCount();
-        for (int packetSize = 0; packetSize < nbProject; packetSize++)
+        for (int index = 0; index < nbProject; index++)
         {
-            IEsfADomInfo objDomInfo = objPacketProject.EsfGetAt(packetSize, ref myiid) as IEsfADomInfo;
+            IEsfADomInfo objDomInfo = objPacketProject.EsfGetAt(index, ref myiid) as IEsfADomInfo;
             if (objDomInfo != null)
             {
                 listOfinfoProjDefFile.Add(new DomainItem(objDomInfo.EsfGetName(), objDomInfo.EsfGetID()));
@@ -248,20 +248,20 @@ public sealed partial class StationSession
             // the user identifier is empty.
             if (this.mTopDom != null && this.mStdoms != null)
             {
-                IEsfADomCtlr infolocalDomLetter = getDomCrtlByGuidProj(guidProj);
-                if (infolocalDomLetter != null)
+                IEsfADomCtlr domCtlr = getDomCtlrByGuidProj(guidProj);
+                if (domCtlr != null)
                 {
-                    projPath = extractedFolderName(this.GetUserId(), infolocalDomLetter);
+                    projPath = extractedFolderName(this.GetUserId(), domCtlr);
                     // The controller obtained for the lookup is released here because it is not
                     // kept.
-                    unsetInstanceOfCom(infolocalDomLetter);
+                    unsetInstanceOfCom(domCtlr);
                 }
             }
         }
-        catch (Exception exeception)
+        catch (Exception exception)
         {
             log.Error(StringDecoder.Lookup(-222779814) + guidProj.ToString(),
-                exeception);
+                exception);
         }
         return projPath;
     }
@@ -270,12 +270,12 @@ public sealed partial class StationSession
     /// Extract the folder where are project file
     /// </summary>
     /// <param name="guidOwnerId">User's identifier</param>
-    /// <param name="infolocalDomLetter">Controller of the project</param>
+    /// <param name="domCtlr">Controller of the project</param>
     /// <returns>Folder of the project</returns>
-    private string extractedFolderName(Guid guidOwnerId, IEsfADomCtlr infolocalDomLetter)
+    private string extractedFolderName(Guid guidOwnerId, IEsfADomCtlr domCtlr)
     {
         string projPath = string.Empty;
-        IEsfADomSvcInfo infolocalDomSvcInfo = returnsTheDomSvcInfo(guidOwnerId, infolocalDomLetter);
+        IEsfADomSvcInfo infolocalDomSvcInfo = returnsTheDomSvcInfo(guidOwnerId, domCtlr);
         if (infolocalDomSvcInfo != null)
         {
             projPath = infolocalDomSvcInfo.EsfGetDomPath();
@@ -286,9 +286,9 @@ public sealed partial class StationSession
     /// Provide information about the services of the project
     /// </summary>
     /// <param name="guidOwnerId">User's identifier</param>
-    /// <param name="infolocalDomLetter">Controller of the project</param>
+    /// <param name="domCtlr">Controller of the project</param>
     /// <returns>IEsfADomSvcInfo</returns>
-    private IEsfADomSvcInfo returnsTheDomSvcInfo(Guid guidOwnerId, IEsfADomCtlr infolocalDomLetter)
+    private IEsfADomSvcInfo returnsTheDomSvcInfo(Guid guidOwnerId, IEsfADomCtlr domCtlr)
     {
         IEsfADomSvcInfo infolocalDomSvcInfo = null;
         // An empty user identifier means the session is not open, so the service is not queried.
@@ -296,7 +296,7 @@ public sealed partial class StationSession
         {
             Guid idDomSvcInfo = typeof(IEsfADomSvcInfo).GUID;
             infolocalDomSvcInfo =
-                infolocalDomLetter.EsfQueryService(guidOwnerId, ref idDomSvcInfo) as IEsfADomSvcInfo;
+                domCtlr.EsfQueryService(guidOwnerId, ref idDomSvcInfo) as IEsfADomSvcInfo;
         }
         return infolocalDomSvcInfo;
     }
@@ -306,9 +306,8 @@ public sealed partial class StationSession
     /// </summary>
     private void instanciateLocalUser()
     {
-        // The interop class is created directly; a cast failure would throw rather than give null.
-        EsfCStationUser stationUser = new EsfCStationUserClass();
-        mTopDom = (IEsfAUser)stationUser;
+        // The interop class is created directly, so a failure throws rather than gives null.
+        mTopDom = new EsfCStationUserClass();
         if (this.mTopDom == null)
         {
             throw new Exception(StringDecoder.Lookup(-222779765));
@@ -401,7 +400,7 @@ public sealed partial class StationSession
         }
         catch (Exception error)
         {
-            throw new AppException(AppException.sr, false, error, new string[0]);
+            throw new AppException(AppException.SessionCloseError, false, error, new string[0]);
         }
     }
 
@@ -453,14 +452,14 @@ public sealed partial class StationSession
             // A closed session returns null instead of throwing.
             if (this.mStatus)
             {
-                IEsfADomCtlr localDomCtrlPrj = getDomCrtlByGuidProj(guidPrjCtlr);
+                IEsfADomCtlr localDomCtrlPrj = getDomCtlrByGuidProj(guidPrjCtlr);
                 localLogProj = getLogProjCtlByGuidDomCrlPrj(localDomCtrlPrj, guidPrjCtlr);
             }
             return localLogProj;
         }
         catch (Exception error)
         {
-            throw new AppException(AppException.ss, false, error, new string[0]);
+            throw new AppException(AppException.ControllerError, false, error, new string[0]);
         }
     }
 
@@ -469,7 +468,7 @@ public sealed partial class StationSession
     /// </summary>
     /// <param name="guidPrjCtlr">Project’s identifier</param>
     /// <returns>IEsfADomCtlr</returns>
-    private IEsfADomCtlr getDomCrtlByGuidProj(Guid guidPrjCtlr)
+    private IEsfADomCtlr getDomCtlrByGuidProj(Guid guidPrjCtlr)
     {
         IEsfADomCtlr localDomCtrlPrj = null;
         if (this.mStdoms != null)
@@ -501,7 +500,7 @@ public sealed partial class StationSession
                 // A controller without the logging interface is released before the error so its
                 // reference does not leak.
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(localDomCtlrPrj);
-                throw new AppException(AppException.sv, false, new string[0]);
+                throw new AppException(AppException.NoLogControllerError, false, new string[0]);
             }
         }
         else
@@ -521,7 +520,7 @@ public sealed partial class StationSession
         {
             // Activating the project that is already active does nothing; only one activated
             // project is tracked at a time.
-            if (this.mInitialProjGuid != guidIdCtlrLog)
+            if (this.mActiveProjGuid != guidIdCtlrLog)
             {
                 if (this.mStdoms != null)
                 {
@@ -537,14 +536,14 @@ public sealed partial class StationSession
                         }
                         // The identifier is recorded only after a successful activation, so a
                         // failure allows another attempt.
-                        mInitialProjGuid = guidIdCtlrLog;
+                        mActiveProjGuid = guidIdCtlrLog;
                     }
                 }
             }
         }
         catch (Exception error)
         {
-            throw new AppException(AppException.st, false, error, new string[0]);
+            throw new AppException(AppException.ActivateError, false, error, new string[0]);
         }
     }
 
@@ -558,7 +557,7 @@ public sealed partial class StationSession
         {
             // Only the project activated through this session can be deactivated; other
             // identifiers are ignored.
-            if (this.mInitialProjGuid == guidIdCtlrLog)
+            if (this.mActiveProjGuid == guidIdCtlrLog)
             {
                 if (this.mStdoms != null)
                 {
@@ -571,13 +570,13 @@ public sealed partial class StationSession
                     }
                     // Resetting to the empty identifier lets the same project be activated again
                     // later.
-                    mInitialProjGuid = Guid.Empty;
+                    mActiveProjGuid = Guid.Empty;
                 }
             }
         }
         catch (Exception error)
         {
-            throw new AppException(AppException.su, false, error, new string[0]);
+            throw new AppException(AppException.DeactivateError, false, error, new string[0]);
         }
     }
     #endregion

@@ -16,9 +16,9 @@ namespace ESFCSTATIONLib
 		{
 			// Connection point and sink list stay null until Init runs.
 			IConnectionPoint pCP = null;
-			Guid g = new Guid(new byte[] { 0x97, 0x56, 0x84, 0x7d, 0x66, 0x29, 0xe5, 0x45, 0x85, 0x07, 0x48, 0xb2, 0x6d, 0x90, 0x94, 0xf3 });
-			m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-			m_ConnectionPoint = (IConnectionPoint)pCP;
+			Guid eventsIid = new Guid(new byte[] { 0x97, 0x56, 0x84, 0x7d, 0x66, 0x29, 0xe5, 0x45, 0x85, 0x07, 0x48, 0xb2, 0x6d, 0x90, 0x94, 0xf3 });
+			m_ConnectionPointContainer.FindConnectionPoint(ref eventsIid, out pCP);
+			m_ConnectionPoint = pCP;
 			m_aEventSinkHelpers = new ArrayList();
 		}
 

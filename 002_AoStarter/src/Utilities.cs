@@ -23,18 +23,18 @@ public sealed class CountdownTimer
     private DateTime startDateTime;
 
     private CountdownHandler procedure;
-    private static CountdownHandler defaultProcedure1;
-    private static CountdownHandler defaultProcedure2 = null;
+    private static CountdownHandler noOpProcedure;
+    private static CountdownHandler stoppedProcedure = null;
 
     public CountdownTimer()
     {
-        if (defaultProcedure1 == null)
+        if (noOpProcedure == null)
         {
-            defaultProcedure1 = doNoting;
+            noOpProcedure = doNothing;
         }
             
         // procedure always starts as a no-op delegate, so OnTick never invokes null.
-        procedure = defaultProcedure1;
+        procedure = noOpProcedure;
         interval = 0;
     }
 
@@ -42,47 +42,47 @@ public sealed class CountdownTimer
 
     public void AddHandler(CountdownHandler f)
     {
-        var o = procedure;
+        var seen = procedure;
         CountdownHandler current;
 
         // Lock-free update that retries if another thread replaced procedure between the read and
         // the swap. Delegates are immutable, so each pass publishes a new combined one.
         do
         {
-            current = o;
-            var lhs = (CountdownHandler)Delegate.Combine(current, f);
-            o = Interlocked.CompareExchange(ref procedure, lhs, current);
+            current = seen;
+            var updated = (CountdownHandler)Delegate.Combine(current, f);
+            seen = Interlocked.CompareExchange(ref procedure, updated, current);
         }
-        while ((object)o != (object)current);
+        while ((object)seen != (object)current);
     }
 	
     public void RemoveHandler(CountdownHandler f)
     {
-        var o = procedure;
+        var seen = procedure;
         CountdownHandler current;
 
         do
         {
-            current = o;
-            var lhs = (CountdownHandler)Delegate.Remove(current, f);
-            o = Interlocked.CompareExchange(ref procedure, lhs, current);
+            current = seen;
+            var updated = (CountdownHandler)Delegate.Remove(current, f);
+            seen = Interlocked.CompareExchange(ref procedure, updated, current);
         }
-        while ((object)o != (object)current);
+        while ((object)seen != (object)current);
     }
 
-    protected void OnTick(int param) {
-        procedure(this, param);
+    protected void OnTick(int remaining) {
+        procedure(this, remaining);
     }
 	
-    public void Start(int timer)
+    public void Start(int seconds)
     {
-        log.Info("icss.spin.run: Run " + timer + " sec.");
+        log.Info("icss.spin.run: Run " + seconds + " sec.");
 
         lock (syncObj)
         {
             // A second Start while running is ignored, including its new interval.
             if (!isRun) {
-                interval = timer;
+                interval = seconds;
                 thrd = new Thread(thEntryPoint);
                 thrd.Name = "Spinning";
                 isRun = true;
@@ -106,13 +106,13 @@ public sealed class CountdownTimer
 
             thrd.Join();
             thrd = null;
-            if (defaultProcedure2 == null)
+            if (stoppedProcedure == null)
             {
-                defaultProcedure2 = cleanProc;
+                stoppedProcedure = cleanProc;
             }
             // All added handlers are dropped after Stop and must be added again before the next
             // Start.
-            procedure = defaultProcedure2;
+            procedure = stoppedProcedure;
 
             return;
         }
@@ -124,7 +124,7 @@ public sealed class CountdownTimer
 // Record that a timer operation occurred
         startDateTime = DateTime.Now;
 // start time since thread start in seconds
-        int gctime = 0;
+        int lastElapsed = 0;
         
         Monitor.Enter(syncObj);
 
@@ -134,19 +134,19 @@ public sealed class CountdownTimer
             Monitor.Exit(syncObj);
 
             // Seconds elapsed, rounded to the nearest whole second.
-            int ctime = Convert.ToInt32((DateTime.Now - startDateTime).TotalSeconds);
+            int elapsed = Convert.ToInt32((DateTime.Now - startDateTime).TotalSeconds);
 
             // A tick fires only when the rounded second has advanced. With interval 10, handlers
             // get 7 at 3 s elapsed and keep getting 0 once 10 s has passed.
-            if (ctime - gctime >= 1) {
-                int t = interval - ctime;
-                if (t <= 0) {
-                    t = 0;
+            if (elapsed - lastElapsed >= 1) {
+                int remaining = interval - elapsed;
+                if (remaining <= 0) {
+                    remaining = 0;
                 }
-                OnTick(t);
+                OnTick(remaining);
             }
            
-            gctime = ctime;
+            lastElapsed = elapsed;
 // Pass a half of second
             Thread.Sleep(500);
             
@@ -158,7 +158,7 @@ public sealed class CountdownTimer
         log.Info("icss.spin.run: end");
     }
 	
-    private static void doNoting(Object sender, int n)
+    private static void doNothing(Object sender, int n)
     {
 
     }
@@ -185,7 +185,7 @@ public sealed class TimeoutGuard : IDisposable
     /// <param name="timeout">time for waiting mutex lock. If not greater than zero wait for ever</param>
     public TimeoutGuard(int timeout)
     {
-        GetMutly();
+        CreateMutex();
         try
         {
             // A zero or negative timeout waits without limit.
@@ -213,13 +213,13 @@ public sealed class TimeoutGuard : IDisposable
         }
     }
 
-    private void GetMutly()
+    private void CreateMutex()
     {
         // Requires a GuidAttribute on the executing assembly; without one GetValue(0) throws.
-        string eq = ((GuidAttribute)System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(GuidAttribute), false).GetValue(0)).Value.ToString();
+        string assemblyGuid = ((GuidAttribute)System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(GuidAttribute), false).GetValue(0)).Value.ToString();
 
 // Нет необходимости выбирать GUID только для текущей сессии.
-        string mutexName = string.Format("Global\\{{{0}}}", eq);
+        string mutexName = string.Format("Global\\{{{0}}}", assemblyGuid);
         
         // The Global prefix makes the name visible across all sessions, so only one instance runs
         // per machine. The doubled braces yield literal braces around the GUID.
@@ -284,7 +284,7 @@ public sealed class ConfigReader
             XDocument document = XDocument.Load(reader);
             catalogFileStream.Close();
 
-            _analyzeCatalogFileaData(document, files);
+            readCatalog(document, files);
         }
         catch (System.IO.FileNotFoundException fne)
         {
@@ -302,20 +302,19 @@ public sealed class ConfigReader
         return files;
     }
 	
-    static private void _analyzeCatalogFileaData(XDocument document, IList<GuidPair> files)
+    static private void readCatalog(XDocument document, IList<GuidPair> files)
     {
-        var ctlg = document.Element("catalog");
-        if (ctlg != null)
+        var catalog = document.Element("catalog");
+        if (catalog != null)
         {
-            var cfg_cmd = ctlg.Element("cfg");
-            if (cfg_cmd != null)
+            var cfg = catalog.Element("cfg");
+            if (cfg != null)
             {
                 // Every sh element under catalog/cfg is read in document order, and duplicates are
                 // kept.
-                var opssh_cmd = cfg_cmd.Elements("sh");
-                foreach (var el in opssh_cmd)
+                foreach (var el in cfg.Elements("sh"))
                 {
-                    _analyzeAoHForFileaData(el, files);
+                    readFolderPair(el, files);
                 }
             }
             else
@@ -330,28 +329,28 @@ public sealed class ConfigReader
         }
     }
 	
-    static private void _analyzeAoHForFileaData(XElement sh_el, IList<GuidPair> files)
+    static private void readFolderPair(XElement shElement, IList<GuidPair> files)
     {
-        string localFolderUid;
-        XAttribute A0 = sh_el.Attribute("parentFolder");
-        XAttribute A1 = sh_el.Attribute("remoteFolder");
+        string parentFolderUid;
+        XAttribute parentAttribute = shElement.Attribute("parentFolder");
+        XAttribute remoteAttribute = shElement.Attribute("remoteFolder");
         // Elements missing either attribute, or with an empty value, are skipped without logging.
-        if (A0 != null && A1 != null)
+        if (parentAttribute != null && remoteAttribute != null)
         {
 
-            localFolderUid = A0.Value;
-            string remoteFolderUidTmp = A1.Value;
-            if (!string.IsNullOrEmpty(localFolderUid) && !string.IsNullOrEmpty(remoteFolderUidTmp))
+            parentFolderUid = parentAttribute.Value;
+            string remoteFolderUid = remoteAttribute.Value;
+            if (!string.IsNullOrEmpty(parentFolderUid) && !string.IsNullOrEmpty(remoteFolderUid))
             {
                 try
                 {
-                    Guid parentFolder = new Guid(localFolderUid);
-                    Guid remoteFolder = new Guid(remoteFolderUidTmp);
+                    Guid parentFolder = new Guid(parentFolderUid);
+                    Guid remoteFolder = new Guid(remoteFolderUid);
                     files.Add(new GuidPair(parentFolder, remoteFolder));
                 }
                 catch (Exception ex)
                 {
-                    log.Error("icss.core.sysutils: bad folder identifiers " + localFolderUid + " and " + A1, ex);
+                    log.Error("icss.core.sysutils: bad folder identifiers " + parentFolderUid + " and " + remoteAttribute, ex);
                 }
             }
         }
