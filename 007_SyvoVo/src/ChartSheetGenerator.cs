@@ -20,10 +20,10 @@ internal sealed class ChartSheetGenerator : SheetGeneratorBase
     /// <summary>
     /// Ctor
     /// </summary>
-    /// <param name="symbolSize">used symbol size</param>
+    /// <param name="sheetIndex">Index of the sheet template to use.</param>
     /// <param name="documentBuilder">builder that supplies settings, project and converter result</param>
-    public ChartSheetGenerator(int symbolSize, SheetDocumentBuilder documentBuilder)
-        : base(symbolSize, documentBuilder)
+    public ChartSheetGenerator(int sheetIndex, SheetDocumentBuilder documentBuilder)
+        : base(sheetIndex, documentBuilder)
     {
     }
 

@@ -17,9 +17,9 @@ internal sealed class ControlModeSwitchFormatter : BaseTemplateRenderer
     }
 
     private static readonly ILog log = LogManager.GetLogger(typeof (ControlModeSwitchFormatter));
-    public override String ToString(Object p1, String p2, CultureInfo p3)
+    public override String ToString(Object pValue, String pFormatString, CultureInfo pCulture)
     {
-        var _celem = (EldalorDocControlModeSwitchOver) p1;
+        var _celem = (EldalorDocControlModeSwitchOver) pValue;
 
         // Elements on the central site render as tiles without the top-level flag; all others
         // reset to the constructor's wrapper strings, since a previous call may have left tile
@@ -66,7 +66,7 @@ internal sealed class ControlModeSwitchFormatter : BaseTemplateRenderer
         string iconThree = templateStore.RenderText(StringResources.GetString(47997681));
 
         // Return html code
-        return RenderWith(p1, p2, p3, new object[]
+        return RenderWith(pValue, pFormatString, pCulture, new object[]
         {
             StringResources.GetString(47997648), textZero,
             StringResources.GetString(47997602), textOne,

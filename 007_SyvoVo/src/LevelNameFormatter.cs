@@ -14,15 +14,15 @@ internal sealed class LevelNameFormatter : RendererBase
     }
 
     private static readonly ILog log = LogManager.GetLogger(typeof (LevelNameFormatter));
-    public override String ToString(Object p1, String p2, CultureInfo p3)
+    public override String ToString(Object pValue, String pFormatString, CultureInfo pCulture)
     {
         // Any element other than a EldalorDocLevel throws an InvalidCastException here.
-        var _level = (EldalorDocLevel) p1;
+        var _level = (EldalorDocLevel) pValue;
 
         // The level counter is set before rendering so the attribute renderer sees this level's
         // position.
         SetRenderState(context.GetLevelCounter());
-        string strResult = RenderAttribute(p1, p2, context.GetLabel(_level), _level.Name, context.GetSheetName(_level));
+        string strResult = RenderAttribute(pValue, pFormatString, context.GetLabel(_level), _level.Name, context.GetSheetName(_level));
 
         return strResult;
     }

@@ -20,8 +20,8 @@ internal sealed class MappingSheetGenerator : SheetGeneratorBase
     private static readonly ILog log = LogManager.GetLogger(typeof(MappingSheetGenerator));
 
     #endregion
-    public MappingSheetGenerator(int symbolSize, SheetDocumentBuilder documentBuilder)
-        : base(symbolSize, documentBuilder)
+    public MappingSheetGenerator(int sheetIndex, SheetDocumentBuilder documentBuilder)
+        : base(sheetIndex, documentBuilder)
     {
     }
 

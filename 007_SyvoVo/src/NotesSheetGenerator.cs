@@ -20,10 +20,10 @@ sealed class NotesSheetGenerator : SheetGeneratorBase
     /// <summary>
     /// Constructor.
     /// </summary>
-    /// <param name="itemsCount">number of items to process</param>
+    /// <param name="sheetIndex">index of the sheet template to use</param>
     /// <param name="context">document builder context</param>
-    public NotesSheetGenerator(int itemsCount, SheetDocumentBuilder context)
-        : base(itemsCount, context)
+    public NotesSheetGenerator(int sheetIndex, SheetDocumentBuilder context)
+        : base(sheetIndex, context)
     {
     }
 

@@ -24,10 +24,10 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
     /// <summary>
     /// Initialisiert eine neue Instanz der OverviewSheetGenerator-Klasse.
     /// </summary>
-    /// <param name="maxLevel">Level der letzten DocNode, welcher generiert wird. Beginnt bei 0.</param>
+    /// <param name="sheetIndex">Index der zu verwendenden Blattvorlage.</param>
     /// <param name="builder">Der Dokumentkontext.</param>
-    public OverviewSheetGenerator(int maxLevel, SheetDocumentBuilder builder)
-        : base(maxLevel, builder)
+    public OverviewSheetGenerator(int sheetIndex, SheetDocumentBuilder builder)
+        : base(sheetIndex, builder)
     {
     }
 

@@ -24,14 +24,14 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
     /// argParts[0] picks the output: a quicklink render or a link label. If it matches neither
     /// prefix, an empty string is returned.
     /// </summary>
-    public override string ToString(object p1, string p2, CultureInfo p3)
+    public override string ToString(object pValue, string pFormatString, CultureInfo pCulture)
     {
-        ParseArgs(p2);
+        ParseArgs(pFormatString);
         // The element's Name is escaped in place; a second render of the same element escapes it
         // again.
-        var _celem = p1 as EldalorDocQuickLink;
+        var _celem = pValue as EldalorDocQuickLink;
         _celem.Name = EscapeXml(_celem.Name);
-        string _pageId = context.GetLabel(p1);
+        string _pageId = context.GetLabel(pValue);
         string _strResult = string.Empty;
         // Only the first argument part is checked, by prefix.
         if (argParts[0].StartsWith(StringResources.GetString(47994498)))
@@ -159,14 +159,14 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
         }
         return _html;
     }
-    private string renderRestSlotQuicklink(int p1)
+    private string renderRestSlotQuicklink(int pSlotIndex)
     {
         // Filler slots reuse the plain left template, with a generated id in place of a page id.
         StringTemplate _handlebar = templateStore.GetTemplateByName(StringResources.GetString(47998983));
         string _html = string.Empty;
         if (_handlebar != null)
         {
-            _handlebar.Add(StringResources.GetString(47988738), string.Concat(StringResources.GetString(47991449), p1));
+            _handlebar.Add(StringResources.GetString(47988738), string.Concat(StringResources.GetString(47991449), pSlotIndex));
             _html = _handlebar.Render();
         }
         return _html;
@@ -224,9 +224,9 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
         {
             // The type lookup table is built lazily once and shared in a static field. The build
             // is not synchronized between threads.
-            if (NameIndex2.Indexes == null)
+            if (QuickLinkTypeIndex.Indexes == null)
             {
-                NameIndex2.Indexes = new Dictionary<string, int>(7)
+                QuickLinkTypeIndex.Indexes = new Dictionary<string, int>(7)
                 {
                     {StringResources.GetString(47990122), 0},
                     {StringResources.GetString(47998791), 1},
@@ -238,7 +238,7 @@ internal sealed class QuickLinkFormatter : BaseTemplateRenderer
                 };
             }
             int num;
-            if (NameIndex2.Indexes.TryGetValue(type, out num))
+            if (QuickLinkTypeIndex.Indexes.TryGetValue(type, out num))
             {
                 switch (num)
                 {

@@ -55,8 +55,8 @@ internal sealed class SheetDocumentBuilder
 	private IDictionary<object, string> m_OutputFileDict = new Dictionary<object, string>();
 	private IDictionary<object, string> m_GroupKeyDict = new Dictionary<object, string>();
 	private IDictionary<string, string> m_FunctionsDict = new Dictionary<string, string>();
-	private List<EldalorDocQuickLink> m_StoreKeyLeaves = new List<EldalorDocQuickLink>();
-	private List<EldalorDocQuickLink> m_HealthLeaves = new List<EldalorDocQuickLink>();
+	private List<EldalorDocQuickLink> m_ForcedFavouriteLinks = new List<EldalorDocQuickLink>();
+	private List<EldalorDocQuickLink> m_ForcedFunctionLinks = new List<EldalorDocQuickLink>();
 	public SheetDocumentBuilder(Settings settings)
 	{
 		this.SetSettings(settings);
@@ -274,20 +274,20 @@ internal sealed class SheetDocumentBuilder
 		this.TranslateSheetKeys(this.GetProject().TimeSwitches.Children);
 		this.TranslateSheetKeys(this.GetProject().StoreScenes.Children);
 		this.TranslateSheetKeys(this.GetProject().WeatherValues.Children);
-		foreach (EldalorDocStatusSite current in this.GetProject().StatusSites.Children)
+		foreach (EldalorDocStatusSite statusSite in this.GetProject().StatusSites.Children)
 		{
-			this.TranslateSheetKeys(current.Children);
+			this.TranslateSheetKeys(statusSite.Children);
 		}
-		foreach (EldalorDocCentralSite current2 in this.GetProject().CentralSites.Children)
+		foreach (EldalorDocCentralSite centralSite in this.GetProject().CentralSites.Children)
 		{
-			this.TranslateSheetKeys(current2.Children);
+			this.TranslateSheetKeys(centralSite.Children);
 		}
 		this.PrepareHeader();
 	}
 	/// <summary>
 	/// Builds the footers for each sheet kind. Ignored links are removed first, so they can be
 	/// neither preferred nor forced. The remaining project links are split into preferred ones and
-	/// the rest (grabH for the left side, grabF for the right). Forced links come first, then
+	/// the rest (otherLeftLinks, otherRightLinks). Forced links come first, then
 	/// preferred links, then the rest.
 	/// </summary>
 	private void ProcessQuickLinkFooters()
@@ -295,10 +295,10 @@ internal sealed class SheetDocumentBuilder
 		this.FilterIgnoredQuicklinks(this.GetProject().SheetConfiguartion.Footer.LeftQuickLinks);
 		this.FilterIgnoredQuicklinks(this.GetProject().SheetConfiguartion.Footer.CenterQuickLinks);
 		this.FilterIgnoredQuicklinks(this.GetProject().SheetConfiguartion.Footer.RightQuickLinks);
-		var grabH = new List<EldalorDocQuickLink>();
-		var leftQuicklinks = this.GrabPreferedQuicklinks(this.GetProject().SheetConfiguartion.Footer.LeftQuickLinks, grabH);
-		var grabF = new List<EldalorDocQuickLink>();
-		var rightQuickLinks = this.GrabPreferedQuicklinks(this.GetProject().SheetConfiguartion.Footer.RightQuickLinks, grabF);
+		var otherLeftLinks = new List<EldalorDocQuickLink>();
+		var leftQuicklinks = this.GrabPreferedQuicklinks(this.GetProject().SheetConfiguartion.Footer.LeftQuickLinks, otherLeftLinks);
+		var otherRightLinks = new List<EldalorDocQuickLink>();
+		var rightQuickLinks = this.GrabPreferedQuicklinks(this.GetProject().SheetConfiguartion.Footer.RightQuickLinks, otherRightLinks);
 		// Sheet kinds are passed as numbers: 0 favourites, 1 functions, 2 automatic, 3 automatic
 		// with function blocks. Each kind gets its own forced-link list, so symbols and labels can
 		// differ per footer.
@@ -329,13 +329,13 @@ internal sealed class SheetDocumentBuilder
 			// Preferred 
 			//
 			//Fav
-			this.MoveQLs(leftQuicklinksF, rightQuickLinksF, grabH, grabF, leftQuicklinks, rightQuickLinks, out leftQuicklinksF, out rightQuickLinksF);
+			this.MoveQLs(leftQuicklinksF, rightQuickLinksF, otherLeftLinks, otherRightLinks, leftQuicklinks, rightQuickLinks, out leftQuicklinksF, out rightQuickLinksF);
 			//Func
-			this.MoveQLs(leftQuicklinksLAs, rightQuickLinksTAs, grabH, grabF, leftQuicklinks, rightQuickLinks, out leftQuicklinksLAs, out rightQuickLinksTAs);
+			this.MoveQLs(leftQuicklinksLAs, rightQuickLinksTAs, otherLeftLinks, otherRightLinks, leftQuicklinks, rightQuickLinks, out leftQuicklinksLAs, out rightQuickLinksTAs);
 			//Aut
-			this.MoveQLs(leftQuicklinksMR, rightQuickLinksMR, grabH, grabF, leftQuicklinks, rightQuickLinks, out leftQuicklinksMR, out rightQuickLinksMR);
+			this.MoveQLs(leftQuicklinksMR, rightQuickLinksMR, otherLeftLinks, otherRightLinks, leftQuicklinks, rightQuickLinks, out leftQuicklinksMR, out rightQuickLinksMR);
 			//AutFbs
-			this.MoveQLs(leftQuicklinksF_Fb, rightQuickLinksF_Fb, grabH, grabF, leftQuicklinks, rightQuickLinks, out leftQuicklinksF_Fb, out rightQuickLinksF_Fb);
+			this.MoveQLs(leftQuicklinksF_Fb, rightQuickLinksF_Fb, otherLeftLinks, otherRightLinks, leftQuicklinks, rightQuickLinks, out leftQuicklinksF_Fb, out rightQuickLinksF_Fb);
 			//
 			// Fav
 			//
@@ -373,7 +373,7 @@ internal sealed class SheetDocumentBuilder
 		{
 			var leftQuicklinksF = this.PreprocessQuicklinks(this.GetOptionsSource().GetSettings().ForceQLs_Left, StringResources.GetString(47989456), 0);
 			var rightQuickLinksF = this.PreprocessQuicklinks(this.GetOptionsSource().GetSettings().ForceQLs_Right, StringResources.GetString(47989467), 0);
-			this.MoveQLs(leftQuicklinksF, rightQuickLinksF, grabH, grabF, leftQuicklinks, rightQuickLinks, out leftQuicklinksF, out rightQuickLinksF);
+			this.MoveQLs(leftQuicklinksF, rightQuickLinksF, otherLeftLinks, otherRightLinks, leftQuicklinks, rightQuickLinks, out leftQuicklinksF, out rightQuickLinksF);
 			this.AddQuicklinksToFooter(this.GetFooterOne().LeftQuickLinks, leftQuicklinksF);
 			this.AddQuicklinksToFooter(this.GetFooterOne().RightQuickLinks, rightQuickLinksF);
 			this.GetFooterOne().CenterQuickLinks.Children = this.GetProject().SheetConfiguartion.Footer.CenterQuickLinks.Children;
@@ -395,13 +395,13 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	private void TransformQuickLinks()
 	{
-		foreach (EldalorDocQuickLink current in this.m_StoreKeyLeaves)
+		foreach (EldalorDocQuickLink favouriteLink in this.m_ForcedFavouriteLinks)
 		{
-			this.m_OutputFileDict[current] = this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0);
+			this.m_OutputFileDict[favouriteLink] = this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0);
 		}
-		foreach (EldalorDocQuickLink current2 in this.m_HealthLeaves)
+		foreach (EldalorDocQuickLink functionLink in this.m_ForcedFunctionLinks)
 		{
-			this.m_OutputFileDict[current2] = this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0);
+			this.m_OutputFileDict[functionLink] = this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0);
 		}
 	}
 	/// <summary>
@@ -409,7 +409,7 @@ internal sealed class SheetDocumentBuilder
 	/// outputs refer to one combined list. That list is the right forced list when
 	/// MaxQuicklinkSlotsLeft is 0, and then the right-hand rest comes before the left-hand rest.
 	/// </summary>
-	private void MoveQLs(List<EldalorDocQuickLink> leftQuicklinksF, List<EldalorDocQuickLink> rightQuickLinksF, List<EldalorDocQuickLink> grabH, List<EldalorDocQuickLink> grabF, List<EldalorDocQuickLink> leftQuicklinks, List<EldalorDocQuickLink> rightQuickLinks, out List<EldalorDocQuickLink> leftQuicklinksF_out, out List<EldalorDocQuickLink> rightQuickLinksF_out)
+	private void MoveQLs(List<EldalorDocQuickLink> leftQuicklinksF, List<EldalorDocQuickLink> rightQuickLinksF, List<EldalorDocQuickLink> otherLeftLinks, List<EldalorDocQuickLink> otherRightLinks, List<EldalorDocQuickLink> leftQuicklinks, List<EldalorDocQuickLink> rightQuickLinks, out List<EldalorDocQuickLink> leftQuicklinksF_out, out List<EldalorDocQuickLink> rightQuickLinksF_out)
 	{
 		leftQuicklinksF_out = leftQuicklinksF;
 		rightQuickLinksF_out = rightQuickLinksF;
@@ -426,13 +426,13 @@ internal sealed class SheetDocumentBuilder
 			//Add rest
 			if (this.GetOptionsSource().GetSettings().MaxQuicklinkSlotsLeft == 0)
 			{
-				allQuicklinks.AddRange(grabF);
-				allQuicklinks.AddRange(grabH);
+				allQuicklinks.AddRange(otherRightLinks);
+				allQuicklinks.AddRange(otherLeftLinks);
 			}
 			else
 			{
-				allQuicklinks.AddRange(grabH);
-				allQuicklinks.AddRange(grabF);
+				allQuicklinks.AddRange(otherLeftLinks);
+				allQuicklinks.AddRange(otherRightLinks);
 			}
 			leftQuicklinksF_out = allQuicklinks;
 			rightQuickLinksF_out = allQuicklinks;
@@ -440,9 +440,9 @@ internal sealed class SheetDocumentBuilder
 		else
 		{
 			leftQuicklinksF.AddRange(leftQuicklinks);
-			leftQuicklinksF.AddRange(grabH);
+			leftQuicklinksF.AddRange(otherLeftLinks);
 			rightQuickLinksF.AddRange(rightQuickLinks);
-			rightQuickLinksF.AddRange(grabF);
+			rightQuickLinksF.AddRange(otherRightLinks);
 		}
 	}
 	/// <summary>
@@ -452,7 +452,7 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	private List<EldalorDocQuickLink> PreprocessQuicklinks(List<string> forceQLs, string dest, int sheet)
 	{
-		var grabbedQLs__ = new List<EldalorDocQuickLink>();
+		var forcedQuickLinks = new List<EldalorDocQuickLink>();
 		foreach (string quicklinkType in forceQLs)
 		{
 			var splitQuickLinkType = quicklinkType.Split(':');
@@ -460,13 +460,13 @@ internal sealed class SheetDocumentBuilder
 			// entry.
 			if (splitQuickLinkType.Length > 0)
 			{
-				EldalorDocQuickLink forceQuickLink__ = null;
+				EldalorDocQuickLink forcedQuickLink = null;
 				var type = splitQuickLinkType[0];
 				if (type == StringResources.GetString(47989575))
 				{
 					if (splitQuickLinkType.Length > 1)
 					{
-						forceQuickLink__ = new EldalorDocQuickLink(type, type, splitQuickLinkType[1], dest);
+						forcedQuickLink = new EldalorDocQuickLink(type, type, splitQuickLinkType[1], dest);
 					}
 				}
 				else if (type == StringResources.GetString(47989398))
@@ -476,13 +476,13 @@ internal sealed class SheetDocumentBuilder
 					{
 						continue;
 					}
-					var labedl = StringResources.GetString(47990122);
+					var label = StringResources.GetString(47990122);
 					var symbol = string.Empty;
 					switch (sheet)
 					{
 						case 0:
 							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990133));
-							labedl = StringResources.GetString(47989627);
+							label = StringResources.GetString(47989627);
 							break;
 						case 1:
 							symbol = null;
@@ -492,19 +492,19 @@ internal sealed class SheetDocumentBuilder
 							break;
 						case 3:
 							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990133));
-							labedl = StringResources.GetString(47989627);
+							label = StringResources.GetString(47989627);
 							break;
 						default:
 							break;
 					}
-					forceQuickLink__ = new EldalorDocQuickLink(labedl, labedl, dest);
-					forceQuickLink__.Symbol = symbol;
+					forcedQuickLink = new EldalorDocQuickLink(label, label, dest);
+					forcedQuickLink.Symbol = symbol;
 					// Only links on the favourites and automatic-function-block footers are
 					// collected, and only when the favourites sheet is generated.
 					// TransformQuickLinks later gives them that sheet's name.
 					if ((sheet == 0 || sheet == 3) && this.CheckIfFavAvail() && this.GetOptionsSource().GetSettings().GenerateFavSheet)
 					{
-						this.m_StoreKeyLeaves.Add(forceQuickLink__);
+						this.m_ForcedFavouriteLinks.Add(forcedQuickLink);
 					}
 				}
 				else if (type == StringResources.GetString(47990095))
@@ -514,48 +514,48 @@ internal sealed class SheetDocumentBuilder
 					{
 						continue;
 					}
-					var labelf = StringResources.GetString(47990122);
-					var symbolf = string.Empty;
+					var label = StringResources.GetString(47990122);
+					var symbol = string.Empty;
 					switch (sheet)
 					{
 						case 0:
-							symbolf = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
-							labelf = StringResources.GetString(47989627);
+							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
+							label = StringResources.GetString(47989627);
 							break;
 						case 1:
-							symbolf = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
-							labelf = StringResources.GetString(47989627);
+							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
+							label = StringResources.GetString(47989627);
 							break;
 						case 2:
-							symbolf = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
-							labelf = StringResources.GetString(47989627);
+							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990052));
+							label = StringResources.GetString(47989627);
 							break;
 						case 3:
-							symbolf = this.GetOptionsSource().RenderText(StringResources.GetString(47990076));
+							symbol = this.GetOptionsSource().RenderText(StringResources.GetString(47990076));
 							break;
 						default:
 							break;
 					}
-					forceQuickLink__ = new EldalorDocQuickLink(labelf, labelf, dest);
-					forceQuickLink__.Symbol = symbolf;
+					forcedQuickLink = new EldalorDocQuickLink(label, label, dest);
+					forcedQuickLink.Symbol = symbol;
 					// Only links on footers 0 to 2 are collected, and only when the overview sheet
 					// is generated.
 					if ((sheet == 0 || sheet == 1 || sheet == 2) && this.CheckIfFunctionsAvail() && this.GetOptionsSource().GetSettings().GenerateFuncOverviewSheet)
 					{
-						this.m_HealthLeaves.Add(forceQuickLink__);
+						this.m_ForcedFunctionLinks.Add(forcedQuickLink);
 					}
 				}
 				else
 				{
-					forceQuickLink__ = new EldalorDocQuickLink(type, type, dest);
+					forcedQuickLink = new EldalorDocQuickLink(type, type, dest);
 				}
-				if (forceQuickLink__ != null)
+				if (forcedQuickLink != null)
 				{
-					grabbedQLs__.Add(forceQuickLink__);
+					forcedQuickLinks.Add(forcedQuickLink);
 				}
 			}
 		}
-		return grabbedQLs__;
+		return forcedQuickLinks;
 	}
 	/// <summary>
 	/// False when favourites are null or empty.
@@ -640,44 +640,44 @@ internal sealed class SheetDocumentBuilder
 	private void TransformSites()
 	{
 		// iterate over all sites and build sitekeys
-		int iteratorBuil = 0;
-		int iteratorLvl = 0;
+		int iteratorBuilding = 0;
+		int iteratorLevel = 0;
 		int iteratorRoom = 0;
 		int iteratorCg = 0;
 		int iteratorCtrl = 0;
-		string label__ = string.Empty;
-		string key_1 = string.Empty;
+		string sheetName = string.Empty;
+		string label = string.Empty;
 
 		// LogWarn records an error only when the count is 0, so each of these calls is a check for
 		// an empty element.
 		this.LogWarn(ConverterError.WARNING_PROJECT_HAS_NO_BUILDINGS_ARG0_NAME, this.GetProject().Children.Count, this.GetProject().Info.Name);
-		for (iteratorBuil = 0; iteratorBuil < this.GetProject().Children.Count; iteratorBuil++)
+		for (iteratorBuilding = 0; iteratorBuilding < this.GetProject().Children.Count; iteratorBuilding++)
 		{
-			var buil = this.GetProject().Children[iteratorBuil] as EldalorDocBuilding;
-			this.PreProcessEldalorDocAttributes(buil);
-			label__ = this.BuildOutputPath(iteratorBuil + 1, 0, 0, 0, buil.Name);
-			key_1 = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuil + 1, 0, 0, 0, buil.Name);
-			this.m_OutputFileDict.Add(buil, label__);
-			this.m_DirDict.Add(buil, key_1);
-			this.LogWarn(ConverterError.WARNING_BUILDING_HAS_NO_LEVELS_ARG0_NAME, buil.Children.Count, buil.Name);
-			for (iteratorLvl = 0; iteratorLvl < buil.Children.Count; iteratorLvl++)
+			var building = this.GetProject().Children[iteratorBuilding] as EldalorDocBuilding;
+			this.PreProcessEldalorDocAttributes(building);
+			sheetName = this.BuildOutputPath(iteratorBuilding + 1, 0, 0, 0, building.Name);
+			label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, 0, 0, 0, building.Name);
+			this.m_OutputFileDict.Add(building, sheetName);
+			this.m_DirDict.Add(building, label);
+			this.LogWarn(ConverterError.WARNING_BUILDING_HAS_NO_LEVELS_ARG0_NAME, building.Children.Count, building.Name);
+			for (iteratorLevel = 0; iteratorLevel < building.Children.Count; iteratorLevel++)
 			{
-				var lvl = buil.Children[iteratorLvl] as EldalorDocLevel;
-				this.PreProcessEldalorDocAttributes(lvl);
-				label__ = this.BuildOutputPath(iteratorBuil + 1, iteratorLvl + 1, 0, 0, lvl.Name);
-				key_1 = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuil + 1, iteratorLvl + 1, 0, 0, lvl.Name);
-				this.m_OutputFileDict.Add(lvl, label__);
-				this.m_DirDict.Add(lvl, key_1);
-				this.LogWarn(ConverterError.WARNING_LEVEL_HAS_NO_ROOMS_ARG0_NAME, lvl.Children.Count, buil.Name + SheetDocumentBuilder.SEPERATOR + lvl.Name);
-				for (iteratorRoom = 0; iteratorRoom < lvl.Children.Count; iteratorRoom++)
+				var level = building.Children[iteratorLevel] as EldalorDocLevel;
+				this.PreProcessEldalorDocAttributes(level);
+				sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, 0, 0, level.Name);
+				label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, iteratorLevel + 1, 0, 0, level.Name);
+				this.m_OutputFileDict.Add(level, sheetName);
+				this.m_DirDict.Add(level, label);
+				this.LogWarn(ConverterError.WARNING_LEVEL_HAS_NO_ROOMS_ARG0_NAME, level.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name);
+				for (iteratorRoom = 0; iteratorRoom < level.Children.Count; iteratorRoom++)
 				{
-					var room = lvl.Children[iteratorRoom] as EldalorDocRoom;
+					var room = level.Children[iteratorRoom] as EldalorDocRoom;
 					this.PreProcessEldalorDocAttributes(room);
-					label__ = this.BuildOutputPath(iteratorBuil + 1, iteratorLvl + 1, iteratorRoom + 1, 0, room.Name);
-					key_1 = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuil + 1, iteratorLvl + 1, iteratorRoom + 1, 0, room.Name);
-					this.m_OutputFileDict.Add(room, label__);
-					this.m_DirDict.Add(room, key_1);
-					this.LogWarn(ConverterError.WARNING_ROOM_HAS_NO_FUNCTIONS_ARG0_NAME, room.Children.Count, buil.Name + SheetDocumentBuilder.SEPERATOR + lvl.Name + SheetDocumentBuilder.SEPERATOR + room.Name);
+					sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, 0, room.Name);
+					label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, 0, room.Name);
+					this.m_OutputFileDict.Add(room, sheetName);
+					this.m_DirDict.Add(room, label);
+					this.LogWarn(ConverterError.WARNING_ROOM_HAS_NO_FUNCTIONS_ARG0_NAME, room.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name);
 					for (iteratorCg = 0; iteratorCg < room.Children.Count; iteratorCg++)
 					{
 						var cg = room.Children[iteratorCg] as EldalorDocControlGroup;
@@ -686,15 +686,15 @@ internal sealed class SheetDocumentBuilder
 						// not the building, level or room.
 						this.m_DirDict.Add(cg, this.BuildDirKey(iteratorCg + 1, 0, cg.Name));
 						this.m_GroupKeyDict.Add(cg, this.BuildFunctionsKey(iteratorCg + 1, cg.Name));
-						label__ = this.BuildOutputPath(iteratorBuil + 1, iteratorLvl + 1, iteratorRoom + 1, iteratorCg + 1, cg.Name);
-						this.m_OutputFileDict.Add(cg, label__);
-						this.LogWarn(ConverterError.WARNING_FUNCTION_HAS_NO_CONTROLS_ARG0_NAME, cg.Children.Count, buil.Name + SheetDocumentBuilder.SEPERATOR + lvl.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name);
+						sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, iteratorCg + 1, cg.Name);
+						this.m_OutputFileDict.Add(cg, sheetName);
+						this.LogWarn(ConverterError.WARNING_FUNCTION_HAS_NO_CONTROLS_ARG0_NAME, cg.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name);
 						for (iteratorCtrl = 0; iteratorCtrl < cg.Children.Count; iteratorCtrl++)
 						{
 							EldalorDocControl ctrl = cg.Children[iteratorCtrl] as EldalorDocControl;
 							this.PreProcessEldalorDocAttributes(ctrl);
 							this.m_DirDict.Add(ctrl, this.BuildDirKey(iteratorCg + 1, iteratorCtrl + 1, ctrl.Name));
-							LogWarn(ConverterError.WARNING_CONTROL_HAS_NO_SYM_CON_ARG0_NAME, ctrl.Connections.Children.Count, buil.Name + SheetDocumentBuilder.SEPERATOR + lvl.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name + SheetDocumentBuilder.SEPERATOR + ctrl.Name);
+							LogWarn(ConverterError.WARNING_CONTROL_HAS_NO_SYM_CON_ARG0_NAME, ctrl.Connections.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name + SheetDocumentBuilder.SEPERATOR + ctrl.Name);
 						}
 					}
 				}
@@ -737,11 +737,11 @@ internal sealed class SheetDocumentBuilder
 			}
 			this.PreProcessEldalorDocAttributes(func);
 			this.m_DirDict.Add(func, this.BuildGenericFilePath(SheetDocumentBuilder.FUNC_PREFIX, func.Name, iteratorCtrl));
-			string label__ = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, func.Name, iteratorCtrl);
-			this.m_OutputFileDict.Add(func, label__);
+			string sheetName = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, func.Name, iteratorCtrl);
+			this.m_OutputFileDict.Add(func, sheetName);
 			// This is keyed by function type and overwritten on duplicates, so the last function
 			// of a type supplies the sheet name for quick links.
-			this.m_FunctionsDict[func.Type] = label__;
+			this.m_FunctionsDict[func.Type] = sheetName;
 		}
 	}
 	/// <summary>
@@ -764,26 +764,25 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	private void TranslateKeyFooters(EldalorDocFooter footer)
 	{
-		var gr__ = footer.LeftQuickLinks;
-		var gc__ = footer.CenterQuickLinks;
-		var gl__ = footer.RightQuickLinks;
-		int iteratorCtrl = 0;
-		// The left list is read first, then centre, then right. The variable names do not match
-		// the sides they hold.
-		iteratorCtrl = this.TranslateQuickLinks(gr__, iteratorCtrl);
-		iteratorCtrl = this.TranslateQuickLinks(gc__, iteratorCtrl);
-		iteratorCtrl = this.TranslateQuickLinks(gl__, iteratorCtrl);
+		var leftLinks = footer.LeftQuickLinks;
+		var centerLinks = footer.CenterQuickLinks;
+		var rightLinks = footer.RightQuickLinks;
+		int linkIndex = 0;
+		// The left list is read first, then centre, then right.
+		linkIndex = this.TranslateQuickLinks(leftLinks, linkIndex);
+		linkIndex = this.TranslateQuickLinks(centerLinks, linkIndex);
+		linkIndex = this.TranslateQuickLinks(rightLinks, linkIndex);
 	}
 	public void AssignQuickLinkName(EldalorDocQuickLink root, int iterator)
 	{
 		this.m_DirDict.Add(root, this.BuildGenericFilePath(SheetDocumentBuilder.QL_PREFIX, root.Name, iterator));
 	}
-	private int TranslateQuickLinks(EldalorDocQuickLinks gr, int iteratorCtrl)
+	private int TranslateQuickLinks(EldalorDocQuickLinks quickLinks, int linkIndex)
 	{
 		EldalorDocQuickLink ql;
-		for (int index = 0; index < gr.Children.Count; index++)
+		for (int index = 0; index < quickLinks.Children.Count; index++)
 		{
-			ql = gr.Children[index] as EldalorDocQuickLink;
+			ql = quickLinks.Children[index] as EldalorDocQuickLink;
 			if (ql == null)
 			{
 				continue;
@@ -796,43 +795,42 @@ internal sealed class SheetDocumentBuilder
 			}
 			// The indexer is used instead of Add because the same link can be translated for
 			// several footers.
-			this.m_DirDict[ql] = this.BuildGenericFilePath(SheetDocumentBuilder.QL_PREFIX, name, iteratorCtrl);
+			this.m_DirDict[ql] = this.BuildGenericFilePath(SheetDocumentBuilder.QL_PREFIX, name, linkIndex);
 			//keys for home buttons and function links
-			string label_;
+			string sheetName;
 			if (ql.Type == StringResources.GetString(47989627))
 			{
-				var key = this.BuildOutputPath(SheetDocumentBuilder.HOME_PREFIX, ql.Name, iteratorCtrl);
-				this.m_OutputFileDict[ql] = key;
+				this.m_OutputFileDict[ql] = this.BuildOutputPath(SheetDocumentBuilder.HOME_PREFIX, ql.Name, linkIndex);
 			}
 			else if (ql.Type == StringResources.GetString(47989575))
 			{
 				// The link first takes the name of the matching function, so its key and sheet
 				// name follow that function.
-				this.CountQuickLinks(ql);
-				label_ = string.Empty;
-				if (!this.m_FunctionsDict.TryGetValue(ql.Function, out label_))
+				this.TakeFunctionName(ql);
+				sheetName = string.Empty;
+				if (!this.m_FunctionsDict.TryGetValue(ql.Function, out sheetName))
 				{
 					// A function with no overview entry gets a new name, indexed by the dictionary
 					// size before it is added. For example, 4 existing entries give index 3.
-					label_ = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, ql.Name, this.m_FunctionsDict.Count - 1);
-					this.m_FunctionsDict[ql.Function] = label_;
+					sheetName = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, ql.Name, this.m_FunctionsDict.Count - 1);
+					this.m_FunctionsDict[ql.Function] = sheetName;
 				}
-				this.m_OutputFileDict[ql] = label_;
+				this.m_OutputFileDict[ql] = sheetName;
 			}
-			iteratorCtrl++;
+			linkIndex++;
 		}
-		return iteratorCtrl;
+		return linkIndex;
 	}
-	private void CountQuickLinks(EldalorDocQuickLink qll)
+	private void TakeFunctionName(EldalorDocQuickLink quickLink)
 	{
 		// Every child is expected to be a EldalorDocFunction. When several match, the last one's name
 		// wins.
 		foreach (EldalorDocBase item in this.GetProject().SheetConfiguartion.Functions.Children)
 		{
-			var ctrl__ = item as EldalorDocFunction;
-			if (ctrl__ != null && ctrl__.Type == qll.Function)
+			var function = item as EldalorDocFunction;
+			if (function != null && function.Type == quickLink.Function)
 			{
-				qll.Name = ctrl__.Name;
+				quickLink.Name = function.Name;
 			}
 		}
 	}

@@ -291,7 +291,7 @@ internal sealed class SheetGenerator {
         RegisterElementRenderer(extendedFolder, typeof(EldalorDocMultiReadOnly), new MultiReadOnlyRenderer(context));
         RegisterElementRenderer(extendedFolder, typeof(EldalorDocColourControl), new ColourControlFormatter(context));
         RegisterElementRenderer(extendedFolder, typeof(EldalorDocBinaryDisplay), new BinaryDisplayFormatter(context));
-        RegisterElementRenderer(extendedFolder, typeof(EldalorDocCsChart), new DefaultFormatter2(context));
+        RegisterElementRenderer(extendedFolder, typeof(EldalorDocCsChart), new CsChartFormatter(context));
         RegisterElementRenderer(extendedFolder, typeof(EldalorDocTimeSwitch), new GenericDocFormatter(context));
         RegisterElementRenderer(extendedFolder, typeof(EldalorDocTunableWhiteControl),
             new TunableWhiteRenderer(context));

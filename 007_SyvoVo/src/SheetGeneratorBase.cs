@@ -350,14 +350,14 @@ internal abstract class SheetGeneratorBase : ISheetGenerator
 	/// Fills all sheet attributes and then writes the file. Each call generates a new GUID, so the
 	/// sheet ID changes on every run.
 	/// </summary>
-	protected void WriteSheet(string sheetPath, Template template, string sheetName, string sheetTitle, string sheetGroup, ConversionFileReader reader)
+	protected void WriteSheet(string sheetPath, Template template, string headlineText, string contentText, string footerText, ConversionFileReader reader)
 	{
 		AddSiteAttribute(template);
 		template.Add(StringResources.GetString(47991590), StringResources.GetString(47991184) + Guid.NewGuid().ToString() + StringResources.GetString(47991192));
 		template.Add(StringResources.GetString(47991604), context.GetSettings().DomId);
-		template.Add(StringResources.GetString(47991552), sheetName);
-		template.Add(StringResources.GetString(47991565), sheetTitle);
-		template.Add(StringResources.GetString(47991579), sheetGroup);
+		template.Add(StringResources.GetString(47991552), headlineText);
+		template.Add(StringResources.GetString(47991565), contentText);
+		template.Add(StringResources.GetString(47991579), footerText);
 		template.Add(StringResources.GetString(47991784), reader.IsKindPresent(ConversionFileReader.ElementKind.Header));
 		template.Add(StringResources.GetString(47991807), reader.IsKindPresent(ConversionFileReader.ElementKind.Content));
 		template.Add(StringResources.GetString(47991767), reader.IsKindPresent(ConversionFileReader.ElementKind.Footer));

@@ -17,9 +17,9 @@ internal sealed class SwitchFormatter : BaseTemplateRenderer
     }
 
     private static readonly ILog log = LogManager.GetLogger(typeof (SwitchFormatter));
-    public override String ToString(Object p1, String p2, CultureInfo p3)
+    public override String ToString(Object pValue, String pFormatString, CultureInfo pCulture)
     {
-        var _celem = (EldalorDocSwitch) p1;
+        var _celem = (EldalorDocSwitch) pValue;
 
         // The same tile/top-level switch as in ControlModeSwitchFormatter; the strings are reset
         // on each call because the state persists.
@@ -46,13 +46,13 @@ internal sealed class SwitchFormatter : BaseTemplateRenderer
 
             if (!string.IsNullOrEmpty(_connectionName))
             {
-                string queryValueConfig = StringResources.GetString(47995461) + _connectionName.ToLowerInvariant() +
-                                          StringResources.GetString(47999696);
-                string queryValueConfig2 = StringResources.GetString(47995461) + _connectionName.ToLowerInvariant() +
-                                           StringResources.GetString(47999656);
+                string symbolZeroText = StringResources.GetString(47995461) + _connectionName.ToLowerInvariant() +
+                                        StringResources.GetString(47999696);
+                string symbolOneText = StringResources.GetString(47995461) + _connectionName.ToLowerInvariant() +
+                                       StringResources.GetString(47999656);
 
-                _celem.SymbolZero = templateStore.RenderText(queryValueConfig);
-                _celem.SymbolOne = templateStore.RenderText(queryValueConfig2);
+                _celem.SymbolZero = templateStore.RenderText(symbolZeroText);
+                _celem.SymbolOne = templateStore.RenderText(symbolOneText);
             }
         }
         else
@@ -75,7 +75,7 @@ internal sealed class SwitchFormatter : BaseTemplateRenderer
         _celem.LabelOne = EscapeXml(_celem.LabelOne);
         
         // Return html code
-        return RenderWith(p1, p2, p3, new object[]
+        return RenderWith(pValue, pFormatString, pCulture, new object[]
         {
             StringResources.GetString(47995562), _celem.SymbolZero,
             StringResources.GetString(47995579), _celem.SymbolOne

@@ -23,12 +23,12 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
   /// <summary>
   /// Konstruktor.
   /// </summary>
-  /// <param name="vers">Die gültige Version für die diese Zielplattform arbeitet.</param>
-  /// <param name="tempGr">
+  /// <param name="sheetIndex">Index der zu verwendenden Blattvorlage.</param>
+  /// <param name="context">
   /// <see cref="SheetDocumentBuilder"/>-Container mit den für den Erzeugungsvorgang
   /// verwendeten Ressourcen.
   /// </param>
-  public ValidationSheetGenerator(Int32 vers, SheetDocumentBuilder tempGr) : base(vers, tempGr) { }
+  public ValidationSheetGenerator(Int32 sheetIndex, SheetDocumentBuilder context) : base(sheetIndex, context) { }
   #endregion
 
   #region Methoden
@@ -51,33 +51,33 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
       log.Info("Processing: " + processingContainerName);
     }
 
-    String tempSymPath = BuildSheetPath(MainFilesRootDirectory, processingContainerName);
-    ConversionFileReader symFile = new ConversionFileReader(context.GetConverterResult().Errors);
+    String sheetPath = BuildSheetPath(MainFilesRootDirectory, processingContainerName);
+    ConversionFileReader reader = new ConversionFileReader(context.GetConverterResult().Errors);
 
-    symFile.LoadFile(tempSymPath);
+    reader.LoadFile(sheetPath);
     // A sheet changed by hand is left untouched unless overwriting is allowed.
     if (!context.GetSettings().OverwriteManualChanges)
     {
-      if (symFile.FileExists() && symFile.IsIncomplete())
+      if (reader.FileExists() && reader.IsIncomplete())
       {
         return;
       }
     }
 
-    Template symFileTemplate = templateGroup.GetTemplate(sheetIndex);
-    Template symFileHashCodePart = LoadTemplate(StringResources.GetString(47991344));
+    Template sheetTemplate = templateGroup.GetTemplate(sheetIndex);
+    Template headlinePart = LoadTemplate(StringResources.GetString(47991344));
     Template weatherGridPart = LoadTemplate(StringResources.GetString(47991325));
-    Template symFileContentPart = LoadTemplate(StringResources.GetString(47991499));
+    Template footerPart = LoadTemplate(StringResources.GetString(47991499));
 
     // If any template is missing, no file is written.
-    if ((symFileTemplate != null) && (symFileHashCodePart != null) && (weatherGridPart != null) && (symFileContentPart != null))
+    if ((sheetTemplate != null) && (headlinePart != null) && (weatherGridPart != null) && (footerPart != null))
     {
-      String symFileHashCodePartContent = RenderHeadline(symFileHashCodePart, symFile, DocContainer.Name, String.Empty);
-      String symFileContentPartContent = RenderFooter(symFileContentPart, symFile);
+      String headlineContent = RenderHeadline(headlinePart, reader, DocContainer.Name, String.Empty);
+      String footerContent = RenderFooter(footerPart, reader);
 
-      String contentOfDifferSection = InsertcontentInTemplate(weatherGridPart, symFile, DocCentralSiteObjectCache);
+      String contentOfDifferSection = InsertcontentInTemplate(weatherGridPart, reader, DocCentralSiteObjectCache);
 
-      WriteSheet(tempSymPath, symFileTemplate, symFileHashCodePartContent, contentOfDifferSection, symFileContentPartContent, symFile);
+      WriteSheet(sheetPath, sheetTemplate, headlineContent, contentOfDifferSection, footerContent, reader);
 
     }
   }
@@ -182,9 +182,9 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
         }
         else
         {
-          EldalorDocWeatherPlaceholder WeatherPlaceHolder2 = new EldalorDocWeatherPlaceholder(StringResources.GetString(47991449), null);
-          column.Add(WeatherPlaceHolder2);
-          context.RegisterLabel(WeatherPlaceHolder2, DocCentralSiteObjectCache.Count);
+          WeatherPlaceHolder = new EldalorDocWeatherPlaceholder(StringResources.GetString(47991449), null);
+          column.Add(WeatherPlaceHolder);
+          context.RegisterLabel(WeatherPlaceHolder, DocCentralSiteObjectCache.Count);
         }
       }
     }

@@ -21,10 +21,10 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
     /// <summary>
     /// Constructor.
     /// </summary>
-    /// <param name="itemsCount">number of items to process</param>
+    /// <param name="sheetIndex">index of the sheet template to use</param>
     /// <param name="context">document builder context</param>
-    public SummarySheetGenerator(int itemsCount, SheetDocumentBuilder context)
-        : base(itemsCount, context)
+    public SummarySheetGenerator(int sheetIndex, SheetDocumentBuilder context)
+        : base(sheetIndex, context)
     {
     }
 

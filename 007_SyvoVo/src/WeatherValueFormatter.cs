@@ -23,11 +23,11 @@ internal sealed class WeatherValueFormatter : BaseTemplateRenderer
     /// renderer keeps them between calls and the previous element's strings would otherwise leak
     /// into this one.
     /// </summary>
-    public override String ToString(Object p1, String p2, CultureInfo p3)
+    public override String ToString(Object pValue, String pFormatString, CultureInfo pCulture)
     {
-        if (p1 is EldalorDocWeatherBinaryValue)
+        if (pValue is EldalorDocWeatherBinaryValue)
         {
-            var _elem = p1 as EldalorDocWeatherBinaryValue;
+            var _elem = pValue as EldalorDocWeatherBinaryValue;
             SetSuffix(StringResources.GetString(48000127));
             SetSeparator(StringResources.GetString(48000127));
             SetTerminator(StringResources.GetString(48000127));
@@ -44,9 +44,9 @@ internal sealed class WeatherValueFormatter : BaseTemplateRenderer
             _elem.SymbolZero = EscapeXml(_elem.SymbolZero);
             _elem.SymbolOne = EscapeXml(_elem.SymbolOne);
         }
-        else if (p1 is EldalorDocWeatherAnalogValue)
+        else if (pValue is EldalorDocWeatherAnalogValue)
         {
-            var _elem = p1 as EldalorDocWeatherAnalogValue;
+            var _elem = pValue as EldalorDocWeatherAnalogValue;
             SetSuffix(StringResources.GetString(48000099));
             SetSeparator(StringResources.GetString(48000099));
             SetTerminator(StringResources.GetString(48000099));
@@ -65,8 +65,8 @@ internal sealed class WeatherValueFormatter : BaseTemplateRenderer
 
             // A placeholder that forces the same height for its group overrides the strings set
             // just above.
-            if (p1 is EldalorDocWeatherPlaceholder &&
-                ((EldalorDocWeatherPlaceholder) p1).Force4uHeightForAllInGroup)
+            if (pValue is EldalorDocWeatherPlaceholder &&
+                ((EldalorDocWeatherPlaceholder) pValue).Force4uHeightForAllInGroup)
             {
                 SetSuffix(StringResources.GetString(48000049));
                 SetSeparator(StringResources.GetString(48000049));
@@ -75,6 +75,6 @@ internal sealed class WeatherValueFormatter : BaseTemplateRenderer
         }
 
         // Return html code
-        return RenderWith(p1, p2, p3, new object[0]);
+        return RenderWith(pValue, pFormatString, pCulture, new object[0]);
     }
 }

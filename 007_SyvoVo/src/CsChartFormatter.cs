@@ -5,12 +5,12 @@ using log4net;
 /// <summary>
 /// Renders an element with the default wrapper strings and returns html code
 /// </summary>
-internal sealed class DefaultFormatter2 : BaseTemplateRenderer
+internal sealed class CsChartFormatter : BaseTemplateRenderer
 {
     /// <summary>
     /// Uses its own fixed wrapper strings and adds no extra template arguments.
     /// </summary>
-    public DefaultFormatter2(SheetDocumentBuilder p) : base(p)
+    public CsChartFormatter(SheetDocumentBuilder p) : base(p)
     {
         SetPrefix(StringResources.GetString(47998232));
         SetSuffix(StringResources.GetString(47998442));
@@ -18,9 +18,9 @@ internal sealed class DefaultFormatter2 : BaseTemplateRenderer
         SetTerminator(StringResources.GetString(47998412));
     }
 
-    private static readonly ILog log = LogManager.GetLogger(typeof (DefaultFormatter2));
-    public override String ToString(Object p1, String p2, CultureInfo p3)
+    private static readonly ILog log = LogManager.GetLogger(typeof (CsChartFormatter));
+    public override String ToString(Object pValue, String pFormatString, CultureInfo pCulture)
     {
-        return RenderWith(p1, p2, p3, new object[0]);
+        return RenderWith(pValue, pFormatString, pCulture, new object[0]);
     }
 }

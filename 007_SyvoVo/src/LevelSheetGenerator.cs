@@ -7,16 +7,16 @@ using StringTemplate = Antlr4.StringTemplate.Template;
 
 /// <summary>
 ///     Generates the level navigation sheet of a building: one entry per level, each linking to the
-///     level's sheet (made by SheetGenerator3).
+///     level's sheet (made by BuildingSheetGenerator).
 /// </summary>
-internal sealed class SheetGenerator2 : SheetGeneratorBase
+internal sealed class LevelSheetGenerator : SheetGeneratorBase
 {
-    public SheetGenerator2(int pCTENum, SheetDocumentBuilder p)
-        : base(pCTENum, p)
+    public LevelSheetGenerator(int pSheetIndex, SheetDocumentBuilder pContext)
+        : base(pSheetIndex, pContext)
     {
     }
 
-    private static readonly ILog log = LogManager.GetLogger(typeof (SheetGenerator2));
+    private static readonly ILog log = LogManager.GetLogger(typeof (LevelSheetGenerator));
 
     /// <summary>
     ///     In PM mode (more than one building) the sheet is the building's own sheet and links back to

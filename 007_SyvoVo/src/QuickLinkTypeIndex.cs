@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Lookup table from a quick link type to its case number, built once by QuickLinkFormatter.
 /// </summary>
-internal static class NameIndex2
+internal static class QuickLinkTypeIndex
 {
     internal static Dictionary<string, int> Indexes;
 }

@@ -9,18 +9,18 @@ using StringTemplate = Antlr4.StringTemplate.Template;
 /// <summary>
 ///     Generates the sheets for levels, either for a single level or for all levels of a building.
 /// </summary>
-internal sealed class SheetGenerator3 : SheetGeneratorBase
+internal sealed class BuildingSheetGenerator : SheetGeneratorBase
 {
-    private string strResultConfigHandlebarTemplateId = string.Empty;
-    private string strResultDynamicHandlebarTemplateId = string.Empty;
-    private string strResultSheetHandlebarTemplateId = string.Empty;
+    private string headlineTemplateId = string.Empty;
+    private string tilesTemplateId = string.Empty;
+    private string footerTemplateId = string.Empty;
 
-    public SheetGenerator3(int pCTENum, SheetDocumentBuilder p)
-        : base(pCTENum, p)
+    public BuildingSheetGenerator(int pSheetIndex, SheetDocumentBuilder pContext)
+        : base(pSheetIndex, pContext)
     {
     }
 
-    private static readonly ILog log = LogManager.GetLogger(typeof (SheetGenerator3));
+    private static readonly ILog log = LogManager.GetLogger(typeof (BuildingSheetGenerator));
 
     /// <summary>
     ///     Generates the level sheet of a building with the rooms of all its levels.
@@ -44,10 +44,10 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
         // rendering.
         context.SetFavouriteCounter(_rooms.Count);
 
-        StringTemplate _handlebar = getLevelTemplateBuilding(pPM);
+        StringTemplate _handlebar = selectTemplates(pPM);
         // Outside PM mode no container children are passed, so renderTiles puts the rooms in the
         // first slot.
-        generateLevels(pDir, _handlebar, _mainContainerId, pPM ? pParent.Children : null, _rooms, p.Name, _pageIdPrefix);
+        generateSheet(pDir, _handlebar, _mainContainerId, pPM ? pParent.Children : null, _rooms, p.Name, _pageIdPrefix);
     }
 
     /// <summary>
@@ -66,33 +66,33 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
         }
 
         // get Handlebar
-        StringTemplate _handlebar = getLevelTemplateBuilding(true);
+        StringTemplate _handlebar = selectTemplates(true);
 
         // generate Files
-        generateLevels(pDir, _handlebar, _mainContainerId, pParent.Children, p.Children, p.Name, _pageIdParent);
+        generateSheet(pDir, _handlebar, _mainContainerId, pParent.Children, p.Children, p.Name, _pageIdParent);
     }
 
     /// <summary>
     ///     Selects the templates to use, depending on the flag pPM.
     /// </summary>
-    private StringTemplate getLevelTemplateBuilding(bool pPM)
+    private StringTemplate selectTemplates(bool pPM)
     {
-        string _JPROJ = StringResources.GetString(47992200);
+        string _templatePrefix = StringResources.GetString(47992200);
         if (!pPM)
         {
             // Outside PM mode, sheetIndex is changed permanently on this instance, and later calls
             // with pPM true keep index 5.
             sheetIndex = 5;
-            _JPROJ = StringResources.GetString(47991918);
+            _templatePrefix = StringResources.GetString(47991918);
         }
         StringTemplate _handlebar = templateGroup.GetTemplate(sheetIndex);
 
         // The three template ids share one prefix that depends on the mode, and are kept in fields
-        // for generateLevels.
-        strResultConfigHandlebarTemplateId = _JPROJ + StringResources.GetString(47991884);
-        strResultDynamicHandlebarTemplateId = _JPROJ + StringResources.GetString(47991897);
+        // for generateSheet.
+        headlineTemplateId = _templatePrefix + StringResources.GetString(47991884);
+        tilesTemplateId = _templatePrefix + StringResources.GetString(47991897);
 
-        strResultSheetHandlebarTemplateId = _JPROJ + StringResources.GetString(47991847);
+        footerTemplateId = _templatePrefix + StringResources.GetString(47991847);
 
         return _handlebar;
     }
@@ -100,38 +100,38 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
     /// <summary>
     ///     Renders the templates and writes the sheet file of the level.
     /// </summary>
-    private void generateLevels(DirectoryInfo pDir, StringTemplate pHandlebar, String pMainContainerId,
-        Object pMainContainerChildren, Object prooms, String levelName,
+    private void generateSheet(DirectoryInfo pDir, StringTemplate pHandlebar, String pMainContainerId,
+        Object pMainContainerChildren, Object pRooms, String levelName,
         String pageIdPrefix)
     {
         if (log.IsInfoEnabled)
             log.Info(StringResources.GetString(47990252) + pMainContainerId);
         var filePath = BuildSheetPath(pDir, pMainContainerId);
-        ConversionFileReader _fileWriter = new ConversionFileReader(context.GetConverterResult().Errors);
-        _fileWriter.LoadFile(filePath);
+        ConversionFileReader _reader = new ConversionFileReader(context.GetConverterResult().Errors);
+        _reader.LoadFile(filePath);
 
         // check if we should render and have the right to overwrite
         if (!context.GetSettings().OverwriteManualChanges &&
-            _fileWriter.FileExists() &&
-            _fileWriter.IsIncomplete())
+            _reader.FileExists() &&
+            _reader.IsIncomplete())
             return;
 
-        StringTemplate _hbTemplateResultDynamic = LoadTemplate(strResultDynamicHandlebarTemplateId);
-        StringTemplate _hbTemplateResultSheet = LoadTemplate(strResultSheetHandlebarTemplateId);
-        StringTemplate _hbLevelResultConfig = LoadTemplate(strResultConfigHandlebarTemplateId);
+        StringTemplate _tiles = LoadTemplate(tilesTemplateId);
+        StringTemplate _footer = LoadTemplate(footerTemplateId);
+        StringTemplate _headline = LoadTemplate(headlineTemplateId);
 
         // If any template is missing, nothing is written, and no error is logged here.
-        if (pHandlebar != null && _hbTemplateResultDynamic != null && _hbTemplateResultSheet != null &&
-            _hbLevelResultConfig != null)
+        if (pHandlebar != null && _tiles != null && _footer != null &&
+            _headline != null)
         {
             // The headline and footer are rendered before the tiles; each may read kept content
             // from the existing file.
-            string _strDynamicHandlebar = RenderHeadline(_hbLevelResultConfig, _fileWriter, levelName, pageIdPrefix);
-            string _strSheet = RenderFooter(_hbTemplateResultSheet, _fileWriter);
-            string _strConfig = renderTiles(_hbTemplateResultDynamic, _fileWriter, pMainContainerChildren, prooms);
+            string _strHeadline = RenderHeadline(_headline, _reader, levelName, pageIdPrefix);
+            string _strFooter = RenderFooter(_footer, _reader);
+            string _strTiles = renderTiles(_tiles, _reader, pMainContainerChildren, pRooms);
 
-            WriteSheet(filePath, pHandlebar, _strDynamicHandlebar,
-                _strConfig, _strSheet, _fileWriter);
+            WriteSheet(filePath, pHandlebar, _strHeadline,
+                _strTiles, _strFooter, _reader);
         }
     }
 
@@ -156,16 +156,16 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
     private string renderTiles(StringTemplate pTemplate, ConversionFileReader pReader,
         object pMainContainerChildren, object pRooms)
     {
-        String _tokenSeparator = string.Empty;
+        String _strTiles = string.Empty;
         // Existing tile XML is reused as-is when manual changes must be kept; the template renders
         // only if nothing was found.
         if (!context.GetSettings().OverwriteManualChanges)
         {
             if (pReader.IsKindPresent(ConversionFileReader.ElementKind.Tiles))
-                _tokenSeparator = pReader.GetKindInnerXml(ConversionFileReader.ElementKind.Tiles);
+                _strTiles = pReader.GetKindInnerXml(ConversionFileReader.ElementKind.Tiles);
         }
 
-        if (string.IsNullOrEmpty(_tokenSeparator))
+        if (string.IsNullOrEmpty(_strTiles))
         {
             if (pMainContainerChildren == null)
                 pTemplate.Add(StringResources.GetString(47991264), pRooms);
@@ -178,9 +178,9 @@ internal sealed class SheetGenerator3 : SheetGeneratorBase
             pTemplate.Add(StringResources.GetString(47991292), ((EldalorDocContainer) context.GetProject().SheetConfiguartion.Favourites).Children);
             AddFunctionGroups(pTemplate);
             // Renders with the invariant culture so that numbers look the same on any machine.
-            _tokenSeparator = pTemplate.Render(CultureInfo.InvariantCulture);
+            _strTiles = pTemplate.Render(CultureInfo.InvariantCulture);
         }
 
-        return _tokenSeparator;
+        return _strTiles;
     }
 }
