@@ -13,14 +13,14 @@ internal interface ConMember
 	/// <summary>
 	/// True when the attribute serves the status connection.
 	/// </summary>
-	bool GetCategory();
+	bool GetUseForStatus();
 
 	bool GetIsReadOnly();
 
 	/// <summary>
 	/// The name of the connection attribute used instead of this one for a status connection.
 	/// </summary>
-	string GetDefaultValue();
+	string GetStatusConnectionAttribute();
 
 	string GetDescription();
 
@@ -44,19 +44,19 @@ internal interface ConMember
 }
 
 /// <summary>
-/// Base of the pool's members: a name and the state a <see cref="ConMember"/> reports. Each kind of
-/// member sets the four flags and two texts through setters named after its own element; the
-/// common attributes (signature, attributes, kind, token) are set here and read back as data point
+/// Base of the pool's members: a name and the state a <see cref="ConMember"/> reports. The four
+/// flags and two texts are set through the setters below, or through the own setters of
+/// MemberDefinition and TypeDefinition; the common attributes (signature, attributes, kind, token) are set here and read back as data point
 /// type, data point sub type, access right and revision.
 /// </summary>
 internal abstract class NamedItem : ConMember
 {
-	protected bool m_Flag1;
-	protected bool m_Flag2;
-	protected bool m_Flag3;
-	protected bool m_Flag4;
-	protected string m_Text1;
-	protected string m_Text2;
+	protected bool m_IsEnabled;
+	protected bool m_IsVisible;
+	protected bool m_UseForStatus;
+	protected bool m_IsReadOnly;
+	protected string m_StatusConnectionAttribute;
+	protected string m_Description;
 	protected string m_Label;
 	private string m_Signature;
 	private string m_Attributes;
@@ -66,8 +66,8 @@ internal abstract class NamedItem : ConMember
 	protected NamedItem(string name)
 	{
 		Name = name;
-		m_Text1 = string.Empty;
-		m_Text2 = string.Empty;
+		m_StatusConnectionAttribute = string.Empty;
+		m_Description = string.Empty;
 		m_Label = string.Empty;
 		m_Signature = string.Empty;
 		m_Attributes = string.Empty;
@@ -78,32 +78,32 @@ internal abstract class NamedItem : ConMember
 
 	public bool GetIsEnabled()
 	{
-		return m_Flag1;
+		return m_IsEnabled;
 	}
 
 	public bool GetIsVisible()
 	{
-		return m_Flag2;
+		return m_IsVisible;
 	}
 
-	public bool GetCategory()
+	public bool GetUseForStatus()
 	{
-		return m_Flag3;
+		return m_UseForStatus;
 	}
 
 	public bool GetIsReadOnly()
 	{
-		return m_Flag4;
+		return m_IsReadOnly;
 	}
 
-	public string GetDefaultValue()
+	public string GetStatusConnectionAttribute()
 	{
-		return m_Text1;
+		return m_StatusConnectionAttribute;
 	}
 
 	public string GetDescription()
 	{
-		return m_Text2;
+		return m_Description;
 	}
 
 	public string GetLabel()
@@ -151,34 +151,34 @@ internal abstract class NamedItem : ConMember
 		m_Token = value;
 	}
 
-	internal void SetIsSealed(bool value)
+	internal void SetIsEnabled(bool value)
 	{
-		m_Flag1 = value;
+		m_IsEnabled = value;
 	}
 
-	internal void SetIsAbstract(bool value)
+	internal void SetIsVisible(bool value)
 	{
-		m_Flag2 = value;
+		m_IsVisible = value;
 	}
 
-	internal void SetIsVirtual(bool value)
+	internal void SetUseForStatus(bool value)
 	{
-		m_Flag3 = value;
+		m_UseForStatus = value;
 	}
 
-	internal void SetIsFinal(bool value)
+	internal void SetIsReadOnly(bool value)
 	{
-		m_Flag4 = value;
+		m_IsReadOnly = value;
 	}
 
-	internal void SetPrefix(string value)
+	internal void SetStatusConnectionAttribute(string value)
 	{
-		m_Text1 = value;
+		m_StatusConnectionAttribute = value;
 	}
 
-	internal void SetSuffix(string value)
+	internal void SetDescription(string value)
 	{
-		m_Text2 = value;
+		m_Description = value;
 	}
 }
 
@@ -282,32 +282,32 @@ internal sealed class MemberDefinition : NamedItem
 
 	internal void SetVirtual(bool value)
 	{
-		m_Flag1 = value;
+		m_IsEnabled = value;
 	}
 
 	internal void SetAbstract(bool value)
 	{
-		m_Flag2 = value;
+		m_IsVisible = value;
 	}
 
 	internal void SetSealed(bool value)
 	{
-		m_Flag3 = value;
+		m_UseForStatus = value;
 	}
 
 	internal void SetHidden(bool value)
 	{
-		m_Flag4 = value;
+		m_IsReadOnly = value;
 	}
 
 	internal void SetDocumentation(string value)
 	{
-		m_Text1 = value;
+		m_StatusConnectionAttribute = value;
 	}
 
 	internal void SetRemarks(string value)
 	{
-		m_Text2 = value;
+		m_Description = value;
 	}
 }
 
@@ -330,22 +330,22 @@ internal sealed class TypeDefinition : NamedItem
 
 	public bool IsPublic()
 	{
-		return m_Flag1;
+		return m_IsEnabled;
 	}
 
 	public bool IsStatic()
 	{
-		return m_Flag2;
+		return m_IsVisible;
 	}
 
 	public bool IsInternal()
 	{
-		return m_Flag4;
+		return m_IsReadOnly;
 	}
 
 	public string BaseName()
 	{
-		return m_Text2;
+		return m_Description;
 	}
 
 	public string FullName()
@@ -355,31 +355,31 @@ internal sealed class TypeDefinition : NamedItem
 
 	internal void SetPublic(bool value)
 	{
-		m_Flag1 = value;
+		m_IsEnabled = value;
 	}
 
 	internal void SetStatic(bool value)
 	{
-		m_Flag2 = value;
+		m_IsVisible = value;
 	}
 
 	internal void SetReadOnly(bool value)
 	{
-		m_Flag3 = value;
+		m_UseForStatus = value;
 	}
 
 	internal void SetInternal(bool value)
 	{
-		m_Flag4 = value;
+		m_IsReadOnly = value;
 	}
 
 	internal void SetDeclaringName(string value)
 	{
-		m_Text1 = value;
+		m_StatusConnectionAttribute = value;
 	}
 
 	internal void SetBaseName(string value)
 	{
-		m_Text2 = value;
+		m_Description = value;
 	}
 }

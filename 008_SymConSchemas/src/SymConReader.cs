@@ -171,12 +171,12 @@ sealed class SymConReader {
 															if ( strSessionName != null && strSessionType != null && strTemplate != null && strVersion != null ) {
 																session = new SessionRecord ( strSessionName, strSessionType, strSessionKey );
 																this.m_CurrentSession = session;
-																session.SetIsEnabled ( this.GetFlagAttr1 ( attrsSession ) );
-																session.SetIsVisible ( this.GetFlagAttr2 ( attrsSession ) );
-																session.SetIsLocked ( this.GetFlagAttr3 ( attrsSession ) );
-																session.SetIsReadOnly ( this.GetFlagAttr4 ( attrsSession ) );
-																session.SetTitle ( this.GetTextAttr1 ( attrsSession ) );
-																session.SetDescription ( this.GetTextAttr2 ( attrsSession ) );
+																session.SetIsEnabled ( this.GetIsEnabledAttr ( attrsSession ) );
+																session.SetIsVisible ( this.GetIsVisibleAttr ( attrsSession ) );
+																session.SetIsLocked ( this.GetUseForStatusAttr ( attrsSession ) );
+																session.SetIsReadOnly ( this.GetIsReadOnlyAttr ( attrsSession ) );
+																session.SetTitle ( this.GetStatusConnectionAttr ( attrsSession ) );
+																session.SetDescription ( this.GetDescriptionAttr ( attrsSession ) );
 																session.SetTemplate ( strTemplate );
 																// Convert.ToUInt32 throws on text that is not a
 																// number or is out of range, and that ends the whole
@@ -250,9 +250,9 @@ sealed class SymConReader {
 	}
 
 	void GoTo ( string strFromTagName, object[] ahandler ) {
-		object[] objArray;
-		object[] objArray3;
-		object[] objArray4;
+		object[] unhandledParts;
+		object[] proceedingParts;
+		object[] proceededParts;
 		Dictionary<string, ReadAction> dictHandler;
 		int i;
 		string strNodeName;
@@ -271,37 +271,37 @@ sealed class SymConReader {
 				strNodeName = this.m_XReader.Name;
 				if ( dictHandler.TryGetValue ( strNodeName, out act ) ) {
 					if ( s_Log.IsDebugEnabled ) {
-						objArray3 = new object[ 6 ];
-						objArray3 [ 0 ] = "Proceeding element: ";
-						objArray3 [ 1 ] = strNodeName;
-						objArray3 [ 2 ] = ", Depth: ";
-						objArray3 [ 3 ] = this.m_XReader.Depth;
-						objArray3 [ 4 ] = ", Empty: ";
-						objArray3 [ 5 ] = this.m_XReader.IsEmptyElement;
-						s_Log.Debug ( string.Concat ( objArray3 ) );
+						proceedingParts = new object[ 6 ];
+						proceedingParts [ 0 ] = "Proceeding element: ";
+						proceedingParts [ 1 ] = strNodeName;
+						proceedingParts [ 2 ] = ", Depth: ";
+						proceedingParts [ 3 ] = this.m_XReader.Depth;
+						proceedingParts [ 4 ] = ", Empty: ";
+						proceedingParts [ 5 ] = this.m_XReader.IsEmptyElement;
+						s_Log.Debug ( string.Concat ( proceedingParts ) );
 					}
 					act ();
 					if ( s_Log.IsDebugEnabled ) {
-						objArray4 = new object[ 8 ];
-						objArray4 [ 0 ] = "Proceeded element: ";
-						objArray4 [ 1 ] = strNodeName;
-						objArray4 [ 2 ] = ", Instruction: ";
-						objArray4 [ 3 ] = this.m_XReader.Name;
-						objArray4 [ 4 ] = ", Depth: ";
-						objArray4 [ 5 ] = this.m_XReader.Depth;
-						objArray4 [ 6 ] = ", Empty: ";
-						objArray4 [ 7 ] = this.m_XReader.IsEmptyElement;
-						s_Log.Debug ( string.Concat ( objArray4 ) );
+						proceededParts = new object[ 8 ];
+						proceededParts [ 0 ] = "Proceeded element: ";
+						proceededParts [ 1 ] = strNodeName;
+						proceededParts [ 2 ] = ", Instruction: ";
+						proceededParts [ 3 ] = this.m_XReader.Name;
+						proceededParts [ 4 ] = ", Depth: ";
+						proceededParts [ 5 ] = this.m_XReader.Depth;
+						proceededParts [ 6 ] = ", Empty: ";
+						proceededParts [ 7 ] = this.m_XReader.IsEmptyElement;
+						s_Log.Debug ( string.Concat ( proceededParts ) );
 					}
 				} else if ( s_Log.IsDebugEnabled ) {
-					objArray = new object[ 6 ];
-					objArray [ 0 ] = "No handler defined for element: ";
-					objArray [ 1 ] = strNodeName;
-					objArray [ 2 ] = ", Depth: ";
-					objArray [ 3 ] = this.m_XReader.Depth;
-					objArray [ 4 ] = ", Empty: ";
-					objArray [ 5 ] = this.m_XReader.IsEmptyElement;
-					s_Log.Debug ( string.Concat ( objArray ) );
+					unhandledParts = new object[ 6 ];
+					unhandledParts [ 0 ] = "No handler defined for element: ";
+					unhandledParts [ 1 ] = strNodeName;
+					unhandledParts [ 2 ] = ", Depth: ";
+					unhandledParts [ 3 ] = this.m_XReader.Depth;
+					unhandledParts [ 4 ] = ", Empty: ";
+					unhandledParts [ 5 ] = this.m_XReader.IsEmptyElement;
+					s_Log.Debug ( string.Concat ( unhandledParts ) );
 				}
 			}
 			// A handler may itself have advanced to this end tag, so the check follows the
@@ -718,12 +718,12 @@ sealed class SymConReader {
 
 				if ( strTypeName != null && this.m_CurrentDeclaration != null ) {
 					TypeDefinition typeDef = new TypeDefinition ( strTypeName );
-					typeDef.SetPublic ( this.GetFlagAttr1 ( attrsType ) );
-					typeDef.SetStatic ( this.GetFlagAttr2 ( attrsType ) );
-					typeDef.SetReadOnly ( this.GetFlagAttr3 ( attrsType ) );
-					typeDef.SetInternal ( this.GetFlagAttr4 ( attrsType ) );
-					typeDef.SetDeclaringName ( this.GetTextAttr1 ( attrsType ) );
-					typeDef.SetBaseName ( this.GetTextAttr2 ( attrsType ) );
+					typeDef.SetPublic ( this.GetIsEnabledAttr ( attrsType ) );
+					typeDef.SetStatic ( this.GetIsVisibleAttr ( attrsType ) );
+					typeDef.SetReadOnly ( this.GetUseForStatusAttr ( attrsType ) );
+					typeDef.SetInternal ( this.GetIsReadOnlyAttr ( attrsType ) );
+					typeDef.SetDeclaringName ( this.GetStatusConnectionAttr ( attrsType ) );
+					typeDef.SetBaseName ( this.GetDescriptionAttr ( attrsType ) );
 					this.m_CurrentMember = typeDef;
 					this.m_CurrentDeclaration.GetMembers ().Add ( typeDef );
 					this.GoTo ( StringTable.LookupText29, StringTable.LookupText30, this.ReadTypeMember );
@@ -760,12 +760,12 @@ sealed class SymConReader {
 				if ( enumDef.GetEnumMembers ().TryGetValue ( strConstantName, out constant ) ) {
 					strType = this.Resource ( strName, strKey );
 					binding = new MemberBinding ( strName, enumDef, constant, strType, strKey );
-					binding.SetIsSealed ( this.GetFlagAttr1 ( attrs ) );
-					binding.SetIsAbstract ( this.GetFlagAttr2 ( attrs ) );
-					binding.SetIsVirtual ( this.GetFlagAttr3 ( attrs ) );
-					binding.SetIsFinal ( this.GetFlagAttr4 ( attrs ) );
-					binding.SetPrefix ( this.GetTextAttr1 ( attrs ) );
-					binding.SetSuffix ( this.GetTextAttr2 ( attrs ) );
+					binding.SetIsEnabled ( this.GetIsEnabledAttr ( attrs ) );
+					binding.SetIsVisible ( this.GetIsVisibleAttr ( attrs ) );
+					binding.SetUseForStatus ( this.GetUseForStatusAttr ( attrs ) );
+					binding.SetIsReadOnly ( this.GetIsReadOnlyAttr ( attrs ) );
+					binding.SetStatusConnectionAttribute ( this.GetStatusConnectionAttr ( attrs ) );
+					binding.SetDescription ( this.GetDescriptionAttr ( attrs ) );
 					this.ApplyCommonAttrs ( binding, attrs );
 					this.m_CurrentDeclaration.GetMembers ().Add ( binding );
 					return;
@@ -807,12 +807,12 @@ sealed class SymConReader {
 			if ( bFirst && bSecond && bThird ) {
 				strType = this.Resource ( strName, strKey );
 				info = new VersionInfo ( strName, nFirst, nSecond, nThird, strType, strKey );
-				info.SetIsSealed ( this.GetFlagAttr1 ( attrs ) );
-				info.SetIsAbstract ( this.GetFlagAttr2 ( attrs ) );
-				info.SetIsVirtual ( this.GetFlagAttr3 ( attrs ) );
-				info.SetIsFinal ( this.GetFlagAttr4 ( attrs ) );
-				info.SetPrefix ( this.GetTextAttr1 ( attrs ) );
-				info.SetSuffix ( this.GetTextAttr2 ( attrs ) );
+				info.SetIsEnabled ( this.GetIsEnabledAttr ( attrs ) );
+				info.SetIsVisible ( this.GetIsVisibleAttr ( attrs ) );
+				info.SetUseForStatus ( this.GetUseForStatusAttr ( attrs ) );
+				info.SetIsReadOnly ( this.GetIsReadOnlyAttr ( attrs ) );
+				info.SetStatusConnectionAttribute ( this.GetStatusConnectionAttr ( attrs ) );
+				info.SetDescription ( this.GetDescriptionAttr ( attrs ) );
 				this.ApplyCommonAttrs ( info, attrs );
 				this.m_CurrentDeclaration.GetMembers ().Add ( info );
 			}
@@ -846,12 +846,12 @@ sealed class SymConReader {
 			if ( bFirst && bSecond && bThird ) {
 				strType = this.Resource ( strName, strKey );
 				member = new MemberDefinition ( strName, nFirst, nSecond, nThird, strType, strKey );
-				member.SetVirtual ( this.GetFlagAttr1 ( attrs ) );
-				member.SetAbstract ( this.GetFlagAttr2 ( attrs ) );
-				member.SetSealed ( this.GetFlagAttr3 ( attrs ) );
-				member.SetHidden ( this.GetFlagAttr4 ( attrs ) );
-				member.SetDocumentation ( this.GetTextAttr1 ( attrs ) );
-				member.SetRemarks ( this.GetTextAttr2 ( attrs ) );
+				member.SetVirtual ( this.GetIsEnabledAttr ( attrs ) );
+				member.SetAbstract ( this.GetIsVisibleAttr ( attrs ) );
+				member.SetSealed ( this.GetUseForStatusAttr ( attrs ) );
+				member.SetHidden ( this.GetIsReadOnlyAttr ( attrs ) );
+				member.SetDocumentation ( this.GetStatusConnectionAttr ( attrs ) );
+				member.SetRemarks ( this.GetDescriptionAttr ( attrs ) );
 				this.ApplyCommonAttrs ( member, attrs );
 				this.m_CurrentDeclaration.GetMembers ().Add ( member );
 			}
@@ -918,23 +918,23 @@ sealed class SymConReader {
 		member.SetToken ( nToken );
 	}
 
-	bool GetFlagAttr1 ( IDictionary<string, string> attrs ) {
+	bool GetIsEnabledAttr ( IDictionary<string, string> attrs ) {
 		return this.GetBoolAttr ( attrs, StringTable.LookupText38 );
 	}
 
-	bool GetFlagAttr2 ( IDictionary<string, string> attrs ) {
+	bool GetIsVisibleAttr ( IDictionary<string, string> attrs ) {
 		return this.GetBoolAttr ( attrs, StringTable.LookupText40 );
 	}
 
-	bool GetFlagAttr3 ( IDictionary<string, string> attrs ) {
+	bool GetUseForStatusAttr ( IDictionary<string, string> attrs ) {
 		return this.GetBoolAttr ( attrs, StringTable.LookupText41 );
 	}
 
-	bool GetFlagAttr4 ( IDictionary<string, string> attrs ) {
+	bool GetIsReadOnlyAttr ( IDictionary<string, string> attrs ) {
 		return this.GetBoolAttr ( attrs, StringTable.LookupText42 );
 	}
 
-	string GetTextAttr2 ( IDictionary<string, string> attrs ) {
+	string GetDescriptionAttr ( IDictionary<string, string> attrs ) {
 		string strValue = string.Empty;
 		if ( attrs.TryGetValue ( StringTable.LookupText44, out strValue ) ) {
 			return strValue;
@@ -942,7 +942,7 @@ sealed class SymConReader {
 		return string.Empty;
 	}
 
-	string GetTextAttr1 ( IDictionary<string, string> attrs ) {
+	string GetStatusConnectionAttr ( IDictionary<string, string> attrs ) {
 		string strValue = string.Empty;
 		if ( attrs.TryGetValue ( StringTable.LookupText43, out strValue ) ) {
 			return strValue;

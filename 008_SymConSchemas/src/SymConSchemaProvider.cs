@@ -62,16 +62,16 @@ internal sealed class SymConSchemaProvider : ISymConSchema
     private HashSet<string> CENTRAL_GAS_WINDOW = new HashSet<string>() { "0/0/4" };
     private HashSet<string> CENTRAL_GAS_BLIND = new HashSet<string>() { "0/0/4" };
 
-    private HashSet<string> STATUS_GAS_SET_LIGHT_1 = new HashSet<string>() { "0", "GA_OFF", "GA_INACTIVE", "1", "GA_ON", "GA_ACTIVE" };
-    private HashSet<string> STATUS_GAS_SET_LIGHT_2 = new HashSet<string>() { "0%", "GA_STATUS_LEVEL_0", "GA_0%", "100%", "GA_STATUS_LEVEL_100", "GA_100%" };
+    private HashSet<string> STATUS_GAS_SET_OFF_ON = new HashSet<string>() { "0", "GA_OFF", "GA_INACTIVE", "1", "GA_ON", "GA_ACTIVE" };
+    private HashSet<string> STATUS_GAS_SET_LEVEL_0_100 = new HashSet<string>() { "0%", "GA_STATUS_LEVEL_0", "GA_0%", "100%", "GA_STATUS_LEVEL_100", "GA_100%" };
     private HashSet<string> STATUS_GAS_SET_OFF = new HashSet<string>() { "0", "GA_OFF", "GA_INACTIVE" };
     private HashSet<string> STATUS_GAS_SET_BLIND = new HashSet<string>() { "0%", "GA_STATUS_LEVEL_0", "GA_0%" };
     private HashSet<string> STATUS_GAS_SET_LINEAR = new HashSet<string>() { ResourceStringLoader.GetString(1387526445), ResourceStringLoader.GetString(1387526623), ResourceStringLoader.GetString(1387526606), ResourceStringLoader.GetString(1387526633) };
-    private HashSet<string> STATUS_GAS_SET_MOVE_1 = new HashSet<string>() { ResourceStringLoader.GetString(1387526445), ResourceStringLoader.GetString(1387526623) };
+    private HashSet<string> STATUS_GAS_SET_LEVEL_LESS = new HashSet<string>() { ResourceStringLoader.GetString(1387526445), ResourceStringLoader.GetString(1387526623) };
     private HashSet<string> CENTRAL_GAS_POSITION = new HashSet<string>() { ResourceStringLoader.GetString(1387526585), ResourceStringLoader.GetString(1387526721), ResourceStringLoader.GetString(1387526734), "0/0/4" };
     private HashSet<string> STATUS_GAS_SET_ON = new HashSet<string>() { "1", "GA_ON", "GA_ACTIVE" };
-    private HashSet<string> STATUS_GAS_SET_WINDOW_2 = new HashSet<string>() { "100%", "GA_STATUS_LEVEL_100", "GA_100%" };
-    private HashSet<string> STATUS_GAS_SET_MOVE_2 = new HashSet<string>() { ResourceStringLoader.GetString(1387526606), ResourceStringLoader.GetString(1387526633) };
+    private HashSet<string> STATUS_GAS_SET_LEVEL_100 = new HashSet<string>() { "100%", "GA_STATUS_LEVEL_100", "GA_100%" };
+    private HashSet<string> STATUS_GAS_SET_LEVEL_MORE = new HashSet<string>() { ResourceStringLoader.GetString(1387526606), ResourceStringLoader.GetString(1387526633) };
 
     // central gas sets
     private IDictionary<string, List<HashSet<string>>> CENTRAL_GAS_SETS_IN_PRIORITY_ORDER = new Dictionary<string, List<HashSet<string>>>();
@@ -117,8 +117,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
                 // index is greater than the end index nothing is added.
                 for (int i = indexedSymCon.GetStartIndex(); i <= indexedSymCon.GetEndIndex(); i++)
                 {
-                    object[] t = new object[] { GetSchemaPrefix(), PREFIX_CON_ATTR_SEP, pCategory, PREFIX_CON_ATTR_SEP, indexedSymCon.Name, PREFIX_CON_ATTR_SEP, i };
-                    pSink.AddEntry(string.Concat(t), string.Concat(indexedSymCon.GetPath(), PREFIX_CON_ATTR_SEP, i));
+                    pSink.AddEntry(string.Concat(new object[] { GetSchemaPrefix(), PREFIX_CON_ATTR_SEP, pCategory, PREFIX_CON_ATTR_SEP, indexedSymCon.Name, PREFIX_CON_ATTR_SEP, i }), string.Concat(indexedSymCon.GetPath(), PREFIX_CON_ATTR_SEP, i));
                 }
             }
         });
@@ -191,15 +190,15 @@ internal sealed class SymConSchemaProvider : ISymConSchema
         // These four sets are tried in the order they are added; the first one wholly contained in
         // the queried set is returned.
         fourGASets = new List<HashSet<string>>();
-        fourGASets.Add(STATUS_GAS_SET_LIGHT_1);
-        fourGASets.Add(STATUS_GAS_SET_LIGHT_2);
+        fourGASets.Add(STATUS_GAS_SET_OFF_ON);
+        fourGASets.Add(STATUS_GAS_SET_LEVEL_0_100);
         fourGASets.Add(STATUS_GAS_SET_OFF);
         fourGASets.Add(STATUS_GAS_SET_BLIND);
         CENTRAL_GAS_SETS_IN_PRIORITY_ORDER.Add(ResourceStringLoader.GetString(1387527083), fourGASets);
 
         twoGASets = new List<HashSet<string>>();
         twoGASets.Add(STATUS_GAS_SET_LINEAR);
-        twoGASets.Add(STATUS_GAS_SET_MOVE_1);
+        twoGASets.Add(STATUS_GAS_SET_LEVEL_LESS);
         CENTRAL_GAS_SETS_IN_PRIORITY_ORDER.Add(ResourceStringLoader.GetString(1387527263), twoGASets);
 
         oneGASet = new List<HashSet<string>>();
@@ -210,8 +209,8 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
         threeGASets = new List<HashSet<string>>();
         threeGASets.Add(STATUS_GAS_SET_ON);
-        threeGASets.Add(STATUS_GAS_SET_WINDOW_2);
-        threeGASets.Add(STATUS_GAS_SET_MOVE_2);
+        threeGASets.Add(STATUS_GAS_SET_LEVEL_100);
+        threeGASets.Add(STATUS_GAS_SET_LEVEL_MORE);
         CENTRAL_GAS_SETS_IN_PRIORITY_ORDER.Add(ResourceStringLoader.GetString(1387527185), threeGASets);
     }
 
@@ -333,7 +332,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
         pOutSubcategory = string.Empty;
 
         Declaration baseSymCon;
-        string m_name;
+        string symConName;
         IDictionary<string, NamespaceNode> confCategories;
         NamespaceNode confCategory;
         string lRoomTypeName = string.Empty; 
@@ -344,7 +343,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
         if (parseSymCon(pSymCon, out lRoomTypeName, out baseSymCon, out confIndex, out confName))
         {
-            m_name = baseSymCon.Name;
+            symConName = baseSymCon.Name;
 
             confCategories = null;
 
@@ -362,12 +361,12 @@ internal sealed class SymConSchemaProvider : ISymConSchema
                     if (category.GetNestedNodes().Count != 0)
                     {
                         // subcategories present, search through them in a second inner loop 
-                        foreach (KeyValuePair<string, NamespaceNode> subEntry2 in category.GetNestedNodes())
+                        foreach (KeyValuePair<string, NamespaceNode> subEntry in category.GetNestedNodes())
                         {
-                            confCategory = subEntry2.Value;
+                            confCategory = subEntry.Value;
                             // TryGetValue overwrites baseSymCon even on failure, so after a miss
-                            // it is null; later code here uses only m_name, taken before the loop.
-                            if (confCategory.GetTypes().TryGetValue(m_name, out baseSymCon) == true)
+                            // it is null; later code here uses only symConName, taken before the loop.
+                            if (confCategory.GetTypes().TryGetValue(symConName, out baseSymCon) == true)
                             {
                                 pOutCategory = category.Name;
                                 pOutSubcategory = confCategory.Name;
@@ -381,7 +380,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
                         }
                     }
                     else
-                    if (category.GetTypes().TryGetValue(m_name, out baseSymCon))
+                    if (category.GetTypes().TryGetValue(symConName, out baseSymCon))
                     {
                         pOutCategory = category.Name;
                         // Without subcategories, the subcategory output is the symcon's own name
@@ -410,7 +409,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
         pSubCategory = null;
 
         Declaration baseSymCon;
-        string m_name;
+        string symConName;
         IDictionary<string, NamespaceNode> confCategories;
         NamespaceNode confCategory;
         string lRoomTypeName = string.Empty;
@@ -421,7 +420,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
         if (parseSymCon(pSymCon, out lRoomTypeName, out baseSymCon, out confIndex, out confName))
         {
-            m_name = baseSymCon.Name;
+            symConName = baseSymCon.Name;
 
             confCategories = null;
 
@@ -437,10 +436,10 @@ internal sealed class SymConSchemaProvider : ISymConSchema
                     if (category.GetNestedNodes().Count != 0)
                     {
                         // subcategories present, search through them in a second inner loop 
-                        foreach (KeyValuePair<string, NamespaceNode> subEntry2 in category.GetNestedNodes())
+                        foreach (KeyValuePair<string, NamespaceNode> subEntry in category.GetNestedNodes())
                         {
-                            confCategory = subEntry2.Value;
-                            if (confCategory.GetTypes().TryGetValue(m_name, out baseSymCon) == true)
+                            confCategory = subEntry.Value;
+                            if (confCategory.GetTypes().TryGetValue(symConName, out baseSymCon) == true)
                             {
                                 pCategory = category;
                                 pSubCategory = confCategory;
@@ -452,7 +451,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
                         }
                     }
                     else
-                    if (category.GetTypes().TryGetValue(m_name, out baseSymCon))
+                    if (category.GetTypes().TryGetValue(symConName, out baseSymCon))
                     {
                         pCategory = category;
                         // Without subcategories, pSubCategory stays null; the icon lookup then
@@ -1223,7 +1222,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
                     if (!string.IsNullOrEmpty(symConTag))
                     {
-                        matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, -1, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetCategory(), connAttribute.GetIsReadOnly(), connAttribute.GetDefaultValue(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
+                        matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, -1, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetUseForStatus(), connAttribute.GetIsReadOnly(), connAttribute.GetStatusConnectionAttribute(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
                     }
                 }
             }
@@ -1237,7 +1236,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
                         if (!string.IsNullOrEmpty(symConTag))
                         {
-                            matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, confIndex, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetCategory(), connAttribute.GetIsReadOnly(), connAttribute.GetDefaultValue(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
+                            matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, confIndex, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetUseForStatus(), connAttribute.GetIsReadOnly(), connAttribute.GetStatusConnectionAttribute(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
                         }
                     }
                     else
@@ -1261,7 +1260,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
                     if (!string.IsNullOrEmpty(symConTag))
                     {
-                        matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, confIndex, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetCategory(), connAttribute.GetIsReadOnly(), connAttribute.GetDefaultValue(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
+                        matchingConfigurations.Add(new MatchingConf(symConTag, connAttribute.Name, confIndex, connAttribute.GetIsEnabled(), connAttribute.GetIsVisible(), connAttribute.GetUseForStatus(), connAttribute.GetIsReadOnly(), connAttribute.GetStatusConnectionAttribute(), connAttribute.GetDescription(), connAttribute.GetLabel(), connAttribute.GetDataPointType(), connAttribute.GetDataPointSubType(), connAttribute.GetAccessRight(), connAttribute.GetRevision(), ConvertToKnxGroupAddress(symConTag)));
                     }
                 }
             }
@@ -1311,7 +1310,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
         {
             // This MatchingConf has no tag and no group address; the data point type, sub type and
             // access right are empty and the revision is zero.
-            matchingConfiguration = new MatchingConf(null, pConnectionAttribute.Name, pConfIndex, pConnectionAttribute.IsPublic(), pConnectionAttribute.IsStatic(), pConnectionAttribute.GetCategory(), pConnectionAttribute.IsInternal(), pConnectionAttribute.GetDefaultValue(), pConnectionAttribute.BaseName(), pConnectionAttribute.FullName(), string.Empty, string.Empty, string.Empty, 0, null);
+            matchingConfiguration = new MatchingConf(null, pConnectionAttribute.Name, pConfIndex, pConnectionAttribute.IsPublic(), pConnectionAttribute.IsStatic(), pConnectionAttribute.GetUseForStatus(), pConnectionAttribute.IsInternal(), pConnectionAttribute.GetStatusConnectionAttribute(), pConnectionAttribute.BaseName(), pConnectionAttribute.FullName(), string.Empty, string.Empty, string.Empty, 0, null);
 
             foreach (SessionSnapshot item in pConnectionAttribute.GetMembers())
             {
@@ -1362,8 +1361,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
         // The tag is the tag name origin, the padded main group, the middle group and the padded
         // sub group, in that order; the main group is padded below 10, the sub group below 10 and
         // again below 100, so tags of the same width sort as text in numeric order.
-        object[] t = new object[] { tagNameOrigin, mainGroupPadding, pMainGroup, GA_SEP, pMiddleGroup, GA_SEP, subGroupPadding, pSubGroup };
-        symConTag = string.Concat(t);
+        symConTag = string.Concat(new object[] { tagNameOrigin, mainGroupPadding, pMainGroup, GA_SEP, pMiddleGroup, GA_SEP, subGroupPadding, pSubGroup });
         return symConTag;
     }
 
@@ -1589,16 +1587,16 @@ internal sealed class SymConSchemaProvider : ISymConSchema
     /// <param name="pSymCon">A symcon.</param>
     /// <param name="pCategory">The symcon category.</param>
     /// <param name="pBaseSymCon">A symcon.</param>
-    /// <param name="pFullSymConStr">The enumerated number of the symcon.</param>
+    /// <param name="pSymConNumber">The enumerated number of the symcon.</param>
     /// <param name="pConfigurationName">The symcon configuration name.</param>
     /// <returns></returns>
-    internal static bool SplitSymConString(string pSymCon, out string pCategory, out string pBaseSymCon, out string pFullSymConStr, out string pConfigurationName)
+    internal static bool SplitSymConString(string pSymCon, out string pCategory, out string pBaseSymCon, out string pSymConNumber, out string pConfigurationName)
     {
         bool success = false;
 
         pCategory = null;
         pBaseSymCon = null;
-        pFullSymConStr = null;
+        pSymConNumber = null;
         pConfigurationName = null;
 
         // The string is split on single spaces, so two spaces in a row make an empty part and
@@ -1618,7 +1616,7 @@ internal sealed class SymConSchemaProvider : ISymConSchema
 
             if (values.Length >= 4)
             {
-                pFullSymConStr = values[3];
+                pSymConNumber = values[3];
             }
 
             if (values.Length == 5)
@@ -2179,10 +2177,10 @@ internal sealed class SymConSchemaProvider : ISymConSchema
             string symConCategory = string.Empty;
             // symbolic name of a symbolic connection
             string symConStr = string.Empty;
-            string symConFullStr = string.Empty;
+            string symConNumber = string.Empty;
             string varconf = string.Empty;
 
-            if (SplitSymConString(pGa, out symConCategory, out symConStr, out symConFullStr, out varconf))
+            if (SplitSymConString(pGa, out symConCategory, out symConStr, out symConNumber, out varconf))
             {
                 // Shows all sym cons in one category, like in example above.
                 IDictionary<string, Declaration> symCons = GetBaseSymCons(symConCategory);

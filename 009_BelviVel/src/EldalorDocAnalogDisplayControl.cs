@@ -41,12 +41,12 @@ namespace BelviVel
 
 		public override void CopySettings(EldalorDocControl sourceControl)
 		{
-			EldalorDocAnalogDisplayControl afdc = (sourceControl as EldalorDocAnalogDisplayControl);
-			if (afdc != null) {
+			EldalorDocAnalogDisplayControl source = (sourceControl as EldalorDocAnalogDisplayControl);
+			if (source != null) {
 				base.CopySettings(sourceControl);
-				Symbol = afdc.Symbol;
-				Unit = afdc.Unit;
-				DecimalPlaces = afdc.DecimalPlaces;
+				Symbol = source.Symbol;
+				Unit = source.Unit;
+				DecimalPlaces = source.DecimalPlaces;
 			}
 		}
 

@@ -227,7 +227,7 @@ namespace BelviVel
         {
             EldalorDocBase clone;
 
-            List<EldalorDocBase> currentClildren = this.Children;
+            List<EldalorDocBase> currentChildren = this.Children;
             List<EldalorDocBase> newChildren = new List<EldalorDocBase>();
 
             using (MemoryStream memoryStream = new MemoryStream())
@@ -240,7 +240,7 @@ namespace BelviVel
 
                 // If serialization throws, this is skipped and the node is left with an empty
                 // Children list.
-                this.Children = currentClildren;
+                this.Children = currentChildren;
             }
 
             return clone;

@@ -185,8 +185,8 @@ namespace BelviVel
             // Init must run after the base constructor has created CtrlDisplayStates. This
             // "common" state is the one later FindByName lookups return.
             var commonDisplaystate = CtrlDisplayStates.CreateChild(EldalorDocControlBase.s_CtrlDisplayStateCommon) as EldalorDocCtrlDisplayState;
-            var labalElement = commonDisplaystate.CreateChild(s_CtrlDisplayElementLabel) as EldalorDocCtrlDisplayElement;
-            m_CommonLabelTextBlock = labalElement.CreateChild("", typeof(EldalorDocTextBlock).Name) as EldalorDocTextBlock;
+            var labelElement = commonDisplaystate.CreateChild(s_CtrlDisplayElementLabel) as EldalorDocCtrlDisplayElement;
+            m_CommonLabelTextBlock = labelElement.CreateChild("", typeof(EldalorDocTextBlock).Name) as EldalorDocTextBlock;
 
             ValueFontSize = 16;
             Force4uHeightForAllInGroup = false;

@@ -73,14 +73,14 @@ namespace BelviVel
         /// Only adds the value element if a "common" state already exists; otherwise the ref
         /// argument is left unchanged.
         /// </summary>
-        protected void CreateValueElementWithTextBlockInCommonState(ref EldalorDocTextBlock valueTestBlock)
+        protected void CreateValueElementWithTextBlockInCommonState(ref EldalorDocTextBlock valueTextBlock)
         {
             var commonDisplaystate = CtrlDisplayStates.FindByName(EldalorDocControlBase.s_CtrlDisplayStateCommon) as EldalorDocCtrlDisplayState;
 
             if(commonDisplaystate != null)
             {
                 var valueElement = commonDisplaystate.CreateChild(s_CtrlDisplayElementValue) as EldalorDocCtrlDisplayElement;
-                valueTestBlock = valueElement.CreateChild("", typeof(EldalorDocTextBlock).Name) as EldalorDocTextBlock;
+                valueTextBlock = valueElement.CreateChild("", typeof(EldalorDocTextBlock).Name) as EldalorDocTextBlock;
             }
         }
 
@@ -88,7 +88,7 @@ namespace BelviVel
         /// Always creates a new "common" state, so calling this after Init adds a second state with
         /// that name, and FindByName only returns the first.
         /// </summary>
-        protected void CreateSymbleElementWidthImageBlockInCommonState(out EldalorDocImageBlock symbolBlock)
+        protected void CreateSymbolElementWithImageBlockInCommonState(out EldalorDocImageBlock symbolBlock)
         {
             var displaystate = CtrlDisplayStates.CreateChild(s_CtrlDisplayStateCommon) as EldalorDocCtrlDisplayState;
             var symbolElement = displaystate.CreateChild(s_CtrlDisplayElementSymbol) as EldalorDocCtrlDisplayElement;

@@ -78,48 +78,48 @@ namespace BelviVel
 					}
 				}
 				// Controls outside the room tree follow the tree, in this order.
-				foreach (EldalorDocControl control2 in m_EldalorDocProject.SheetConfiguartion.Favourites.Children)
+				foreach (EldalorDocControl favourite in m_EldalorDocProject.SheetConfiguartion.Favourites.Children)
 				{
 					if (m_filter == null)
 					{
-						yield return control2;
+						yield return favourite;
 					}
-					else if (m_filter.Match(control2))
+					else if (m_filter.Match(favourite))
 					{
-						yield return control2;
+						yield return favourite;
 					}
 				}
-				foreach (EldalorDocControl control3 in m_EldalorDocProject.TimeSwitches.Children)
+				foreach (EldalorDocControl timeSwitch in m_EldalorDocProject.TimeSwitches.Children)
 				{
 					if (m_filter == null)
 					{
-						yield return control3;
+						yield return timeSwitch;
 					}
-					else if (m_filter.Match(control3))
+					else if (m_filter.Match(timeSwitch))
 					{
-						yield return control3;
+						yield return timeSwitch;
 					}
 				}
-				foreach (EldalorDocControl control4 in m_EldalorDocProject.StoreScenes.Children)
+				foreach (EldalorDocControl storeScene in m_EldalorDocProject.StoreScenes.Children)
 				{
 					if (m_filter == null)
 					{
-						yield return control4;
+						yield return storeScene;
 					}
-					else if (m_filter.Match(control4))
+					else if (m_filter.Match(storeScene))
 					{
-						yield return control4;
+						yield return storeScene;
 					}
 				}
-				foreach (EldalorDocControl control5 in m_EldalorDocProject.Charts.Children)
+				foreach (EldalorDocControl chart in m_EldalorDocProject.Charts.Children)
 				{
 					if (m_filter == null)
 					{
-						yield return control5;
+						yield return chart;
 					}
-					else if (m_filter.Match(control5))
+					else if (m_filter.Match(chart))
 					{
-						yield return control5;
+						yield return chart;
 					}
 				}
 			}

@@ -36,12 +36,12 @@ namespace BelviVel
             // The out values are discarded; only the elements the calls create on the control
             // matter. The states must exist before labels and colours are set below, or those
             // calls find nothing.
-            EldalorDocTextBlock dsp1;
+            EldalorDocTextBlock dummyText;
             EldalorDocImageBlock dummy;
-            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateComfort, out dsp1, out dummy);
-            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateStandby, out dsp1, out dummy);
-            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateNight, out dsp1, out dummy);
-            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateAntifreeze, out dsp1, out dummy);
+            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateComfort, out dummyText, out dummy);
+            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateStandby, out dummyText, out dummy);
+            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateNight, out dummyText, out dummy);
+            CreateCtrlDisplayState_ValueIconElements(s_CtrlDisplayStateAntifreeze, out dummyText, out dummy);
 
             _SetValueLabelAndColor(s_CtrlDisplayStateComfort, EldalorNavDocDefaultValues.controlModeComfort, EldalorDocControl.ToColorString(s_DefaultValueColor));
             _SetValueLabelAndColor(s_CtrlDisplayStateStandby, EldalorNavDocDefaultValues.controlModeStandby, EldalorDocControl.ToColorString(s_DefaultValueColor));

@@ -41,9 +41,9 @@ namespace BelviVel
 			// The element receives this display state as its parent through the constructor and is
 			// then added as a child. Doing both here means callers get an element that is already
 			// linked.
-			EldalorDocCtrlDisplayElement fdcde = new EldalorDocCtrlDisplayElement(name, this);
-			Add(fdcde);
-			return fdcde;
+			EldalorDocCtrlDisplayElement element = new EldalorDocCtrlDisplayElement(name, this);
+			Add(element);
+			return element;
 		}
 		#endregion
 	}

@@ -43,7 +43,7 @@ namespace BelviVel
         public EldalorDocFunction(string name, string type, EldalorDocBase parent) : base(name, parent)
         {
             this.Type = type;
-            CreateSymbleElementWidthImageBlockInCommonState(out m_ImageBlock);
+            CreateSymbolElementWithImageBlockInCommonState(out m_ImageBlock);
         }
         public EldalorDocFunction(string name, EldalorDocBase parent) : this(name, string.Empty, parent) {}
 

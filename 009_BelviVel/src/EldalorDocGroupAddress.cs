@@ -204,13 +204,13 @@ namespace BelviVel
 
       if (Parent != null && Parent is EldalorDocGroupRange)
       {
-        EldalorDocGroupRange s = Parent as EldalorDocGroupRange;
-        retVal = s.Address + "/" + retVal;
+        EldalorDocGroupRange middleGroupRange = Parent as EldalorDocGroupRange;
+        retVal = middleGroupRange.Address + "/" + retVal;
 
-        if (s.Parent != null && s.Parent is EldalorDocGroupRange)
+        if (middleGroupRange.Parent != null && middleGroupRange.Parent is EldalorDocGroupRange)
         {
-          EldalorDocGroupRange p = s.Parent as EldalorDocGroupRange;
-          retVal = p.Address + "/" + retVal;
+          EldalorDocGroupRange mainGroupRange = middleGroupRange.Parent as EldalorDocGroupRange;
+          retVal = mainGroupRange.Address + "/" + retVal;
         }
       }
 

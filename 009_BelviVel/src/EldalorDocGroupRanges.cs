@@ -156,7 +156,7 @@ namespace BelviVel
 			{
 				// With more than upperLimit children, all of 0 to upperLimit count as taken and
 				// uint.MaxValue is returned without scanning.
-				if (container.Children.Count <= (long)((ulong)upperLimit))
+				if (container.Children.Count <= upperLimit)
 				{
 					uint start = 0u;
 					if (targetAddress != uint.MaxValue)

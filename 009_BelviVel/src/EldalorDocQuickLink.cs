@@ -37,7 +37,7 @@ namespace BelviVel
 		{
 			// Every constructor chains here, so ImageBlock is assigned before the typed
 			// constructors write Source.
-			CreateSymbleElementWidthImageBlockInCommonState(out m_ImageBlock);
+			CreateSymbolElementWithImageBlockInCommonState(out m_ImageBlock);
 		}
 		public EldalorDocQuickLink(string type, string name, string iconOrFunctionValue, string area) : this(name, null)
 		{

@@ -62,10 +62,10 @@ namespace BelviVel
 		#region CopySettings
 		public override void CopySettings(EldalorDocControl sourceControl)
 		{
-			EldalorDocSwitch fdc = (sourceControl as EldalorDocSwitch);
-			if (fdc != null) {
+			EldalorDocSwitch source = (sourceControl as EldalorDocSwitch);
+			if (source != null) {
 				base.CopySettings(sourceControl);
-				SwitchType = fdc.SwitchType;
+				SwitchType = source.SwitchType;
 			}
 		}
 		#endregion

@@ -25,11 +25,11 @@ namespace BelviVel
 
 		public override void CopySettings(EldalorDocControl sourceControl)
 		{
-			EldalorDocTunableWhiteControl ch = (sourceControl as EldalorDocTunableWhiteControl);
-			if (ch != null) {
+			EldalorDocTunableWhiteControl source = (sourceControl as EldalorDocTunableWhiteControl);
+			if (source != null) {
 				base.CopySettings(sourceControl);
-				DefaultMinValue = ch.DefaultMinValue;
-				DefaultMaxValue = ch.DefaultMaxValue;
+				DefaultMinValue = source.DefaultMinValue;
+				DefaultMaxValue = source.DefaultMaxValue;
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace BelviVel
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocBlindControl), ReadBlindControlAttributes);
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocBasicRefValueOffset), ReadBasicRefValueOffsetAttributes);
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocColourControl), ReadColourControlAttributes);
-            m_ControlTypeToReadFctMap.Add(typeof(EldalorDocTunableWhiteControl), ReadTunablewWhiteControlAttributes);
+            m_ControlTypeToReadFctMap.Add(typeof(EldalorDocTunableWhiteControl), ReadTunableWhiteControlAttributes);
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocDimmerKnob), ReadDimmerKnobAttributes);
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocWeatherAnalogValue), ReadWeatherAnalogValueAttributes);
             m_ControlTypeToReadFctMap.Add(typeof(EldalorDocWeatherBinaryValue), ReadWeatherBinaryValueAttributes);
@@ -1650,7 +1650,7 @@ namespace BelviVel
 
         private void ReadLevel(EldalorDocBuilding building)
         {
-            EldalorDocLevel level = this.SettingEldalorDoclevel(building);
+            EldalorDocLevel level = this.SettingEldalorDocLevel(building);
             while (m_xmlReader.Read())
             {
                 ShowXml();
@@ -1672,7 +1672,7 @@ namespace BelviVel
             }
         }
 
-        private EldalorDocLevel SettingEldalorDoclevel(EldalorDocBuilding building)
+        private EldalorDocLevel SettingEldalorDocLevel(EldalorDocBuilding building)
         {
             EldalorDocLevel level = null;
             string name = string.Empty, font = string.Empty;
@@ -2100,7 +2100,7 @@ namespace BelviVel
             ReadDefaultMinMaxAttributes(ctrlColour, attributes);
         }
 
-        private void ReadTunablewWhiteControlAttributes(EldalorDocControl control, IDictionary<string, string> attributes)
+        private void ReadTunableWhiteControlAttributes(EldalorDocControl control, IDictionary<string, string> attributes)
         {
             EldalorDocTunableWhiteControl ctrlTw = (EldalorDocTunableWhiteControl)control;
             ReadMinMaxAttributes(ctrlTw, attributes);

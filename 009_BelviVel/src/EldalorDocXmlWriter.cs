@@ -131,7 +131,7 @@ namespace BelviVel
             WriteProjectSettings();
             WriteSheetConfiguration();
             WriteTimeSwitches(m_docProject.TimeSwitches);
-            WriteCsChart(m_docProject.Charts);
+            WriteCsCharts(m_docProject.Charts);
             WriteStoreScenes(m_docProject.StoreScenes);
             WriteWeatherValues(m_docProject.WeatherValues);
             WriteEmbeddedUrlSites(m_docProject.EmbeddedUrlSites);
@@ -270,7 +270,7 @@ namespace BelviVel
             m_xmlWriter.WriteFullEndElement();
         }
 
-        private void WriteCsChart(EldalorDocCsCharts eldalorDocCharts)
+        private void WriteCsCharts(EldalorDocCsCharts eldalorDocCharts)
         {
             // A null collection leaves out the element completely.
             if (eldalorDocCharts == null) return;
@@ -790,7 +790,7 @@ namespace BelviVel
 
             if (eldalorDocDisplayBlock.GetType() == typeof(EldalorDocImageBlock))
             {
-                WriteTextImage((EldalorDocImageBlock)eldalorDocDisplayBlock);
+                WriteImageBlock((EldalorDocImageBlock)eldalorDocDisplayBlock);
             }
         }
 
@@ -808,7 +808,7 @@ namespace BelviVel
             m_xmlWriter.WriteFullEndElement();
         }
 
-        private void WriteTextImage(EldalorDocImageBlock eldalorDocImageBlock)
+        private void WriteImageBlock(EldalorDocImageBlock eldalorDocImageBlock)
         {
             m_xmlWriter.WriteStartElement("ImageBlock", m_ns);
             m_xmlWriter.WriteAttributeString("Source", eldalorDocImageBlock.Source);
@@ -902,7 +902,7 @@ namespace BelviVel
 
             WriteFavourites(m_docProject.SheetConfiguartion.Favourites);
 
-            WritesFooter(m_docProject.SheetConfiguartion.Footer);
+            WriteFooter(m_docProject.SheetConfiguartion.Footer);
 
             m_xmlWriter.WriteFullEndElement();
         }
@@ -1139,7 +1139,7 @@ namespace BelviVel
             m_xmlWriter.WriteFullEndElement();
         }
 
-        private void WritesFooter(EldalorDocFooter eldalorDocFooter)
+        private void WriteFooter(EldalorDocFooter eldalorDocFooter)
         {
             m_xmlWriter.WriteStartElement("Footer", m_ns);
 
