@@ -25,9 +25,7 @@ internal sealed class ApiClient
 
         string onlySendData = JsonConvert.SerializeObject(sendData);
 
-        StringContent data = new StringContent(onlySendData, Encoding.UTF8, "application/json");
-
-        message.Content = data;
+        message.Content = new StringContent(onlySendData, Encoding.UTF8, "application/json");
 
         SolarTelemetry.Log<ApiClient>(onlySendData, LogLevel.Debug, null, null, null, null);
 
@@ -54,11 +52,11 @@ internal sealed class ApiClient
     /// Only an exact 200 counts as reachable. Other success codes return false. This blocks until
     /// the reply arrives.
     /// </summary>
-    internal bool IsReachable(string uri, string pathfilename)
+    internal bool IsReachable(string uri, string token)
     {
-        string onlydata = uri + "/api/v1/accessor/register" + "/status" + "/" + pathfilename;
+        string requestUri = uri + "/api/v1/accessor/register" + "/status" + "/" + token;
 
-        var requestMessage = new HttpRequestMessage(EnergyHelpers.ParseHttpMethod(ResourceStrings.GetString(297074564)), onlydata);
+        var requestMessage = new HttpRequestMessage(EnergyHelpers.ParseHttpMethod(ResourceStrings.GetString(297074564)), requestUri);
 
         var response = _client.SendAsync(requestMessage).Result;
 

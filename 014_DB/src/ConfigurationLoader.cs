@@ -37,9 +37,9 @@ internal sealed class ConfigurationLoader
     /// <summary>
     /// Die Methode liest die Konfiguration aus der XML-Datei im übergebenen Pfad; bei einem Fehler wird null geliefert.
     /// </summary>
-    public Configuration2 Read(string path)
+    public GatewayConfiguration Read(string path)
     {
-        Configuration2 reading;
+        GatewayConfiguration reading;
         try
         {
             System.IO.FileStream f = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);

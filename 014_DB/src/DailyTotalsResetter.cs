@@ -31,7 +31,7 @@ internal sealed class DailyTotalsResetter
 
     internal void Start()
     {
-        _ = Task.Run(() => MonitorQueue(cancellationTokenSource.Token));
+        _ = Task.Run(() => RunResetLoop(cancellationTokenSource.Token));
     }
 
     internal void Stop()
@@ -39,7 +39,7 @@ internal sealed class DailyTotalsResetter
         cancellationTokenSource.Cancel();
     }
 
-    private async Task MonitorQueue(CancellationToken cancellationToken)
+    private async Task RunResetLoop(CancellationToken cancellationToken)
     {
         while (!cancellationToken.IsCancellationRequested)
         {

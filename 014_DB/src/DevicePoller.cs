@@ -107,7 +107,7 @@ internal sealed class DevicePoller
 
             foreach(ResponseModel curModel in theParent.ResponseModels)
             {
-                ValueBanana(curModel, jsonContent, theParent);
+                DistributeValue(curModel, jsonContent, theParent);
             }
 
             if(theParent.Path == ResourceStrings.GetString(297070313))
@@ -128,7 +128,7 @@ internal sealed class DevicePoller
     /// <param name="curModel"></param>
     /// <param name="jsonContent"></param>
     /// <param name="theParent"></param>
-    private void ValueBanana(ResponseModel curModel, JToken jsonContent, ServiceEndpoint theParent)
+    private void DistributeValue(ResponseModel curModel, JToken jsonContent, ServiceEndpoint theParent)
     {
         float updatedValue = 0.0F;
 
@@ -207,7 +207,7 @@ internal sealed class DevicePoller
     {
         float updatedValue = this.GetUpdatedValue(jsonContent, curModel.Key);
 
-        if (EnergyHelpers.IsValueSet(curModel.Key) && theParent.LastPoll != DateTime.MinValue)
+        if (EnergyHelpers.IsNotKilowattHours(curModel.Key) && theParent.LastPoll != DateTime.MinValue)
         {
             updatedValue = this.GetUpdatedValue(updatedValue, theParent.LastPoll);
         }

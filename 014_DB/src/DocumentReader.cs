@@ -5,7 +5,7 @@ using System.Xml.Linq;
 /// </summary>
 internal sealed class DocumentReader : XmlConfigReader
 {
-	public override Configuration2 Read(XDocument document)
+	public override GatewayConfiguration Read(XDocument document)
 	{
 		document.Root.Element(ResourceStrings.GetString(297069639));
 		base.Read(document);

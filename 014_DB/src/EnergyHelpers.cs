@@ -80,21 +80,21 @@ public sealed class EnergyHelpers
 		return jo;
 	}
 
-	internal static float ComputeEnergy(float seconds, float avgPower, float addon)
+	internal static float ComputeEnergy(float avgPower, float seconds, float factor)
 	{
-		return (((float)seconds * avgPower / 3600F) * addon);
+		return ((avgPower * seconds / 3600F) * factor);
 	}
 
 	internal static float ScaleByUnit(float value, string sUnit)
 	{
-		if (IsValueSet(sUnit))
+		if (IsNotKilowattHours(sUnit))
 		{
 			value = value / 1000;
 		}
 		return value;
 	}
 
-	internal static bool IsValueSet(string sUnit)
+	internal static bool IsNotKilowattHours(string sUnit)
 	{
 		return (sUnit != Constants.KILOWATTHOUR && sUnit != Constants.KILOWATTPERHOUR && sUnit != Constants.KILO_WATT_HOUR);
 	}
@@ -342,7 +342,7 @@ public sealed class EnergyHelpers
 		return ((value - subtrahend) * factor);
 	}
 
-	internal static void RunPortRuleCommand(ushort port, bool automatic)
+	internal static void RunBlockPortRuleCommand(ushort port, bool automatic)
 	{
 		string arg = (automatic ? "-a " + port + "_" : "-d " + port + "_");
 		string cmd = String.Format("/c netsh advfirewall firewall set rule {0} new action=block", arg);
@@ -355,11 +355,11 @@ public sealed class EnergyHelpers
 		process.WaitForExit();
 	}
 
-	internal static bool TryRunPortRuleCommand(ushort port, bool automatic)
+	internal static bool TryRunBlockPortRuleCommand(ushort port, bool automatic)
 	{
 		try
 		{
-			EnergyHelpers.RunPortRuleCommand(port, automatic);
+			EnergyHelpers.RunBlockPortRuleCommand(port, automatic);
 			return true;
 		}
 		catch (Exception)
@@ -368,7 +368,7 @@ public sealed class EnergyHelpers
 		}
 	}
 
-	internal static void RunPortRuleCommandAlt(ushort port, bool automatic)
+	internal static void RunAllowPortRuleCommand(ushort port, bool automatic)
 	{
 		string arg = (automatic ? "-a " + port + "_" : "-d " + port + "_");
 		string cmd = String.Format("/c netsh advfirewall firewall set rule {0} new action=allow", arg);
@@ -382,11 +382,11 @@ public sealed class EnergyHelpers
 		process.WaitForExit();
 	}
 
-	internal static bool TryRunPortRuleCommandAlt(ushort port, bool automatic)
+	internal static bool TryRunAllowPortRuleCommand(ushort port, bool automatic)
 	{
 		try
 		{
-			EnergyHelpers.RunPortRuleCommandAlt(port, automatic);
+			EnergyHelpers.RunAllowPortRuleCommand(port, automatic);
 			return true;
 		}
 		catch (Exception)

@@ -41,7 +41,7 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
         // Load JObject from stream
         JObject jsonObject = JObject.Load(reader);
 
-        EsfAEvent esf_Event = new EsfAEvent();
+        EsfAEvent esfAEvent = new EsfAEvent();
         // If any required property is missing, an empty EsfAEvent is returned instead of throwing,
         // so callers get a default object for malformed input.
         if (CheckValidEvent(jsonObject))
@@ -58,10 +58,10 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
 
             // This replaces the empty event above; if any field fails to parse, the result is
             // still an empty event, not a partial one.
-            esf_Event = ReadEsfEventFromJToken(jsonObject, list);
+            esfAEvent = ReadEsfEventFromJToken(jsonObject, list);
         }
 
-        return esf_Event;
+        return esfAEvent;
     }
 
     /// <summary>
@@ -95,13 +95,13 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
         string dateString = jtoken["TimeStamp"].ToString();
         string quality = jtoken["Quality"]?.ToString();
 
-        ValueVariant testValueVariant = new ValueVariant();
+        ValueVariant valueVariant = new ValueVariant();
         // check if TimeStamp and Quality can be parsed, otherwise an empty ValueVariant is returned
         if (Enum.TryParse(quality, out Quality valueQuality) && DateTime.TryParseExact(dateString, format, null, DateTimeStyles.AdjustToUniversal, out DateTime valueTimestamp))
         {
             // Value, Description and Name are read without null checks and throw if the variant
             // token lacks them.
-            testValueVariant = new ValueVariant
+            valueVariant = new ValueVariant
             {
                 Value = jtoken["Value"].ToString(),
                 TimeStamp = valueTimestamp,
@@ -111,7 +111,7 @@ internal sealed class EsfAEventConverter : Newtonsoft.Json.JsonConverter
             };
         }
 
-        return testValueVariant;
+        return valueVariant;
     }
 
     /// <summary>

@@ -26,10 +26,10 @@ internal sealed class FloatEventHandler : EsfAEventHandler
     /// <param name="eventData"></param>
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
-        float sssScheduledValue = 0.0F;
-        if (float.TryParse(eventData.ValueVariants[0].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sssScheduledValue))
+        float receivedValue = 0.0F;
+        if (float.TryParse(eventData.ValueVariants[0].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out receivedValue))
         {
-            GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, sssScheduledValue);
+            GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, receivedValue);
             SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297065281), LogLevel.Debug);
             GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
         }

@@ -108,7 +108,7 @@ sealed class GatewayDataService
         }
     }
 
-    internal bool UpdateArchiveValue(EnergyKey tag, ValueArchive2 value, Guid id)
+    internal bool UpdateArchiveValue(EnergyKey tag, AutarkyValueArchive value, Guid id)
     {
         try
         {
@@ -122,8 +122,7 @@ sealed class GatewayDataService
                 {
                     // The archive is kept as JSON text in the same Value column as numbers and
                     // dates, and ValueType says how to read it back.
-                    var json = Newtonsoft.Json.JsonConvert.SerializeObject(value);
-                    datapoint.Value = json;
+                    datapoint.Value = Newtonsoft.Json.JsonConvert.SerializeObject(value);
                     datapoint.ValueType = SampleKind.AutarkyArchive;
                     datapoint.Timestamp = DateTime.UtcNow;
                     context.Datapoints.Update(datapoint);
@@ -205,7 +204,7 @@ sealed class GatewayDataService
     /// <summary>
     /// Returns null when the row is missing or its text cannot be deserialized.
     /// </summary>
-    internal ValueArchive2 GetArchiveValue(EnergyKey tag, Guid id)
+    internal AutarkyValueArchive GetArchiveValue(EnergyKey tag, Guid id)
     {
         try
         {
@@ -217,7 +216,7 @@ sealed class GatewayDataService
                     id.ToString());
             }
 
-            return EnergyHelpers.Deserialize<ValueArchive2>(point.Value);
+            return EnergyHelpers.Deserialize<AutarkyValueArchive>(point.Value);
         }
         catch (Exception ex)
         {

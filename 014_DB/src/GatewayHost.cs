@@ -53,7 +53,7 @@ internal sealed class GatewayHost
     /// process. A delegate that is only a local could be garbage collected while Windows still
     /// calls it.
     /// </summary>
-    private static ConsoleCtrlHandler hr;
+    private static ConsoleCtrlHandler consoleCtrlHandler;
     private static bool isClosing = false;
     private static string CONFIGFILE = String.Empty;
 
@@ -62,7 +62,7 @@ internal sealed class GatewayHost
     private static AutarkyQualityCsvReader qualityCsvReader;
     private static IConfiguration Configuration;
     private static PeriodicUploader periodicUploader;
-    private static Configuration2 settings;
+    private static GatewayConfiguration settings;
     private static ServiceProvider serviceProvider;
     private static List<DateColorRange> qualityRecords;
     private static DatapointCache valueStore;
@@ -88,12 +88,12 @@ internal sealed class GatewayHost
     #endregion
 
     #region Public Accessors
-    internal static Configuration2 GetSettings()
+    internal static GatewayConfiguration GetSettings()
     {
         return settings;
     }
 
-    private static void SetSettings(Configuration2 value)
+    private static void SetSettings(GatewayConfiguration value)
     {
         settings = value;
     }
@@ -192,10 +192,10 @@ internal sealed class GatewayHost
         System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("de-DE");
 
         //Gateway beenden Event annhmen
-        hr += new ConsoleCtrlHandler(ConsoleCtrlCheck);
+        consoleCtrlHandler += new ConsoleCtrlHandler(ConsoleCtrlCheck);
         // Registered before anything else starts, so a console close or system shutdown during
         // startup still runs Shutdown.
-        SetConsoleCtrlHandler(hr, true);
+        SetConsoleCtrlHandler(consoleCtrlHandler, true);
 
         // Benutzer muss per Parameter die Konfigurationsdatei angeben
         if (args.Length == 0)
@@ -229,14 +229,14 @@ internal sealed class GatewayHost
         loadEnvironment();
         CreateServices();
         SetConfigFile();
-        SetAaq();
+        LoadQualityRecords();
         SetWebServer();
         SetExportManager();
         LoadCachedValues();
         SetUploader();
         SetTimeManager();
         SetRegistrationManager();
-        InitTerminalUI();
+        StartPollers();
         SolarTelemetry.Log<GatewayHost>("Starting data processing", LogLevel.Information, null, null, null, null);
 
         // Keeps the process alive. It only ends through the console control handler or
@@ -296,7 +296,7 @@ internal sealed class GatewayHost
         {
             // A missing or unparsable setting turns the telemetry filter off instead of stopping
             // startup.
-            SolarTelemetry.SetFilterEnabled(Convert.ToBoolean(GetConfigValue(LocalizedStrings.GetTextFive())));
+            SolarTelemetry.SetFilterEnabled(Convert.ToBoolean(GetConfigValue(LocalizedStrings.GetTelemetryFilterKey())));
         }
         catch (Exception)
         {
@@ -313,7 +313,7 @@ internal sealed class GatewayHost
             string uriString = String.Empty;
             // This switch picks plain http for the storage device. Otherwise https is used on the
             // same address and port.
-            if (Convert.ToBoolean(GetConfigValue(LocalizedStrings.GetTextFour())))
+            if (Convert.ToBoolean(GetConfigValue(LocalizedStrings.GetUseHttpKey())))
             {
                 uriString = @"http://" + GetSettings().SenecDevice.IPAdress + ":" + GetSettings().SenecDevice.Port;
             }
@@ -344,7 +344,7 @@ internal sealed class GatewayHost
         }
     }
 
-    private static void createAndRegisterDBDatapoints(Configuration2 configdata)
+    private static void createAndRegisterDBDatapoints(GatewayConfiguration configdata)
     {
         GetValueStore().LoadGuids(configdata.DataPointGUIDs);
 
@@ -356,7 +356,7 @@ internal sealed class GatewayHost
         SolarTelemetry.Log<GatewayHost>("Caching Datapoints complete", LogLevel.Debug, null, null, null, null);
     }
 
-    private static void SetDataBase(Configuration2 config)
+    private static void SetDataBase(GatewayConfiguration config)
     {
         Project localProject;
         try
@@ -430,15 +430,15 @@ internal sealed class GatewayHost
         }
     }
 
-    private static void SetAaq()
+    private static void LoadQualityRecords()
     {
         SetQualityRecords(new List<DateColorRange>());
 
         qualityCsvReader = new AutarkyQualityCsvReader();
 
-        string aaqEvents = EnergyHelpers.CombineDataPath(ResourceStrings.GetString(297072063));
-        EnergyHelpers.EnsureDirectoryExists(aaqEvents);
-        SetQualityRecords(qualityCsvReader.ReadAutarkyQualityCSVFile(aaqEvents));
+        string qualityCsvPath = EnergyHelpers.CombineDataPath(ResourceStrings.GetString(297072063));
+        EnergyHelpers.EnsureDirectoryExists(qualityCsvPath);
+        SetQualityRecords(qualityCsvReader.ReadAutarkyQualityCSVFile(qualityCsvPath));
     }
 
     private static void SetWebServer()
@@ -458,9 +458,9 @@ internal sealed class GatewayHost
             if (ex.InnerException != null && ex.InnerException is HttpListenerException)
             {
                 SolarTelemetry.Log<GatewayHost>("Port is used by another Service, the Service will now switch to http.sys for the current Ressource!.", LogLevel.Warning, null, null, null, null);
-                EnergyHelpers.TryRunPortRuleCommandAlt(port, false);
+                EnergyHelpers.TryRunAllowPortRuleCommand(port, false);
 
-                if (EnergyHelpers.TryRunPortRuleCommand(port, false))
+                if (EnergyHelpers.TryRunBlockPortRuleCommand(port, false))
                 {
                     ws.Start();
                 }
@@ -476,7 +476,7 @@ internal sealed class GatewayHost
     {
         int exportTime = 0;
         // Intervals of 1000 ms or less, or values that do not parse, fall back to 30000 ms.
-        if (int.TryParse(GetConfigValue(LocalizedStrings.GetTextTwo()), out exportTime) && exportTime > 1000)//greater then one second
+        if (int.TryParse(GetConfigValue(LocalizedStrings.GetExportIntervalKey()), out exportTime) && exportTime > 1000)//greater then one second
         {
             dataCollector = new DatapointMonitor(exportTime);
         }
@@ -503,7 +503,7 @@ internal sealed class GatewayHost
         dayKeys.Add(EnergyKey.POWER_PRODUCTION_DAY);
         dayKeys.Add(EnergyKey.BATTERY_CHARGEOUT_DAY);
 
-        ValueArchive2 archive;
+        AutarkyValueArchive archive;
         Datapoint datapoint;
         float value;
         foreach (EnergyKey key in dayKeys)
@@ -553,7 +553,7 @@ internal sealed class GatewayHost
         {
             // A missing archive is replaced by an empty one, so later updates always have an
             // object to append to.
-            GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).AutarkyValues = new ValueArchive2();
+            GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).AutarkyValues = new AutarkyValueArchive();
         }
 
         archive = GetDatapointRepository().GetArchiveValue(EnergyKey.SELF_SUFFICIENCY_TOTAL, projectId);
@@ -563,7 +563,7 @@ internal sealed class GatewayHost
         }
         else
         {
-            GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues = new ValueArchive2();
+            GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues = new AutarkyValueArchive();
         }
 
         // Looks up the entry by its Guid. The lookup throws if LoadGuids did not register a Guid
@@ -578,7 +578,7 @@ internal sealed class GatewayHost
         int uploadInterval = 0;
         // Upload intervals of 10000 ms or less, or values that do not parse, fall back to 30000
         // ms.
-        if (int.TryParse(GetConfigValue(LocalizedStrings.GetTextOne()), out uploadInterval) && uploadInterval > 10000)
+        if (int.TryParse(GetConfigValue(LocalizedStrings.GetUploadIntervalKey()), out uploadInterval) && uploadInterval > 10000)
         {
             periodicUploader = new PeriodicUploader(uploadInterval);
         }
@@ -608,23 +608,23 @@ internal sealed class GatewayHost
         GetCloudSync().Register(GetSettings().SenecDevice.BaseUri, GetSettings().DeviceInfo);
     }
 
-    private static void InitTerminalUI()
+    private static void StartPollers()
     {
         pollerRegistry = new PollerRegistry();
 
         // Each JSON file in the poller folder describes one poller. Files that cannot be read are
         // skipped. Poll interval and base URL always come from the device settings, not from the
         // file.
-        foreach (var aaqItem in Directory.GetFiles(Path.Combine(GetBaseDirectory(), ResourceStrings.GetString(297071423))).Where(p => Path.GetExtension(p) == ResourceStrings.GetString(297073061)).ToList())
+        foreach (var descriptorFile in Directory.GetFiles(Path.Combine(GetBaseDirectory(), ResourceStrings.GetString(297071423))).Where(p => Path.GetExtension(p) == ResourceStrings.GetString(297073061)).ToList())
         {
-            var elementOfList = GetfromAQM(aaqItem);
+            var descriptor = ReadServiceDescriptor(descriptorFile);
 
-            if (elementOfList != null)
+            if (descriptor != null)
             {
-                elementOfList.PollTime = GetSettings().SenecDevice.PollInterval;
-                elementOfList.BaseURL = GetSettings().SenecDevice.BaseUri;
+                descriptor.PollTime = GetSettings().SenecDevice.PollInterval;
+                descriptor.BaseURL = GetSettings().SenecDevice.BaseUri;
 
-                pollerRegistry.AddPoller(elementOfList);
+                pollerRegistry.AddPoller(descriptor);
             }
         }
     }
@@ -633,19 +633,19 @@ internal sealed class GatewayHost
     /// Returns null when the file cannot be read or parsed, so one broken file does not stop the
     /// others.
     /// </summary>
-    private static ServiceDescriptor GetfromAQM(string fqpath)
+    private static ServiceDescriptor ReadServiceDescriptor(string fqpath)
     {
-        ServiceDescriptor elementOfList = null;
+        ServiceDescriptor descriptor = null;
         try
         {
-            elementOfList = JsonConvert.DeserializeObject<ServiceDescriptor>(File.ReadAllText(fqpath));
+            descriptor = JsonConvert.DeserializeObject<ServiceDescriptor>(File.ReadAllText(fqpath));
         }
         catch (Exception ex)
         {
             SolarTelemetry.Log<GatewayHost>("Read Element from AQM: Error" + fqpath + " " + ex.Message + ResourceStrings.GetString(297064954), LogLevel.Error, null, null, null, null);
         }
 
-        return elementOfList;
+        return descriptor;
     }
 
     /// <summary>
@@ -763,14 +763,14 @@ internal sealed class GatewayHost
             loadEnvironment();
             CreateServices();
             SetConfigFile();
-            SetAaq();
+            LoadQualityRecords();
             SetWebServer();
             SetExportManager();
             LoadCachedValues();
             SetUploader();
             SetTimeManager();
             SetRegistrationManager();
-            InitTerminalUI();
+            StartPollers();
 
             SolarTelemetry.Log<GatewayHost>("All Tasks are Running", LogLevel.Information, null, null, null, null);
             dataLoading = false;

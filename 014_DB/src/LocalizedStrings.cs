@@ -5,29 +5,29 @@ internal sealed class LocalizedStrings
     }
 
     /// <summary>
-    /// These return fixed names for config files, log files and application identifiers.
+    /// These return the names of the settings that GatewayHost.GetConfigValue reads.
     /// </summary>
-    internal static string GetTextOne()
+    internal static string GetUploadIntervalKey()
     {
         return "TorlaLix.config";
     }
 
-    internal static string GetTextTwo()
+    internal static string GetExportIntervalKey()
     {
         return "TorlaLix.log";
     }
 
-    internal static string GetTextThree()
+    internal static string GetCheckConnectionKey()
     {
         return "Logging.config";
     }
 
-    internal static string GetTextFour()
+    internal static string GetUseHttpKey()
     {
         return "TorlaLix";
     }
 
-    internal static string GetTextFive()
+    internal static string GetTelemetryFilterKey()
     {
         return "DalnoRa";
     }

@@ -37,7 +37,7 @@ internal sealed class PeriodicUploader
         _cancelSrc.Cancel();
     }
 
-    async private Task CancelAbleTask(CancellationToken cancellationToken)
+    async private Task UploadLoop(CancellationToken cancellationToken)
     {
         // Starting one interval in the past makes the first upload run on the first pass instead
         // of after a full wait.
@@ -93,6 +93,6 @@ internal sealed class PeriodicUploader
 
     async private Task RunLoop()
     {
-        await CancelAbleTask(_cancelSrc.Token);
+        await UploadLoop(_cancelSrc.Token);
     }
 }

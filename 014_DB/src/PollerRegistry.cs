@@ -16,18 +16,18 @@ internal sealed class PollerRegistry
     {
         if (!this.mPollingThreads.ContainsKey(theSearch.Name))
         {
-            DevicePoller curThread = new DevicePoller(theSearch);
-            curThread.Start();
-            this.mPollingThreads.TryAdd(theSearch.Name, curThread);
+            DevicePoller poller = new DevicePoller(theSearch);
+            poller.Start();
+            this.mPollingThreads.TryAdd(theSearch.Name, poller);
         }
     }
 
 
     internal void CancelAll()
     {
-        foreach(DevicePoller curThread in this.mPollingThreads.Values)
+        foreach(DevicePoller poller in this.mPollingThreads.Values)
         {
-            curThread.Stop();
+            poller.Stop();
         }
     }
 }

@@ -102,7 +102,7 @@ internal sealed class RegistrationService
             {
                 this.GetHttpClient().DefaultRequestHeaders.Add(ResourceStrings.GetString(297070833), this.GetAccessToken());
 
-                if (Convert.ToBoolean(GatewayHost.GetConfigValue(LocalizedStrings.GetTextThree())))
+                if (Convert.ToBoolean(GatewayHost.GetConfigValue(LocalizedStrings.GetCheckConnectionKey())))
                 {
                     this.CheckConnection(this.GetAccessToken());
                 }
@@ -141,7 +141,7 @@ internal sealed class RegistrationService
             {
                 this.GetHttpClient().DefaultRequestHeaders.Add(ResourceStrings.GetString(297070833), this.GetAccessToken());
 
-                if (Convert.ToBoolean(GatewayHost.GetConfigValue(LocalizedStrings.GetTextThree())))
+                if (Convert.ToBoolean(GatewayHost.GetConfigValue(LocalizedStrings.GetCheckConnectionKey())))
                 {
                     this.CheckConnection(this.GetAccessToken());
                 }

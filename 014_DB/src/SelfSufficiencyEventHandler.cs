@@ -26,12 +26,12 @@ internal sealed class SelfSufficiencyEventHandler : EsfAEventHandler
     /// <param name="eventData"></param>
     public override void HandleEsfAEvent(EsfAEvent eventData)
     {
-        Guid sssGUID = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.SELF_SUFFICIENCY_TOTAL);
+        Guid totalGUID = GatewayHost.GetValueStore().GetGuidForTag(EnergyKey.SELF_SUFFICIENCY_TOTAL);
 
-        GatewayHost.GetValueStore().SetValue(sssGUID, 0.0F);
+        GatewayHost.GetValueStore().SetValue(totalGUID, 0.0F);
         GatewayHost.GetValueStore().SetValue(eventData.ValueGUID, 0.0F);
 
-        GatewayHost.GetDataCollector().EnqueuePendingId(sssGUID);
+        GatewayHost.GetDataCollector().EnqueuePendingId(totalGUID);
         GatewayHost.GetDataCollector().EnqueuePendingId(eventData.ValueGUID);
 
         SolarTelemetry.Log<WebSocketGateway>(ResourceStrings.GetString(297064663), LogLevel.Debug);

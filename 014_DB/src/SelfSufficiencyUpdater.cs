@@ -33,7 +33,7 @@ using System.Threading.Tasks;
 
     private Sensor DayGridFeedOut;
 
-        private ValueArchive2 autarkyValues;
+        private AutarkyValueArchive autarkyValues;
 
 
     private CancellationTokenSource _ctokenSource;
@@ -71,7 +71,7 @@ using System.Threading.Tasks;
         /// <param name="delayedStart"> delay in milliseconds before the loop starts</param>
         internal void Start(int delayedStart)
         {
-            autarkyValues = new ValueArchive2();
+            autarkyValues = new AutarkyValueArchive();
             Task.Run(async () =>
             {
                 // Calling Wait here blocks a thread-pool thread for the whole delay.

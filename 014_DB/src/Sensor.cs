@@ -9,7 +9,7 @@ public sealed class Sensor
 	/// <summary>
 	/// A new instance starts with an empty archive of its own.
 	/// </summary>
-	private ValueArchive2 _calcPower = new ValueArchive2();
+	private AutarkyValueArchive _autarkyValues = new AutarkyValueArchive();
 
 	private DateTime _date = DateTime.UtcNow;
 
@@ -55,10 +55,10 @@ public sealed class Sensor
 	public event EventHandler<ValueChangedEventArgs> ValueChanged;
 
 
-	public ValueArchive2 AutarkyValues
+	public AutarkyValueArchive AutarkyValues
 	{
-		get => _calcPower;
-		set => _calcPower = value;
+		get => _autarkyValues;
+		set => _autarkyValues = value;
 	}
 
 

@@ -60,8 +60,8 @@ internal sealed class SolarTelemetry
 
         if (e != null)
         {
-            JObject obj2 = ExceptionToJson(e);
-            obj.Add(ResourceStrings.GetString(297061967), obj2);
+            JObject exceptionJson = ExceptionToJson(e);
+            obj.Add(ResourceStrings.GetString(297061967), exceptionJson);
         }
 
         if (info != null)
@@ -76,14 +76,14 @@ internal sealed class SolarTelemetry
 
         if (StackTrace != null)
         {
-            string s1 = string.Empty;
+            string stackText = string.Empty;
             // Each frame is followed by the separator, so the string ends with one after the last
             // frame.
             foreach (StackFrame frame in StackTrace.GetFrames())
             {
-                s1 += frame.ToString() + ResourceStrings.GetString(297062037);
+                stackText += frame.ToString() + ResourceStrings.GetString(297062037);
             }
-            obj.Add(ResourceStrings.GetString(297062029), s1);
+            obj.Add(ResourceStrings.GetString(297062029), stackText);
         }
 
         // The location is added only when both method and file are given; only the file name is
@@ -91,8 +91,8 @@ internal sealed class SolarTelemetry
         if (strMethod != null && strFile != null)
         {
 
-            string s1 = strMethod + ResourceStrings.GetString(297062140) + Path.GetFileName(strFile);
-            obj.Add(ResourceStrings.GetString(297062121), s1);
+            string location = strMethod + ResourceStrings.GetString(297062140) + Path.GetFileName(strFile);
+            obj.Add(ResourceStrings.GetString(297062121), location);
         }
 
         return obj;
@@ -111,8 +111,8 @@ internal sealed class SolarTelemetry
             obj.Add(ResourceStrings.GetString(297062109), e.Message);
             // TargetSite can be null, for example for an exception that was never thrown, so an
             // empty name is stored instead.
-            string s1 = (e.TargetSite == null) ? string.Empty : e.TargetSite.Name;
-            obj.Add(ResourceStrings.GetString(297062095), s1);
+            string targetSiteName = (e.TargetSite == null) ? string.Empty : e.TargetSite.Name;
+            obj.Add(ResourceStrings.GetString(297062095), targetSiteName);
 
             // The exact type is compared, so subclasses of these exceptions get none of the extra
             // fields below.
@@ -173,15 +173,15 @@ internal sealed class SolarTelemetry
 
     }
 
-    internal static void SetPrimaryToken(JToken A)
+    internal static void SetPrimaryToken(JToken token)
     {
-        LogSenecErrorTup.Item1      =   A;
+        LogSenecErrorTup.Item1      =   token;
     }
 
 
     internal static string PrimaryTokenSummary()
     {
-        string s2 = string.Empty;
+        string summary = string.Empty;
 
         // Item1 must be non-null here or this throws; only EmitSnapshot checks that before
         // calling. A token that is not an object adds nothing, so its fields are left out of the
@@ -192,24 +192,24 @@ internal sealed class SolarTelemetry
 
             // A missing key gives a null token, which concatenates as an empty string, so the
             // separator is still written and field positions stay fixed.
-            s2 +=   jo[ResourceStrings.GetString(297062322)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062318)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062288)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062284)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062398)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062322)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062318)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062288)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062284)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062398)] + ResourceStrings.GetString(297062330);
         }
 
-        return s2;
+        return summary;
     }
 
-    internal static void SetSecondaryToken(JToken B)
+    internal static void SetSecondaryToken(JToken token)
     {
-        LogSenecErrorTup.Item2      =   B;
+        LogSenecErrorTup.Item2      =   token;
     }
 
     internal static string SecondaryTokenSummary()
     {
-        string s2 = string.Empty;
+        string summary = string.Empty;
 
         // Same rule as the primary summary: Item2 must be non-null, and a token that is not an
         // object contributes nothing.
@@ -217,13 +217,13 @@ internal sealed class SolarTelemetry
         {
             JObject jo = LogSenecErrorTup.Item2 as JObject;
 
-            s2 +=   jo[ResourceStrings.GetString(297062376)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062367)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297062349)] + ResourceStrings.GetString(297062330);
-            s2 +=   jo[ResourceStrings.GetString(297061436)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062376)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062367)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297062349)] + ResourceStrings.GetString(297062330);
+            summary +=   jo[ResourceStrings.GetString(297061436)] + ResourceStrings.GetString(297062330);
         }
 
-        return s2;
+        return summary;
 
     }
 

@@ -243,8 +243,7 @@ internal sealed class WebSocketGateway
                 if (_outgoingMessages.TryDequeue(out messageToSend))
                 {
                     // Distribute Messages in Queue to all Wsockets 
-                    var allws = _webSocketClientCollection.GetSockets();
-                    foreach (var ws in allws.Values)
+                    foreach (var ws in _webSocketClientCollection.GetSockets().Values)
                     {
                         // Sockets that are not Open are skipped, so a message is lost for a
                         // browser that is connecting or closing at that moment.

@@ -12,7 +12,7 @@ internal class XmlConfigReader
     /// Backing-Field für reading.
     /// </summary>
 
-    protected Configuration2 config;
+    protected GatewayConfiguration config;
 
     #region Konstruktoren
 
@@ -21,7 +21,7 @@ internal class XmlConfigReader
     /// </summary>
     internal XmlConfigReader()
     {
-        config = new Configuration2();
+        config = new GatewayConfiguration();
     }
     #endregion
 
@@ -30,7 +30,7 @@ internal class XmlConfigReader
     /// <summary>
     /// Die Methode sortiert aus der angegebenen decodierten XMLReading-Instanz die benötigten ConfigElement-Felder heraus.
     /// </summary>
-    public virtual Configuration2 Read(XDocument document)
+    public virtual GatewayConfiguration Read(XDocument document)
     {
         XElement root = document.Root;
         XElement senecConfig = root.Element(ResourceStrings.GetString(297069639));
@@ -127,16 +127,16 @@ internal class XmlConfigReader
     /// <summary>
     /// Die Methode liest die Geräteinformationen aus dem Datenkanalelement aus.
     /// </summary>
-    /// <param name="bootConfig"></param>
+    /// <param name="senecDeviceConfig"></param>
     /// <returns></returns>
-    protected virtual ConnectionConfig ReadSenecDevice(XElement bootConfig)
+    protected virtual ConnectionConfig ReadSenecDevice(XElement senecDeviceConfig)
     {
         return new ConnectionConfig()
         {
-            IPAdress = bootConfig.Attribute(ResourceStrings.GetString(297069824)).Value,
-            Port = bootConfig.Attribute(ResourceStrings.GetString(297069936)).Value,
-            PollInterval = Int32.Parse(bootConfig.Attribute(ResourceStrings.GetString(297069913)).Value),
-            AccessData = bootConfig.Attribute(ResourceStrings.GetString(297069902)).Value
+            IPAdress = senecDeviceConfig.Attribute(ResourceStrings.GetString(297069824)).Value,
+            Port = senecDeviceConfig.Attribute(ResourceStrings.GetString(297069936)).Value,
+            PollInterval = Int32.Parse(senecDeviceConfig.Attribute(ResourceStrings.GetString(297069913)).Value),
+            AccessData = senecDeviceConfig.Attribute(ResourceStrings.GetString(297069902)).Value
         };
     }
 
@@ -144,9 +144,9 @@ internal class XmlConfigReader
     /// <summary>
     /// Die Methode liefert den Hersteller sowie die Geräteinformationen.
     /// </summary>
-    /// <param name="elaConfig"></param>
+    /// <param name="senecDeviceConfig"></param>
     /// <returns></returns>
-    protected virtual DeviceInfo ReadDeviceInfo(XElement elaConfig)
+    protected virtual DeviceInfo ReadDeviceInfo(XElement senecDeviceConfig)
     {
         return new DeviceInfo()
         {

@@ -152,7 +152,7 @@ namespace Tests.P014
         {
             // What SetConfigFile stores from the XML config (its element names are hidden strings).
             Guid project = Guid.NewGuid();
-            typeof(GatewayHost).GetMethod("SetSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new Configuration2 { Project = new PluginManifest { GID = project } } });
+            typeof(GatewayHost).GetMethod("SetSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new GatewayConfiguration { Project = new PluginManifest { GID = project } } });
             GatewayHost.GetValueStore().SetValueByTag(EnergyKey.GRID_FEEDIN_ACTUAL, 1500f);
 
             // As DatapointMonitor sends a queued id: one event per value, written by 004 for the sockets.

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Klasse für das Erzeuger-Reading-Model.
 /// </summary>
-internal sealed class Configuration2
+internal sealed class GatewayConfiguration
 {
     /// <summary>
     /// Backing-Field für Project.
@@ -50,7 +50,7 @@ internal sealed class Configuration2
     /// <summary>
     /// Standard-Konstruktor.
     /// </summary>
-    public Configuration2()
+    public GatewayConfiguration()
     {
     }
     #endregion

@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// Archive of daily values, each stamped with a short date string in the current culture.
 /// </summary>
-public sealed class ValueArchive2
+public sealed class AutarkyValueArchive
 {
     private List<AggregatedValue> _Values;
 
@@ -35,7 +35,7 @@ public sealed class ValueArchive2
         }
     }
 
-    public ValueArchive2()
+    public AutarkyValueArchive()
     {
         Values = new List<AggregatedValue>();
         ArchiveStart = DateTime.UtcNow;

@@ -2,7 +2,7 @@
 /// Login payload with a name and a password, both serialized as JSON properties when the message is
 /// sent.
 /// </summary>
-public sealed class LoginCredentials2 : MessagePayload
+public sealed class LoginPayload : MessagePayload
 {
     private string _Name;
     private string _Password;
