@@ -18,7 +18,7 @@ namespace Knx150ClientApi.Helper
         /// Throws InvalidOperationException for a type not defined in MessageTypes; a null
         /// messageType makes checkMessageType throw NullReferenceException.
         /// </summary>
-        public Message createMessage(string messageType, Payload p)
+        public Message createMessage(string messageType, Payload payload)
         {
 
             if (!checkMessageType(messageType))
@@ -33,7 +33,7 @@ namespace Knx150ClientApi.Helper
                 Time = DateTime.UtcNow,
                 MessageID = Guid.NewGuid(),
                 MessageType = messageType,
-                Payload = p
+                Payload = payload
             };
         }
 

@@ -37,7 +37,7 @@ namespace KnxConsole150
         /// Windows calls this on its own thread for console control events. Except for a user logoff
         /// while running as a service, it stops all jobs, then ends the process with exit code -1.
         /// </summary>
-        private static bool handler1(int eventType)
+        private static bool onConsoleEvent(int eventType)
         {
             // 5 is CTRL_LOGOFF_EVENT, which a service receives whenever any user logs off.
             if (eventType == 5 && !Environment.UserInteractive)
@@ -64,7 +64,7 @@ namespace KnxConsole150
         private static void Main(string[] args)
         {
             // Set handler to capture cancel signals
-            handler = handler1;
+            handler = onConsoleEvent;
             // Registered first, so a console close during startup still goes through the stop
             // path.
             SetConsoleCtrlHandler(handler, true);
@@ -225,12 +225,10 @@ namespace KnxConsole150
             {
                 var argument = Utility.parseArgument(arg);
 
-                var tmpArgSwitch = argument.Key.ToLower();
-
                 /* add new one here if arguments do other things than autostart  */
-                switch (tmpArgSwitch)
+                switch (argument.Key.ToLower())
                 {
-                    case "port":
+                    case ArgumentNames.PORT:
                         // Convert.ToUInt16 throws for text that is not a number or lies outside 0
                         // to 65535. The exception leaves parseArguments and is caught in Main.
                         ushort newPort = Convert.ToUInt16(argument.Value);
@@ -300,25 +298,25 @@ namespace KnxConsole150
                 QueueManagement.archiveLimit = archiveLimit;
 
 
-                ushort portNew;
+                ushort port;
                 ushort securePort;
 
                 try
                 {
-                    portNew = Properties.Settings.Default.Port;
+                    port = Properties.Settings.Default.Port;
                     securePort = Properties.Settings.Default.SslPort;
                 }
                 catch (Exception ex)
                 {
                     QueueManagement.AddExceptionMessageToDB(Logging.getJsonForException(ex).ToString(), MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().ReflectedType.ToString(), MethodBase.GetCurrentMethod().GetCurrentLineNumber());
                     ConsoleWrapper.WriteWarning("Loading port settings failed. Use defaults ws:8090 wss:8090 instead.");
-                    portNew = 8090;
+                    port = 8090;
                     securePort = 8443;
                 }
 
                 // Created even if the queue failed to start; startServer is then skipped by the
                 // result check.
-                _clientHandler = new ClientHandler(portNew, securePort);
+                _clientHandler = new ClientHandler(port, securePort);
 
                 result = result && _clientHandler.startServer();
 
@@ -332,9 +330,9 @@ namespace KnxConsole150
                 if (result)
                 {
                     // Fire and forget: startService returns without waiting, and exceptions thrown
-                    // inside polldIIP are not observed here. Every callback queues a device
+                    // inside pollIpInterfaces are not observed here. Every callback queues a device
                     // discovery message for websocket clients.
-                    Task.Run(() => _falcon.polldIIP(data =>
+                    Task.Run(() => _falcon.pollIpInterfaces(data =>
                     {
                             /// report to other clients
                             QueueManagement.AddMessageToSendQueue(new ToRouterMessageModel
@@ -358,7 +356,7 @@ namespace KnxConsole150
                     // default settings.
                     if (Path.GetFileName(configEx.Filename) == "user.config")
                     {
-                        deleteAspnetClientFolder(configEx.Filename);
+                        deleteUserConfig(configEx.Filename);
                     }
                 }
 
@@ -476,16 +474,16 @@ namespace KnxConsole150
         }
 
         /// <summary>
-        /// delete corrupt aspnet_client folder
+        /// delete corrupt user.config file
         /// </summary>
-        /// <param name="aspnetFolder"></param>
-        private static void deleteAspnetClientFolder(string aspnetFolder)
+        /// <param name="configFile"></param>
+        private static void deleteUserConfig(string configFile)
         {
             try
             {
                 // File.Delete does nothing when the file is already gone. Other failures are
                 // logged and swallowed.
-                File.Delete(aspnetFolder);
+                File.Delete(configFile);
             }
             catch (Exception ex)
             {

@@ -144,7 +144,7 @@ namespace KnxConsole150.Falcon_Handler
                 ConnectorParameters cp = null;
                 try
                 {
-                    cp = discoverRouters(router);
+                    cp = parseConnectionString(router);
                 }
                 catch (Exception ex)
                 {
@@ -213,17 +213,17 @@ namespace KnxConsole150.Falcon_Handler
 
             try
             {
-                KnxRouter tmp = routers[router.ID];
+                KnxRouter knxRouter = routers[router.ID];
                 // The name changes even when new parameters cannot be built.
-                tmp.FriendlyName = router.Name;
-                var cp = discoverRouters(router);
+                knxRouter.FriendlyName = router.Name;
+                var cp = parseConnectionString(router);
                 if (cp != null)
                 {
                     // Parameters are compared through their connection strings, so Update runs
                     // only when the settings actually differ.
-                    if (tmp.ConnectorParameters.ToConnectionString() != cp.ToConnectionString())
+                    if (knxRouter.ConnectorParameters.ToConnectionString() != cp.ToConnectionString())
                     {
-                        tmp.Update(cp);
+                        knxRouter.Update(cp);
                     }
                 }
                 // A null timeout leaves the reconnector registration unchanged, zero unregisters,
@@ -235,7 +235,7 @@ namespace KnxConsole150.Falcon_Handler
                     {
                         interfaceReconnecter.RemoveInterface(router.ID);
                     }
-                    interfaceReconnecter.AddInterface(tmp, (int)router.ReconnectTimeout);
+                    interfaceReconnecter.AddInterface(knxRouter, (int)router.ReconnectTimeout);
                 }
                 else if (router.ReconnectTimeout != null && router.ReconnectTimeout == 0)
                 {
@@ -260,8 +260,8 @@ namespace KnxConsole150.Falcon_Handler
         {
             try
             {
-                KnxRouter tmp;
-                tmp = routers[connectionId];
+                KnxRouter knxRouter;
+                knxRouter = routers[connectionId];
                 // A null path or password leaves the current security data in place and still
                 // returns true.
                 if (keyringPath != null && keyringPassword != null)
@@ -270,7 +270,7 @@ namespace KnxConsole150.Falcon_Handler
                     {
                         throw new FileNotFoundException("Keyring not found at " + keyringPath + ". Was Keyring moved?");
                     }
-                    tmp.LoadSecurityData(keyringPath, Utility.ToSecureString(keyringPassword));
+                    knxRouter.LoadSecurityData(keyringPath, Utility.ToSecureString(keyringPassword));
                 }
                 return true;
             }
@@ -289,7 +289,7 @@ namespace KnxConsole150.Falcon_Handler
         /// </summary>
         internal string updateConnectionParameterForRouter(Guid connectionId, ConnectorInfo connectorInfo, string passphraseForKeyring = null)
         {
-            string cstring = null;
+            string connectionString = null;
             try
             {
                 ConnectorParameters cp = null;
@@ -298,13 +298,13 @@ namespace KnxConsole150.Falcon_Handler
                 {
                     if (connectorInfo is IpSecureConnectorInfo && passphraseForKeyring != null)
                     {
-                        cp = discoverRouters(connectionId, connectorInfo);
+                        cp = createConnectorParameters(connectionId, connectorInfo);
                     }
                     else if (connectorInfo is IpConnectorInfo)
                     {
                         // Plain IP updates rebuild the parameters from the database record, not
                         // from connectorInfo.
-                        cp = discoverRouters(connectionId);
+                        cp = createConnectorParameters(connectionId);
                         // Without a slot, any free individual address is accepted. With a slot,
                         // the tunnel is pinned to its address.
                         if ((connectorInfo as IpConnectorInfo).SlotToConnect == null)
@@ -331,11 +331,11 @@ namespace KnxConsole150.Falcon_Handler
                     // must later be read back.
                     if (passphraseForKeyring == null)
                     {
-                        cstring = cp.ToConnectionString();
+                        connectionString = cp.ToConnectionString();
                     }
                     else
                     {
-                        cstring = cp.ToConnectionString(Utility.ToSecureString(passphraseForKeyring));
+                        connectionString = cp.ToConnectionString(Utility.ToSecureString(passphraseForKeyring));
                     }
                 }
                 else
@@ -349,7 +349,7 @@ namespace KnxConsole150.Falcon_Handler
                 QueueManagement.AddExceptionMessageToDB(json.ToString());
                 ConsoleWrapper.WriteException(json.ToString());
             }
-            return cstring;
+            return connectionString;
         }
 
         internal bool connectRouter(Guid connectionId, out string exceptionMessage)
@@ -364,10 +364,10 @@ namespace KnxConsole150.Falcon_Handler
                     ret = routers[connectionId].Connect();
                     // The reconnect timeout comes from the in-memory QueueManagement.Routers list,
                     // not from the database.
-                    KnxInterface kki = QueueManagement.Routers.Where(r => r.ID == connectionId).FirstOrDefault();
-                    if (kki != null && kki.ReconnectTimeout != null && kki.ReconnectTimeout > 0 && !interfaceReconnecter.IsInterfaceRegistered(connectionId))
+                    KnxInterface knxInterface = QueueManagement.Routers.Where(r => r.ID == connectionId).FirstOrDefault();
+                    if (knxInterface != null && knxInterface.ReconnectTimeout != null && knxInterface.ReconnectTimeout > 0 && !interfaceReconnecter.IsInterfaceRegistered(connectionId))
                     {
-                        interfaceReconnecter.AddInterface(routers[connectionId], (int)kki.ReconnectTimeout);
+                        interfaceReconnecter.AddInterface(routers[connectionId], (int)knxInterface.ReconnectTimeout);
                     }
                 }
             }
@@ -403,23 +403,23 @@ namespace KnxConsole150.Falcon_Handler
         }
 
         /// <summary>
-        /// Erstellt anhand des ConnectionStrings in cce die ConnectorParameters
+        /// Erstellt anhand des ConnectionStrings in knxInterface die ConnectorParameters
         /// </summary>
-        /// <param name="cce">Verbindungsinformation</param>
+        /// <param name="knxInterface">Verbindungsinformation</param>
         /// <returns>Wenn ein ConnectionString vorhanden war die ConnectorParameters, ansonsten null</returns>
-        private ConnectorParameters discoverRouters(KnxInterface cce)
+        private ConnectorParameters parseConnectionString(KnxInterface knxInterface)
         {
-            ConsoleWrapper.WriteDebug("Creating Connection Paramters with CString: " + cce?.ConnectionString + ".");
+            ConsoleWrapper.WriteDebug("Creating Connection Paramters with CString: " + knxInterface?.ConnectionString + ".");
             ConnectorParameters cp = null;
             // An empty or missing connection string yields null. The passphrase is used only when
             // one is stored.
-            if (!string.IsNullOrEmpty(cce?.ConnectionString) && cce?.Passphrase != null)
+            if (!string.IsNullOrEmpty(knxInterface?.ConnectionString) && knxInterface?.Passphrase != null)
             {
-                cp = ConnectorParameters.FromConnectionString(cce.ConnectionString, Utility.ToSecureString(cce.Passphrase));
+                cp = ConnectorParameters.FromConnectionString(knxInterface.ConnectionString, Utility.ToSecureString(knxInterface.Passphrase));
             }
-            else if (!string.IsNullOrEmpty(cce?.ConnectionString))
+            else if (!string.IsNullOrEmpty(knxInterface?.ConnectionString))
             {
-                cp = ConnectorParameters.FromConnectionString(cce.ConnectionString);
+                cp = ConnectorParameters.FromConnectionString(knxInterface.ConnectionString);
             }
             // Tunneling parameters read from a stored string always allow any individual address,
             // so the stored address does not bind the connection to one slot.
@@ -430,11 +430,11 @@ namespace KnxConsole150.Falcon_Handler
             return cp;
         }
 
-        private ConnectorParameters discoverRouters(Guid connectionId)
+        private ConnectorParameters createConnectorParameters(Guid connectionId)
         {
             // Each call reads the interfaces from the database.
-            KnxInterface res = QueueManagement.GetRoutersFromDB().Where(r => r.ID == connectionId).FirstOrDefault();
-            return createConnectorParameters(res);
+            KnxInterface knxInterface = QueueManagement.GetRoutersFromDB().Where(r => r.ID == connectionId).FirstOrDefault();
+            return createConnectorParameters(knxInterface);
         }
         /// <summary>
         /// Returns null when the interface type matches no branch or when building fails. A null
@@ -469,7 +469,7 @@ namespace KnxConsole150.Falcon_Handler
                     if (router.SlotToConnect != null)
                     {
                         (cp as KnxIpTunnelingConnectorParameters).IndividualAddress = router.SlotToConnect;
-                        var strring = cp.ToConnectionString();
+                        var connectionString = cp.ToConnectionString();
                     }
                 }
                 else if (router.InterfaceType == InterfaceType.Router && router.KeyRingName != null && router.KeyRingName != string.Empty)
@@ -546,21 +546,21 @@ namespace KnxConsole150.Falcon_Handler
         /// <param name="id"></param>
         /// <param name="connectorInfo"></param>
         /// <returns>Wenn erfolgreich die neuen ConnectorParameter, ansonsten null</returns>
-        private ConnectorParameters discoverRouters(Guid id, ConnectorInfo connectorInfo)
+        private ConnectorParameters createConnectorParameters(Guid id, ConnectorInfo connectorInfo)
         {
             ConnectorParameters cp = null;
-            KnxInterface kki = QueueManagement.GetRoutersFromDB().Find(i => i.ID == id);
-            if (kki != null)
+            KnxInterface knxInterface = QueueManagement.GetRoutersFromDB().Find(i => i.ID == id);
+            if (knxInterface != null)
             {
                 // UseNat, IPPort and IPAddress must all be set. Otherwise a warning is written and
                 // null returned.
-                if (kki.UseNat != null && kki.IPPort != null && kki.IPAddress != null)
+                if (knxInterface.UseNat != null && knxInterface.IPPort != null && knxInterface.IPAddress != null)
                 {
-                    cp = discoverRouters(kki, connectorInfo, kki.IPAddress, (ushort)kki.IPPort, (bool)kki.UseNat);
+                    cp = createSecureConnectorParameters(knxInterface, connectorInfo, knxInterface.IPAddress, (ushort)knxInterface.IPPort, (bool)knxInterface.UseNat);
                 }
                 else
                 {
-                    ConsoleWrapper.WriteWarning(string.Format("ConnectorParameters could not be created. Wrong data in database {0} {1}.", id, kki.Name), id);
+                    ConsoleWrapper.WriteWarning(string.Format("ConnectorParameters could not be created. Wrong data in database {0} {1}.", id, knxInterface.Name), id);
                 }
             }
             else
@@ -581,7 +581,7 @@ namespace KnxConsole150.Falcon_Handler
         /// <param name="apiEndPointPort"></param>
         /// <param name="useNat"></param>
         /// <returns></returns>
-        private ConnectorParameters discoverRouters(KnxInterface knxInterface, ConnectorInfo connectorInfo, string apiEndPointAddress, ushort apiEndPointPort, bool useNat)
+        private ConnectorParameters createSecureConnectorParameters(KnxInterface knxInterface, ConnectorInfo connectorInfo, string apiEndPointAddress, ushort apiEndPointPort, bool useNat)
         {
             ConnectorParameters connParameter = null;
             if (connectorInfo is IpSecureConnectorInfo)
@@ -590,22 +590,22 @@ namespace KnxConsole150.Falcon_Handler
                 string keyPath = Path.Combine(Settings.Default.KeyRingFolderPath, ipSecureConnectorInfo.KeyRingName);
                 if (File.Exists(keyPath))
                 {
-                    KnxIpSecureTunnelingConnectorParameters keyring = new KnxIpSecureTunnelingConnectorParameters(apiEndPointAddress, apiEndPointPort, useNat);
+                    KnxIpSecureTunnelingConnectorParameters secureParameters = new KnxIpSecureTunnelingConnectorParameters(apiEndPointAddress, apiEndPointPort, useNat);
 
                     if (ipSecureConnectorInfo.TunnelingSlot != null)
                     {
-                        keyring.IndividualAddress = (IndividualAddress)ipSecureConnectorInfo.TunnelingSlot.IndividualAddress;
+                        secureParameters.IndividualAddress = (IndividualAddress)ipSecureConnectorInfo.TunnelingSlot.IndividualAddress;
                     }
                     else
                     {
                         // Without a tunneling slot, the interface's own individual address is used
                         // and a warning is written.
-                        keyring.IndividualAddress = (IndividualAddress)knxInterface.IndividualAddress;
+                        secureParameters.IndividualAddress = (IndividualAddress)knxInterface.IndividualAddress;
                         ConsoleWrapper.WriteWarning(string.Format("No Individual Address given in Connection{0}, Connection could not established.", knxInterface.ID), knxInterface.ID);
                     }
-                    if (keyring.LoadSecurityData(keyPath, Utility.ToSecureString(ipSecureConnectorInfo.KeyRingPassword)))
+                    if (secureParameters.LoadSecurityData(keyPath, Utility.ToSecureString(ipSecureConnectorInfo.KeyRingPassword)))
                     {
-                        connParameter = keyring;
+                        connParameter = secureParameters;
                     }
                     else
                     {
@@ -625,38 +625,38 @@ namespace KnxConsole150.Falcon_Handler
         /// Fuegt die von Falcon gesendeten Nachrichten in die ReceivedQueue ein.
         /// </summary>
         /// <param name="sender"></param>
-        /// <param name="rece"></param>
-        internal void MessageReceivedToQueue(object sender, FromRouterMessageModel rece)
+        /// <param name="message"></param>
+        internal void MessageReceivedToQueue(object sender, FromRouterMessageModel message)
         {
             if (sender is KnxRouter)
             {
-                KnxRouter kr = sender as KnxRouter;
+                KnxRouter router = sender as KnxRouter;
 
                 // Serializes enqueueing and database writes for events raised by several routers.
                 lock (routerLock)
                 {
                     // Messages from routers without a receive queue are dropped.
-                    if (QueueManagement.RouterRXQs.Keys.Contains(kr.Guid))
+                    if (QueueManagement.RouterRXQs.Keys.Contains(router.Guid))
                     {
-                        RouterQueueMessage qm = new RouterQueueMessage();
-                        qm.Message = rece;
+                        RouterQueueMessage queueMessage = new RouterQueueMessage();
+                        queueMessage.Message = message;
                         // The queue entry and the database row share this MessageID, so they can
                         // be matched later.
-                        qm.MessageID = Guid.NewGuid();
-                        qm.Time = DateTime.UtcNow;
-                        QueueManagement.RouterRXQs[kr.Guid].Enqueue(qm);
+                        queueMessage.MessageID = Guid.NewGuid();
+                        queueMessage.Time = DateTime.UtcNow;
+                        QueueManagement.RouterRXQs[router.Guid].Enqueue(queueMessage);
 
 
-                        JObject json = JObject.FromObject(rece);
-                        string sourceInterface = kr.FriendlyName;
-                        if (kr.ConnectorParameters is KnxIpTunnelingConnectorParameters)
+                        JObject json = JObject.FromObject(message);
+                        string sourceInterface = router.FriendlyName;
+                        if (router.ConnectorParameters is KnxIpTunnelingConnectorParameters)
                         {
-                            var p = kr.ConnectorParameters as KnxIpTunnelingConnectorParameters;
+                            var tunnelingParameters = router.ConnectorParameters as KnxIpTunnelingConnectorParameters;
                             // The source becomes the friendly name followed by the tunnel's IP and
                             // port in brackets.
-                            sourceInterface += "(IP: " + p.IpAddress + ";Port: " + p.IpPort + ")";
+                            sourceInterface += "(IP: " + tunnelingParameters.IpAddress + ";Port: " + tunnelingParameters.IpPort + ")";
                         }
-                        QueueManagement.AddMessageToDB(json.ToString(), MessageTypes.ReceiveFromRouter, qm.MessageID, sourceInterface, kr.Guid.ToString());
+                        QueueManagement.AddMessageToDB(json.ToString(), MessageTypes.ReceiveFromRouter, queueMessage.MessageID, sourceInterface, router.Guid.ToString());
                     }
                 }
             }
@@ -722,15 +722,15 @@ namespace KnxConsole150.Falcon_Handler
             {
                 KnxDiscovery discovery = new KnxDiscovery();
                 DiscoveryClient dc = new DiscoveryClient(AdapterTypes.Tunnel | AdapterTypes.Router | AdapterTypes.UsbInterface);
-                List<DiscoveryResult> dis = new List<DiscoveryResult>();
+                List<DiscoveryResult> discoveryResults = new List<DiscoveryResult>();
 
                 IAsyncResult dcResult = dc.BeginDiscover(TimeSpan.FromSeconds(10), (progress, latest) =>
                 {
-                    dis.Add(latest);
+                    discoveryResults.Add(latest);
                 });
 
                 dcResult.AsyncWaitHandle.WaitOne();
-                foreach (var item in discovery.getKnxInterfaceFromDiscoveryResult(dis.ToArray()))
+                foreach (var item in discovery.getKnxInterfaceFromDiscoveryResult(discoveryResults.ToArray()))
                 {
                     kis.Add(item.ki);
                 }
@@ -753,7 +753,7 @@ namespace KnxConsole150.Falcon_Handler
             {
                 KnxDiscovery discovery = new KnxDiscovery();
                 DiscoveryClient dc = new DiscoveryClient(AdapterTypes.Tunnel | AdapterTypes.Router | AdapterTypes.UsbInterface);
-                List<DiscoveryResult> dis = new List<DiscoveryResult>();
+                List<DiscoveryResult> discoveryResults = new List<DiscoveryResult>();
 
                 IAsyncResult dcResult = dc.BeginDiscover(TimeSpan.FromSeconds(10), (progress, latest) =>
                 {
@@ -765,7 +765,7 @@ namespace KnxConsole150.Falcon_Handler
                         // stay in the list.
                         if (progress.Info != null && routers.Keys.Any(r => r == cId) && progress.Info.MacAddress.ToString() == routers[cId].HardwareID)
                         {
-                            dis.Add(progress.Info);
+                            discoveryResults.Add(progress.Info);
                             connectionkey = cId;
                         }
                     }
@@ -784,7 +784,7 @@ namespace KnxConsole150.Falcon_Handler
 
                 // Blocks until discovery ends, either by timeout or by the cancel above.
                 dcResult.AsyncWaitHandle.WaitOne();
-                foreach (var item in discovery.getKnxInterfaceFromDiscoveryResult(dis.ToArray()))
+                foreach (var item in discovery.getKnxInterfaceFromDiscoveryResult(discoveryResults.ToArray()))
                 {
                     kis.Add(item.ki);
                 }
@@ -803,7 +803,7 @@ namespace KnxConsole150.Falcon_Handler
         /// Status poll: once a minute, until Dispose, looks for the known IP interfaces on the
         /// network and hands the ones found to del.
         /// </summary>
-        internal void polldIIP(Action<List<KnxInterface>> del)
+        internal void pollIpInterfaces(Action<List<KnxInterface>> del)
         {
             while (!cts.Token.WaitHandle.WaitOne(TimeSpan.FromMinutes(1)))
             {
@@ -821,14 +821,14 @@ namespace KnxConsole150.Falcon_Handler
         /// </summary>
         internal List<KnxInterface> CheckConnection()
         {
-            List<KnxInterface> router = new List<KnxInterface>();
+            List<KnxInterface> connectedRouters = new List<KnxInterface>();
             foreach (KnxInterface item in QueueManagement.GetRoutersFromDB())
             {
                 try
                 {
                     if (routers[item.ID].IsConnected())
                     {
-                        router.Add(item);
+                        connectedRouters.Add(item);
                     }
                 }
                 catch (KeyNotFoundException ex)
@@ -844,7 +844,7 @@ namespace KnxConsole150.Falcon_Handler
                     ConsoleWrapper.WriteException(json.ToString());
                 }
             }
-            return router;
+            return connectedRouters;
         }
 
 
@@ -853,10 +853,10 @@ namespace KnxConsole150.Falcon_Handler
         /// </summary>
         internal static FromRouterMessageModel CheckConnection(Guid guid)
         {
-            FromRouterMessageModel f = null;
+            FromRouterMessageModel state = null;
             try
             {
-                f=routers[guid].CheckCommunicationState();
+                state=routers[guid].CheckCommunicationState();
             }
             catch (Exception ex)
             {
@@ -864,7 +864,7 @@ namespace KnxConsole150.Falcon_Handler
                 QueueManagement.AddExceptionMessageToDB(json.ToString());
                 ConsoleWrapper.WriteException(json.ToString());
             }
-            return f;
+            return state;
         }
 
         /// <summary>
@@ -872,11 +872,11 @@ namespace KnxConsole150.Falcon_Handler
         /// </summary>
         internal (bool,BusConnectionDetail) GetConnectionState(Guid guid)
         {
-            (bool, BusConnectionDetail) closed = (false, BusConnectionDetail.NotConnectedToTheBus);
+            (bool, BusConnectionDetail) state = (false, BusConnectionDetail.NotConnectedToTheBus);
             try
             {
-                closed.Item1 = routers[guid].IsConnected();
-                closed.Item2 = routers[guid].CommunicationCheckResult;
+                state.Item1 = routers[guid].IsConnected();
+                state.Item2 = routers[guid].CommunicationCheckResult;
             }
             catch (Exception ex)
             {
@@ -884,7 +884,7 @@ namespace KnxConsole150.Falcon_Handler
                 QueueManagement.AddExceptionMessageToDB(json.ToString());
                 ConsoleWrapper.WriteException(json.ToString());
             }
-            return closed;
+            return state;
         }
 
 

@@ -68,9 +68,8 @@ namespace KnxConsole150.Falcon_Handler
         {
             // Returns milliseconds elapsed since a fixed UTC epoch, so the value only works as a
             // relative log stamp. For example, 1.5 s after the epoch it returns 1500.
-            var centuryBegin = new DateTime(2018, 1, 5, 0, 0, 0, DateTimeKind.Utc);
-            var currentDate = DateTime.UtcNow;
-            var elapsedSpan = new TimeSpan(currentDate.Ticks - centuryBegin.Ticks);
+            var epoch = new DateTime(2018, 1, 5, 0, 0, 0, DateTimeKind.Utc);
+            var elapsedSpan = new TimeSpan(DateTime.UtcNow.Ticks - epoch.Ticks);
             return (long)elapsedSpan.TotalMilliseconds;
         }
 
@@ -531,26 +530,26 @@ namespace KnxConsole150.Falcon_Handler
             // between the read and the swap, so concurrent subscriptions are not lost.
             add
             {
-                MessageReceivedHandler MessageReceivedHandler2 = MessageReceivedHandler;
-                MessageReceivedHandler MessageReceivedHandler3;
+                MessageReceivedHandler currentHandler = MessageReceivedHandler;
+                MessageReceivedHandler expectedHandler;
                 do
                 {
-                    MessageReceivedHandler3 = MessageReceivedHandler2;
-                    MessageReceivedHandler2 = System.Threading.Interlocked.CompareExchange(ref MessageReceivedHandler, (MessageReceivedHandler)Delegate.Combine(MessageReceivedHandler3, value), MessageReceivedHandler2);
+                    expectedHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref MessageReceivedHandler, (MessageReceivedHandler)Delegate.Combine(expectedHandler, value), currentHandler);
                 }
-                while (MessageReceivedHandler2 != MessageReceivedHandler3);
+                while (currentHandler != expectedHandler);
             }
             // Lock-free remove, using the same retry pattern as add.
             remove
             {
-                MessageReceivedHandler MessageReceivedHandler2 = MessageReceivedHandler;
-                MessageReceivedHandler MessageReceivedHandler3;
+                MessageReceivedHandler currentHandler = MessageReceivedHandler;
+                MessageReceivedHandler expectedHandler;
                 do
                 {
-                    MessageReceivedHandler3 = MessageReceivedHandler2;
-                    MessageReceivedHandler2 = System.Threading.Interlocked.CompareExchange(ref MessageReceivedHandler, (MessageReceivedHandler)Delegate.Remove(MessageReceivedHandler3, value), MessageReceivedHandler2);
+                    expectedHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref MessageReceivedHandler, (MessageReceivedHandler)Delegate.Remove(expectedHandler, value), currentHandler);
                 }
-                while (MessageReceivedHandler2 != MessageReceivedHandler3);
+                while (currentHandler != expectedHandler);
             }
         }
 
@@ -562,7 +561,7 @@ namespace KnxConsole150.Falcon_Handler
         {
             var discoveryClient = new DiscoveryClient(AdapterTypes.All);
             DiscoveryResult Device = null;
-            var myTask = discoveryClient.BeginDiscover(TimeSpan.FromSeconds(10), (AsyncProgress<DiscoveryResult[], DiscoveryResult> progress) =>
+            var asyncResult = discoveryClient.BeginDiscover(TimeSpan.FromSeconds(10), (AsyncProgress<DiscoveryResult[], DiscoveryResult> progress) =>
             {
                 foreach (var found in progress.Result)
                 {
@@ -586,7 +585,7 @@ namespace KnxConsole150.Falcon_Handler
                     }
                 }
             });
-            myTask.AsyncWaitHandle.WaitOne();
+            asyncResult.AsyncWaitHandle.WaitOne();
             return Device;
         }
 

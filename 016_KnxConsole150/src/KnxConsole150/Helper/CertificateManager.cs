@@ -75,12 +75,11 @@ namespace KnxConsole150.Helper
 
                 foreach (var x509Cert in store.Certificates)
                 {
-                    var cert = new Certificate
+                    certifcateList.Add(new Certificate
                     {
                         Name = x509Cert.FriendlyName,
                         Thumbprint = x509Cert.Thumbprint
-                    };
-                    certifcateList.Add(cert);
+                    });
                 }
 
                 store.Close();

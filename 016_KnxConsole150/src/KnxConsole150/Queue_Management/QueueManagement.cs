@@ -667,8 +667,8 @@ namespace KnxConsole150.Queue_Management {
                 using (ClientRouterDBContext dbContext = new ClientRouterDBContext())
                 {
                     LogSizeModel currentSize = null;
-                    double currenSizeInMBytes;
-                    int numRecords2Delete;
+                    double currentSizeInMBytes;
+                    int numRecordsToDelete;
 
                     // Reads PostgreSQL planner statistics from pg_class rather than counting rows,
                     // so the figures are estimates that only refresh after VACUUM or ANALYZE.
@@ -693,25 +693,25 @@ namespace KnxConsole150.Queue_Management {
                     {
                         // Example: an average_size of 50 and a row_count of 40,000 give 2,000,000
                         // / 1,000,000 = 2.0, which is then compared with archiveLimit.
-                        currenSizeInMBytes = (double)(currentSize.average_size * currentSize.row_count) / 1000000;
+                        currentSizeInMBytes = (double)(currentSize.average_size * currentSize.row_count) / 1000000;
                         // Nothing is deleted unless the figure is strictly above the limit. A null
                         // statistics row skips pruning entirely.
-                        if (currenSizeInMBytes > archiveLimit)
+                        if (currentSizeInMBytes > archiveLimit)
                         {
                             // calculate how many records to delete
-                            numRecords2Delete = (int)((archiveLimit * 1000.0 * 1000.0 - currenSizeInMBytes) / (double)currentSize.average_size);
+                            numRecordsToDelete = (int)((archiveLimit * 1000.0 * 1000.0 - currentSizeInMBytes) / (double)currentSize.average_size);
                             try
                             {
                                 // Rows are removed oldest first by Time.
-                                List<LogDBModel> toBeRemoveds = dbContext.Logs.OrderBy(q => q.Time).Take(numRecords2Delete).ToList();
-                                dbContext.Logs.RemoveRange(toBeRemoveds);
+                                List<LogDBModel> toBeRemoved = dbContext.Logs.OrderBy(q => q.Time).Take(numRecordsToDelete).ToList();
+                                dbContext.Logs.RemoveRange(toBeRemoved);
                                 dbContext.SaveChanges();
                             }
                             catch (Exception exc)
                             {
                                 ConsoleWrapper.WriteException(Logging.getJsonForException(exc).ToString());
                             }
-                            ConsoleWrapper.WriteDebug(KnxConsole150.Properties.Resources.msgArchivedRemoved + numRecords2Delete);
+                            ConsoleWrapper.WriteDebug(KnxConsole150.Properties.Resources.msgArchivedRemoved + numRecordsToDelete);
                         }
                     }
                 }
@@ -731,7 +731,7 @@ namespace KnxConsole150.Queue_Management {
                 using (ClientRouterDBContext dbContext = new ClientRouterDBContext())
                 {
                     // Add a tunneling slot that has no relations established
-                    TunnelingSlotDbModel tunnelingSlotDbModels = dbContext.TunnelingSlots.Add(new TunnelingSlotDbModel
+                    TunnelingSlotDbModel tunnelingSlotDbModel = dbContext.TunnelingSlots.Add(new TunnelingSlotDbModel
                     {
                         ID = tunnelingSlot.ID.GetValueOrDefault(),
                         IndividualAddress = tunnelingSlot.IndividualAddress,
@@ -742,7 +742,7 @@ namespace KnxConsole150.Queue_Management {
                     RouterDbModel router = dbContext.Routers.Where(r => r.ID == routerID).FirstOrDefault();
                     if (router != null)
                     {
-                        router.TunnelingSlots.Add(tunnelingSlotDbModels);
+                        router.TunnelingSlots.Add(tunnelingSlotDbModel);
                     }
                     // Save changes
                     dbContext.SaveChanges();
@@ -1195,12 +1195,11 @@ namespace KnxConsole150.Queue_Management {
 
                     foreach (RouterDbModel subscribedRouter in user.Routers)
                     {
-                        KnxInterface interface2Router = new KnxInterface
+                        subscribedRouters.Add(new KnxInterface
                         {
                             ID = subscribedRouter.ID,
                             Name = subscribedRouter.Name
-                        };
-                        subscribedRouters.Add(interface2Router);
+                        });
                     }
                 }
             }
@@ -1306,11 +1305,11 @@ namespace KnxConsole150.Queue_Management {
                     // Counted before Skip and Take, so TotalRecord reflects all matches rather
                     // than the page size.
                     TotalRecord = logs.Count();
-                    List<LogDBModel> Logs = logs.Skip(Start).Take(Length).ToList();
+                    List<LogDBModel> pageOfLogs = logs.Skip(Start).Take(Length).ToList();
 
                     RetrievedLogs = new List<Log>();
 
-                    foreach (LogDBModel log in Logs)
+                    foreach (LogDBModel log in pageOfLogs)
                     {
                         RetrievedLogs.Add(new Log
                         {

@@ -45,12 +45,11 @@ namespace KnxConsole150.Websocket
 
         internal bool startServer()
         {
-            var task = _wsServer.start(true);
-            var result = task.Result;
+            var result = _wsServer.start(true).Result;
 
             _cts = new CancellationTokenSource();
             Task.Run(() => TaskTxQ(_cts.Token));
-            Task.Run(() => TaskRxQ(_cts.Token));
+            Task.Run(() => TaskKeepAlive(_cts.Token));
             return result;
         }
 
@@ -143,9 +142,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to parse message! Exception: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to parse message! Exception: " + exceptionJson.ToString());
             }
         }
 
@@ -162,9 +161,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception exception)
             {
-                JObject j = Logging.getJsonForException(exception);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to parse message! Exception: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(exception);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to parse message! Exception: " + exceptionJson.ToString());
             }
         }
 
@@ -203,9 +202,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to parse connection payload! Exception: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to parse connection payload! Exception: " + exceptionJson.ToString());
                 webSocket?.CloseAsync(WebSocketCloseStatus.InternalServerError, ex.Message, CancellationToken.None);
             }
         }
@@ -229,13 +228,13 @@ namespace KnxConsole150.Websocket
                 {
                     foreach (var router in lstRouters)
                     {
-                        RouterSendMessage rsm = new RouterSendMessage()
+                        RouterSendMessage routerSendMessage = new RouterSendMessage()
                         {
                             RouterID = router,
                             MessageID = Guid.NewGuid(),
                             Message = FalconHandler.CheckConnection(router)
                         };
-                        addMessageToClientQueue(name, rsm);
+                        addMessageToClientQueue(name, routerSendMessage);
                     }
                 }
             }
@@ -264,9 +263,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Exception thrown: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Exception thrown: " + exceptionJson.ToString());
             }
         }
 
@@ -282,20 +281,20 @@ namespace KnxConsole150.Websocket
                     {
                         publishRouters.Add(router.ID);
                     }
-                    ClientQueueMessage m = new ClientQueueMessage()
+                    ClientQueueMessage queueMessage = new ClientQueueMessage()
                     {
                         MessageID = json[Keys.MESSAGEID].ToObject<Guid>(),
                         RouterIDs = publishRouters,
                         Message = payload.Message.ToObject<ToRouterMessageModel>()
                     };
-                    QueueManagement.ClientTXQs[name].Enqueue(m);
+                    QueueManagement.ClientTXQs[name].Enqueue(queueMessage);
                 }
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Exception thrown: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Exception thrown: " + exceptionJson.ToString());
             }
         }
 
@@ -369,9 +368,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception exception)
             {
-                JObject j = Logging.getJsonForException(exception);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Exception thrown: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(exception);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Exception thrown: " + exceptionJson.ToString());
             }
         }
 
@@ -402,7 +401,7 @@ namespace KnxConsole150.Websocket
             }
         }
 
-        private async Task TaskRxQ(CancellationToken token)
+        private async Task TaskKeepAlive(CancellationToken token)
         {
             while (token.IsCancellationRequested != true)
             {
@@ -411,14 +410,14 @@ namespace KnxConsole150.Websocket
                 {
                     lock (listLock)
                     {
-                        SendMsgClientQueue(ws).Wait();
+                        SendKeepAlive(ws).Wait();
                     }
                 }
                 await Task.Delay(60000);
             }
         }
 
-        private static async Task SendMsgClientQueue(WebSocket ws)
+        private static async Task SendKeepAlive(WebSocket ws)
         {
             try
             {
@@ -444,13 +443,13 @@ namespace KnxConsole150.Websocket
             }
         }
 
-        private void discardExpiredMessage(ConcurrentQueue<RouterSendMessage> q, int threshholdSec)
+        private void discardExpiredMessage(ConcurrentQueue<RouterSendMessage> queue, int threshholdSec)
         {
-            if (q.TryPeek(out var result))
+            if (queue.TryPeek(out var result))
             {
                 if (DateTime.UtcNow > result.Time.AddSeconds(threshholdSec))
                 {
-                    q.TryDequeue(out _);
+                    queue.TryDequeue(out _);
                 }
             }
         }
@@ -461,19 +460,19 @@ namespace KnxConsole150.Websocket
             {
                 lock (listLock)
                 {
-                    var routerSnapshot = QueueManagement.ClientRXQs.ToList();
-                    var routerRxQueues = routerSnapshot.Select(kv => kv.Value).ToList();
-                    var routerNames = routerSnapshot.Select(kv => kv.Key).ToList();
-                    for (int i = 0; i < routerRxQueues.Count; i++)
+                    var clientSnapshot = QueueManagement.ClientRXQs.ToList();
+                    var clientRxQueues = clientSnapshot.Select(kv => kv.Value).ToList();
+                    var clientNames = clientSnapshot.Select(kv => kv.Key).ToList();
+                    for (int i = 0; i < clientRxQueues.Count; i++)
                     {
-                        if (routerRxQueues[i].Count != 0 && QueueManagement.QueueThreadsRunning)
+                        if (clientRxQueues[i].Count != 0 && QueueManagement.QueueThreadsRunning)
                         {
-                            var clientToSendTo = _wsManager.GetSocketByName(routerNames[i]);
+                            var clientToSendTo = _wsManager.GetSocketByName(clientNames[i]);
                             if (clientToSendTo != null)
                             {
                                 try
                                 {
-                                    routerRxQueues[i].TryDequeue(out RouterSendMessage message);
+                                    clientRxQueues[i].TryDequeue(out RouterSendMessage message);
                                     Message routerMessage = new Message()
                                     {
                                         MessageID = message.MessageID,
@@ -491,9 +490,9 @@ namespace KnxConsole150.Websocket
                                 }
                                 catch (Exception exception)
                                 {
-                                    JObject j = Logging.getJsonForException(exception);
-                                    QueueManagement.AddExceptionMessageToDB(j.ToString());
-                                    ConsoleWrapper.WriteException("Exception thrown: " + j.ToString());
+                                    JObject exceptionJson = Logging.getJsonForException(exception);
+                                    QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                                    ConsoleWrapper.WriteException("Exception thrown: " + exceptionJson.ToString());
                                 }
                             }
                             else
@@ -501,7 +500,7 @@ namespace KnxConsole150.Websocket
                                 //If the client is not connected, messages older than the buffer time are deleted from the queue.
                                 if (Properties.Settings.Default.TelegramBufferTime > 0)
                                 {
-                                    discardExpiredMessage(routerRxQueues[i], Properties.Settings.Default.TelegramBufferTime);
+                                    discardExpiredMessage(clientRxQueues[i], Properties.Settings.Default.TelegramBufferTime);
                                 }
                             }
                         }
@@ -536,8 +535,8 @@ namespace KnxConsole150.Websocket
                             }
                             catch (Exception exception)
                             {
-                                JObject j = Logging.getJsonForException(exception);
-                                QueueManagement.AddExceptionMessageToDB(j.ToString());
+                                JObject exceptionJson = Logging.getJsonForException(exception);
+                                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
                                 ConsoleWrapper.WriteException("(" + _wsManager.GetName(websocket) + ") " + "Exception thrown: " + exception.Message);
                             }
                         }
@@ -547,7 +546,7 @@ namespace KnxConsole150.Websocket
                     {
                         if (payload.SearchForRouters)
                         {
-                            List<KnxInterface> r = Program.Falcon.Discovery(async (routers) =>
+                            List<KnxInterface> discoveredRouters = Program.Falcon.Discovery(async (routers) =>
                             {
                                 await sendResponse(new DiscoveryResponsePayload()
                                 {
@@ -555,18 +554,18 @@ namespace KnxConsole150.Websocket
                                     LastResponse = false
                                 });
                             });
-                            string r1 = JsonConvert.SerializeObject(new Message()
+                            string completeResponse = JsonConvert.SerializeObject(new Message()
                             {
                                 MessageType = MessageTypes.DiscoveryResponse,
                                 MessageID = msgID,
                                 Payload = new DiscoveryResponsePayload()
                                 {
-                                    Routers = r,
+                                    Routers = discoveredRouters,
                                     LastResponse = true
                                 }
                             });
-                            ConsoleWrapper.WriteDebug("Tx complete message:" + r1);
-                            websocket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(r1)), WebSocketMessageType.Text, true, CancellationToken.None);
+                            ConsoleWrapper.WriteDebug("Tx complete message:" + completeResponse);
+                            websocket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(completeResponse)), WebSocketMessageType.Text, true, CancellationToken.None);
                         }
                         else
                         {
@@ -587,8 +586,8 @@ namespace KnxConsole150.Websocket
                 }
                 catch (Exception exception)
                 {
-                    JObject j = Logging.getJsonForException(exception);
-                    QueueManagement.AddExceptionMessageToDB(j.ToString());
+                    JObject exceptionJson = Logging.getJsonForException(exception);
+                    QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
                     ConsoleWrapper.WriteException("Exception thrown: " + exception.Message, _wsManager.GetName(websocket));
                 }
             }
@@ -619,8 +618,8 @@ namespace KnxConsole150.Websocket
             try
             {
                 ChangeConfigurationPayload payload = json[Keys.PAYLOAD].ToObject<ChangeConfigurationPayload>();
-                bool update_db = false;
-                bool restart_ws = false;
+                bool saveSettings = false;
+                bool restartServer = false;
 
                 if (payload.Port != 0 || payload.SSLPort != 0)
                 {
@@ -632,8 +631,8 @@ namespace KnxConsole150.Websocket
                             Utility.reserveUrl(payload.Port, false); ;
                         }
                         Properties.Settings.Default.Port = payload.Port;
-                        update_db = true;
-                        restart_ws = true;
+                        saveSettings = true;
+                        restartServer = true;
                     }
                     if (payload.SSLPort != _wsServer.SslPort)
                     {
@@ -644,10 +643,10 @@ namespace KnxConsole150.Websocket
                         }
                         CertificateManager.changeCertBinding(Properties.Settings.Default.SslPort, payload.SSLPort);
                         Properties.Settings.Default.SslPort = payload.SSLPort;
-                        restart_ws = true;
-                        update_db = true;
+                        restartServer = true;
+                        saveSettings = true;
                     }
-                    if (restart_ws)
+                    if (restartServer)
                     {
                         _wsServer.stop();
                         _wsServer = new WebSocketServer(payload.Port, payload.SSLPort);
@@ -668,13 +667,13 @@ namespace KnxConsole150.Websocket
                 if (payload.AutoStart != null && payload.AutoStart != Properties.Settings.Default.Autostart)
                 {
                     Properties.Settings.Default.Autostart = payload.AutoStart.GetValueOrDefault();
-                    update_db = true;
+                    saveSettings = true;
                 }
                 if (payload.ArchiveLimit != -1 && payload.ArchiveLimit != Properties.Settings.Default.ArchiveLimit)
                 {
                     QueueManagement.archiveLimit = payload.ArchiveLimit;
                     Properties.Settings.Default.ArchiveLimit = payload.ArchiveLimit;
-                    update_db = true;
+                    saveSettings = true;
                 }
                 if (payload.Certificate != null &&
                     payload.Certificate.Thumbprint != Properties.Settings.Default.CertificateThumbprint)
@@ -685,14 +684,14 @@ namespace KnxConsole150.Websocket
                     }
                     CertificateManager.bindCertToPort(Properties.Settings.Default.SslPort, payload.Certificate);
                     Properties.Settings.Default.CertificateThumbprint = payload.Certificate.Thumbprint;
-                    update_db = true;
+                    saveSettings = true;
                 }
                 if (payload.KeyRingFolderPath != null)
                 {
                     if (System.IO.Directory.Exists(payload.KeyRingFolderPath))
                     {
                         Properties.Settings.Default.KeyRingFolderPath = payload.KeyRingFolderPath;
-                        update_db = true;
+                        saveSettings = true;
                     }
                     else
                     {
@@ -702,18 +701,18 @@ namespace KnxConsole150.Websocket
                 if (payload.TelegramBufferTime != null)
                 {
                     Properties.Settings.Default.TelegramBufferTime = payload.TelegramBufferTime.Value;
-                    update_db = true;
+                    saveSettings = true;
                 }
-                if (update_db)
+                if (saveSettings)
                 {
                     Properties.Settings.Default.Save();
                 }
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to change configuration keepalive " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to change configuration keepalive " + exceptionJson.ToString());
             }
 
         }
@@ -744,9 +743,9 @@ namespace KnxConsole150.Websocket
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to send getconfiguration response: " + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to send getconfiguration response: " + exceptionJson.ToString());
             }
         }
 
@@ -755,22 +754,22 @@ namespace KnxConsole150.Websocket
             try
             {
                 Guid msgID = jToken[Keys.MESSAGEID].ToObject<Guid>();
-                MessageFactory mf = new MessageFactory();
+                MessageFactory messageFactory = new MessageFactory();
                 ConnectRouterResponsePayload responsePayload = new ConnectRouterResponsePayload();
                 ConnectRouterRequestPayload contentPayload = jToken[Keys.PAYLOAD].ToObject<ConnectRouterRequestPayload>();
                 String errorMessage = null;
                 responsePayload.Success = Program.Falcon.connectRouter(contentPayload.ID, out errorMessage);
                 responsePayload.ErrorMessage = errorMessage;
-                Message response = mf.createMessage(MessageTypes.ConnectRouterResponse, responsePayload);
+                Message response = messageFactory.createMessage(MessageTypes.ConnectRouterResponse, responsePayload);
                 response.MessageID = msgID;
                 string jsonString = JsonConvert.SerializeObject(response);
                 webSocket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(jsonString)), WebSocketMessageType.Text, true, CancellationToken.None);
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to deserialize request payload for message type : CONNECT_ROUTER" + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to deserialize request payload for message type : CONNECT_ROUTER" + exceptionJson.ToString());
             }
         }
 
@@ -780,20 +779,20 @@ namespace KnxConsole150.Websocket
             try
             {
                 Guid msgID = jToken[Keys.MESSAGEID].ToObject<Guid>();
-                MessageFactory mf = new MessageFactory();
+                MessageFactory messageFactory = new MessageFactory();
                 DisconnectRouterResponsePayload responsePayload = new DisconnectRouterResponsePayload();
                 DisconnectRouterRequestPayload contentPayload = jToken[Keys.PAYLOAD].ToObject<DisconnectRouterRequestPayload>();
                 responsePayload.Success = Program.Falcon.disconnectRouter(contentPayload.ID);
-                Message response = mf.createMessage(MessageTypes.DisconnectRouterResponse, responsePayload);
+                Message response = messageFactory.createMessage(MessageTypes.DisconnectRouterResponse, responsePayload);
                 response.MessageID = msgID;
                 string jsonString = JsonConvert.SerializeObject(response);
                 webSocket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(jsonString)), WebSocketMessageType.Text, true, CancellationToken.None);
             }
             catch (Exception ex)
             {
-                JObject j = Logging.getJsonForException(ex);
-                QueueManagement.AddExceptionMessageToDB(j.ToString());
-                ConsoleWrapper.WriteException("Failed to deserialize request payload for message type : DISCONNECT_ROUTER" + j.ToString());
+                JObject exceptionJson = Logging.getJsonForException(ex);
+                QueueManagement.AddExceptionMessageToDB(exceptionJson.ToString());
+                ConsoleWrapper.WriteException("Failed to deserialize request payload for message type : DISCONNECT_ROUTER" + exceptionJson.ToString());
             }
         }
 

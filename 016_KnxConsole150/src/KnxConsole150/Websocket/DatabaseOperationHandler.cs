@@ -50,7 +50,7 @@ namespace KnxConsole150.Websocket
             string messageType = null;
             try
             {
-                messageType = jToken["MessageType"].Value<string>();
+                messageType = jToken[Keys.MESSAGETYPE].Value<string>();
             }
             catch (Exception e)
             {
@@ -58,8 +58,8 @@ namespace KnxConsole150.Websocket
             }
 
             Knx150ClientApi.Message message = Utility.DeserializeRequest<Message>(jToken.ToString());
-            string payload = jToken["Payload"].ToString();
-            JObject jPayload = Utility.DeserializeRequest<JObject>(jToken["Payload"].ToString());
+            string payload = jToken[Keys.PAYLOAD].ToString();
+            JObject jPayload = Utility.DeserializeRequest<JObject>(jToken[Keys.PAYLOAD].ToString());
 
 
             if (message != null && jPayload != null)

@@ -78,15 +78,15 @@ namespace KnxConsole150.Websocket
 
         internal async Task RemoveAndCloseAllSockets(string message)
         {
-            foreach (var webSocket in this.connections)
+            foreach (var connection in this.connections)
             {
 
                 WebSocket socket;
-                if (this.connections.TryRemove(webSocket.Key, out socket))
+                if (this.connections.TryRemove(connection.Key, out socket))
                 {
                     await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, message, default(System.Threading.CancellationToken));
                     socket.Dispose();
-                    ConsoleWrapper.WriteInformation("[-] Client " + webSocket.Key + " disconnected!", ConsoleColor.DarkYellow);
+                    ConsoleWrapper.WriteInformation("[-] Client " + connection.Key + " disconnected!", ConsoleColor.DarkYellow);
                 }
             }
         }

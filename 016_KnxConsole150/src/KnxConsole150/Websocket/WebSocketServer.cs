@@ -64,7 +64,7 @@ namespace KnxConsole150.Websocket {
 				ConsoleWrapper.WriteWarning(Resources.WSError1);
 			}
 
-			Exception ex_detected = null;
+			HttpListenerException ex_detected = null;
 			try {
 				httpListener.Start();
 				cancelTokenSource = new CancellationTokenSource();
@@ -75,8 +75,8 @@ namespace KnxConsole150.Websocket {
 			catch (TaskCanceledException) {
 				ConsoleWrapper.WriteWarning(Resources.TaskCanceledMessage);
 			}
-			catch (HttpListenerException ex1) {
-				ex_detected = ex1;
+			catch (HttpListenerException ex) {
+				ex_detected = ex;
 			}
 			catch (Exception ex) {
 				JObject je = Logging.getJsonForException(ex);
@@ -85,7 +85,6 @@ namespace KnxConsole150.Websocket {
 			}
 
 			if (ex_detected != null) {
-				HttpListenerException ex = (HttpListenerException)ex_detected;
 				if (first_run) {
 					if (Port > 0 && Environment.UserInteractive) {
 						Utility.reserveUrl(Port, false);
@@ -99,7 +98,7 @@ namespace KnxConsole150.Websocket {
 					result = await start(false);
 				}
 				else {
-					JObject je = Logging.getJsonForException(ex);
+					JObject je = Logging.getJsonForException(ex_detected);
 					QueueManagement.AddExceptionMessageToDB(je.ToString());
 					ConsoleWrapper.WriteException(Resources.FullExceptionMessage + je.ToString());
 				}
