@@ -107,14 +107,14 @@ internal sealed class SheetGenerator {
     }
 
     /// <summary>
-    /// One general template file per distinct message value; the set drops duplicates so two object
+    /// One general template file per distinct template name; the set drops duplicates so two object
     /// type ids sharing a template name give only one "&lt;name&gt;.stg" entry.
     /// </summary>
     private void FillGeneralTemplateList() {
 
         // all templates whose names differ
         HashSet<string> _namesSet = new HashSet<string>();
-        foreach (KeyValuePair<int, string> pair in ErrorMessages2.GetInstance().GetMessages()) {
+        foreach (KeyValuePair<int, string> pair in TemplateNames.GetInstance().GetNames()) {
             _namesSet.Add(pair.Value);
         }
 
@@ -365,15 +365,15 @@ internal sealed class SheetGenerator {
     }
 
     /// <summary>
-    /// Returns null when the id has no message mapping; throws ArgumentException when the mapping
+    /// Returns null when the id has no template name; throws ArgumentException when the mapping
     /// names a template that cannot be created, with any lookup exception turned into that same
     /// error.
     /// </summary>
     public Template GetTemplate(int objectTypeId) {
         Template t = null;
 
-        if (ErrorMessages2.GetInstance().HasMessage(objectTypeId)) {
-            string templatename = ErrorMessages2.GetInstance().GetMessage(objectTypeId);
+        if (TemplateNames.GetInstance().HasName(objectTypeId)) {
+            string templatename = TemplateNames.GetInstance().GetName(objectTypeId);
             try {
                 t = tg.GetInstanceOf(templatename);
             } catch {

@@ -143,10 +143,10 @@ internal sealed class SheetGeneratorRegistry {
 			// level.
 			string taskGroupName;
 
-			if (ErrorMessages2.GetInstance().HasMessage(pTaskGroupID)) {
-				taskGroupName = ErrorMessages2.GetInstance().GetMessage(pTaskGroupID);
+			if (TemplateNames.GetInstance().HasName(pTaskGroupID)) {
+				taskGroupName = TemplateNames.GetInstance().GetName(pTaskGroupID);
 			} else {
-				// Fallback when no message exists for the id, e.g. "ID: 5".
+				// Fallback when no name exists for the id, e.g. "ID: 5".
 				taskGroupName = "ID: " + pTaskGroupID;
 			}
 			mLog.Info("There is no generator for taskGroupName: " + taskGroupName);
