@@ -36,14 +36,14 @@ public sealed class AppHost : MainForm.IAppHost
     /// Events start with an empty delegate so they can be raised without a null check.
     /// </summary>
     public event MainForm.StatusMessageHandler StatusMessage = delegate { };
-    public event MainForm.AccountListHandler DomainsLoaded = delegate { };
-    public event AccountHandler DefaultItemChanged = delegate { };
-    public event MainForm.AccountListHandler SecondaryDomainsLoaded = delegate { };
-    public event AccountHandler SecondaryDefaultItemChanged = delegate { };
-    public event ProgressHandler StartDelayChanged = delegate { };
-    public event ProgressHandler StopDelayChanged = delegate { };
-    public event ProgressHandler RetryCountChanged = delegate { };
-    public event PathHandler AutoStartModeChanged = delegate { };
+    public event MainForm.DomainItemListHandler DomainsLoaded = delegate { };
+    public event DomainItemHandler DefaultItemChanged = delegate { };
+    public event MainForm.DomainItemListHandler SecondaryDomainsLoaded = delegate { };
+    public event DomainItemHandler SecondaryDefaultItemChanged = delegate { };
+    public event NumberSettingHandler StartDelayChanged = delegate { };
+    public event NumberSettingHandler StopDelayChanged = delegate { };
+    public event NumberSettingHandler RetryCountChanged = delegate { };
+    public event AutoStartModeHandler AutoStartModeChanged = delegate { };
 
     public AppHost(bool autoStart)
     {
@@ -177,7 +177,7 @@ public sealed class AppHost : MainForm.IAppHost
                     launchedCount = entries.Count;
                     foreach (GuidPair entry in entries)
                     {
-                        LaunchRegistry.Launch(entry.GetFirstId(), entry.GetSecondId());
+                        LaunchRegistry.Launch(entry.GetArchiveId(), entry.GetProgramId());
                         // Each entry is followed by one wait, and one more comes after the loop,
                         // so n entries take n + 1 timeouts. For example, 3 entries with a timeout
                         // of 2000 block the UI thread for 8000 ms in total.

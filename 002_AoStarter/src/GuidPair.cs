@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Defines the couple formed of archive and project's id
+/// Defines the couple formed of archive and program's id
 /// </summary>
 public sealed class GuidPair
 {
@@ -9,11 +9,11 @@ public sealed class GuidPair
     /// <summary>
     /// Filename's identifier
     /// </summary>
-    private Guid mArchID;
+    private Guid mArchiveId;
     /// <summary>
-    /// Project's identifier of the specified archive
+    /// Identifier of the program to start for the specified archive
     /// </summary>
-    private Guid mProjID;
+    private Guid mProgramId;
     #endregion
 
     #region Ctor
@@ -21,12 +21,12 @@ public sealed class GuidPair
     /// <summary>
     /// Initialize a new instance of the <see cref="GuidPair"/> class
     /// </summary>
-    /// <param name="archID">filename’s Id</param>
-    /// <param name="projID">project’s id into the filename</param>
-    public GuidPair(Guid archID, Guid projID)
+    /// <param name="archiveId">filename’s Id</param>
+    /// <param name="programId">id of the program to start for the filename</param>
+    public GuidPair(Guid archiveId, Guid programId)
     {
-        this.SetFirstId(archID);
-        this.SetSecondId(projID);
+        this.SetArchiveId(archiveId);
+        this.SetProgramId(programId);
     }
 
     #endregion
@@ -37,36 +37,36 @@ public sealed class GuidPair
     /// Gets the id of the filename
     /// </summary>
     /// <returns> filename's Id</returns>
-    public Guid GetFirstId()
+    public Guid GetArchiveId()
     {
-        return this.mArchID;
+        return this.mArchiveId;
     }
 
     /// <summary>
     /// Defines the Id of the filename
     /// </summary>
-    /// <param name="guidArchID">filename's Id</param>
-    public void SetFirstId(Guid guidArchID)
+    /// <param name="archiveId">filename's Id</param>
+    public void SetArchiveId(Guid archiveId)
     {
-        this.mArchID = guidArchID;
+        this.mArchiveId = archiveId;
     }
 
     /// <summary>
-    /// Gets the project's Id
+    /// Gets the program's Id
     /// </summary>
-    /// <returns> project's Id</returns>
-    public Guid GetSecondId()
+    /// <returns> program's Id</returns>
+    public Guid GetProgramId()
     {
-        return this.mProjID;
+        return this.mProgramId;
     }
 
     /// <summary>
-    /// Defines the project's Id
+    /// Defines the program's Id
     /// </summary>
-    /// <param name="guidProjID">project's Id</param>
-    public void SetSecondId(Guid guidProjID)
+    /// <param name="programId">program's Id</param>
+    public void SetProgramId(Guid programId)
     {
-        this.mProjID = guidProjID;
+        this.mProgramId = programId;
     }
     #endregion
 
@@ -77,8 +77,8 @@ public sealed class GuidPair
     /// <returns>String </returns>
     public override string ToString()
     {
-        // The two identifiers are joined with a fixed separator, archive first and project second.
-        return this.GetFirstId().ToString() + StringDecoder.Lookup(-222780563) + this.GetSecondId().ToString();
+        // The two identifiers are joined with a fixed separator, archive first and program second.
+        return this.GetArchiveId().ToString() + StringDecoder.Lookup(-222780563) + this.GetProgramId().ToString();
     }
     #endregion
 }

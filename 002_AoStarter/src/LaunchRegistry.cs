@@ -71,7 +71,7 @@ internal sealed class LaunchRegistry
     /// <summary>
     /// Contains the programs which can be started, by identifier
     /// </summary>
-    private static IDictionary<Guid, LaunchTarget> mCmdCollection;
+    private static IDictionary<Guid, LaunchTarget> mTargetsByProgramId;
     #endregion
 
 
@@ -81,34 +81,34 @@ internal sealed class LaunchRegistry
     /// </summary>
     static LaunchRegistry()
     {
-        mCmdCollection = new Dictionary<Guid, LaunchTarget>();
+        mTargetsByProgramId = new Dictionary<Guid, LaunchTarget>();
 
         LaunchTarget serviceTarget = new LaunchTarget();
         serviceTarget.SetExecutableKey(StringDecoder.Lookup(-222787607));
         serviceTarget.SetArgumentFormat(StringDecoder.Lookup(-222787594));
         // Each identifier maps to a registry program name and an argument format; the service and
         // client programs share the same format.
-        mCmdCollection.Add(AppPaths.ServiceGuid, serviceTarget);
+        mTargetsByProgramId.Add(AppPaths.ServiceGuid, serviceTarget);
 
         LaunchTarget viewerTarget = new LaunchTarget();
         viewerTarget.SetExecutableKey(StringDecoder.Lookup(-222787628));
         viewerTarget.SetArgumentFormat(StringDecoder.Lookup(-222788575));
-        mCmdCollection.Add(AppPaths.ViewerGuid, viewerTarget);
+        mTargetsByProgramId.Add(AppPaths.ViewerGuid, viewerTarget);
 
         LaunchTarget editorTarget = new LaunchTarget();
         editorTarget.SetExecutableKey(StringDecoder.Lookup(-222788577));
         editorTarget.SetArgumentFormat(StringDecoder.Lookup(-222788500));
-        mCmdCollection.Add(AppPaths.EditorGuid, editorTarget);
+        mTargetsByProgramId.Add(AppPaths.EditorGuid, editorTarget);
 
         LaunchTarget logTarget = new LaunchTarget();
         logTarget.SetExecutableKey(StringDecoder.Lookup(-222780856));
         logTarget.SetArgumentFormat(StringDecoder.Lookup(-222788534));
-        mCmdCollection.Add(AppPaths.LogGuid, logTarget);
+        mTargetsByProgramId.Add(AppPaths.LogGuid, logTarget);
 
         LaunchTarget clientTarget = new LaunchTarget();
         clientTarget.SetExecutableKey(StringDecoder.Lookup(-222788440));
         clientTarget.SetArgumentFormat(StringDecoder.Lookup(-222787594));
-        mCmdCollection.Add(AppPaths.ClientGuid, clientTarget);
+        mTargetsByProgramId.Add(AppPaths.ClientGuid, clientTarget);
     }
     #endregion
 
@@ -122,17 +122,17 @@ internal sealed class LaunchRegistry
     {
         try
         {
-            LaunchTarget cmdVal = null;
+            LaunchTarget target = null;
             // An unknown program identifier or a program with no registered path only logs a
             // warning and starts nothing.
-            if (mCmdCollection.TryGetValue(programId, out cmdVal))
+            if (mTargetsByProgramId.TryGetValue(programId, out target))
             {
-                string executablePath = AutoStartRegistry.GetAppPath(cmdVal.GetExecutableKey());
+                string executablePath = AutoStartRegistry.GetAppPath(target.GetExecutableKey());
                 if (!string.IsNullOrEmpty(executablePath))
                 {
                     // The format receives the archive identifier as its only argument, so it may
                     // use only the placeholder {0}.
-                    string arguments = string.Format(cmdVal.GetArgumentFormat(), archiveId.ToString());
+                    string arguments = string.Format(target.GetArgumentFormat(), archiveId.ToString());
                     Process process = new Process();
                     process.StartInfo.FileName = executablePath;
                     process.StartInfo.Arguments = arguments;
@@ -143,7 +143,7 @@ internal sealed class LaunchRegistry
                 }
                 else
                 {
-                    log.Warn(StringDecoder.Lookup(-222788478) + cmdVal.GetExecutableKey()
+                    log.Warn(StringDecoder.Lookup(-222788478) + target.GetExecutableKey()
                         + StringDecoder.Lookup(-222774550));
                 }
             }

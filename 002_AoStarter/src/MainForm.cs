@@ -8,21 +8,21 @@ using System.Windows.Forms;
 /// </summary>
 /// <param name="sender">Sender</param>
 /// <param name="item">The item</param>
-public delegate void AccountHandler(object sender, DomainItem item);
+public delegate void DomainItemHandler(object sender, DomainItem item);
 
 /// <summary>
 /// Tells that a number setting was changed
 /// </summary>
 /// <param name="sender">Sender</param>
 /// <param name="value">New value</param>
-public delegate void ProgressHandler(object sender, uint value);
+public delegate void NumberSettingHandler(object sender, uint value);
 
 /// <summary>
 /// Tells that the automatic start mode was changed
 /// </summary>
 /// <param name="sender">Sender</param>
 /// <param name="mode">New mode</param>
-public delegate void PathHandler(object sender, AutoStartRegistry.AutoStartMode mode);
+public delegate void AutoStartModeHandler(object sender, AutoStartRegistry.AutoStartMode mode);
 
 /// <summary>
 /// Tells the seconds left of a countdown
@@ -45,7 +45,7 @@ public sealed class MainForm : Form
     /// <summary>
     /// Tells a list of items
     /// </summary>
-    public delegate void AccountListHandler(object sender, IList<DomainItem> items);
+    public delegate void DomainItemListHandler(object sender, IList<DomainItem> items);
 
     /// <summary>
     /// Tells that another language was chosen
@@ -58,20 +58,20 @@ public sealed class MainForm : Form
     public interface IAppHost
     {
         event StatusMessageHandler StatusMessage;
-        event AccountListHandler DomainsLoaded;
-        event AccountListHandler SecondaryDomainsLoaded;
-        event AccountHandler DefaultItemChanged;
-        event AccountHandler SecondaryDefaultItemChanged;
-        event ProgressHandler StartDelayChanged;
-        event ProgressHandler StopDelayChanged;
-        event ProgressHandler RetryCountChanged;
-        event PathHandler AutoStartModeChanged;
+        event DomainItemListHandler DomainsLoaded;
+        event DomainItemListHandler SecondaryDomainsLoaded;
+        event DomainItemHandler DefaultItemChanged;
+        event DomainItemHandler SecondaryDefaultItemChanged;
+        event NumberSettingHandler StartDelayChanged;
+        event NumberSettingHandler StopDelayChanged;
+        event NumberSettingHandler RetryCountChanged;
+        event AutoStartModeHandler AutoStartModeChanged;
     }
     #endregion
 
     #region Events
-    public event AccountHandler DefaultItemSelected = delegate { };
-    public event AccountHandler SecondaryItemSelected = delegate { };
+    public event DomainItemHandler DefaultItemSelected = delegate { };
+    public event DomainItemHandler SecondaryItemSelected = delegate { };
     public event EventHandler ActivateClicked = delegate { };
     public event EventHandler ConnectClicked = delegate { };
     public event EventHandler SaveClicked = delegate { };
@@ -84,10 +84,10 @@ public sealed class MainForm : Form
     public event EventHandler SecondServiceStopClicked = delegate { };
     public event EventHandler SecondServiceStartClicked = delegate { };
     public event EventHandler HelpClicked = delegate { };
-    public event ProgressHandler StartDelayChanged = delegate { };
-    public event ProgressHandler StopDelayChanged = delegate { };
-    public event ProgressHandler RetryCountChanged = delegate { };
-    public event PathHandler AutoStartModeChanged = delegate { };
+    public event NumberSettingHandler StartDelayChanged = delegate { };
+    public event NumberSettingHandler StopDelayChanged = delegate { };
+    public event NumberSettingHandler RetryCountChanged = delegate { };
+    public event AutoStartModeHandler AutoStartModeChanged = delegate { };
     public event CultureHandler CultureChanged = delegate { };
     #endregion
 
@@ -308,7 +308,7 @@ public sealed class MainForm : Form
         list.SelectedItem = value;
     }
 
-    private void ReportItem(ComboBox list, AccountHandler handler)
+    private void ReportItem(ComboBox list, DomainItemHandler handler)
     {
         if (list.SelectedItem != null)
         {
@@ -316,7 +316,7 @@ public sealed class MainForm : Form
         }
     }
 
-    private void ReportNumber(NumericUpDown field, ProgressHandler handler)
+    private void ReportNumber(NumericUpDown field, NumberSettingHandler handler)
     {
         handler(this, (uint)field.Value);
     }

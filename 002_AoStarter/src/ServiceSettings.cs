@@ -10,22 +10,22 @@ public sealed class ServiceSettings
     /// <summary>
     /// List of the items
     /// </summary>
-    private IList<DomainItem> mListProjectDefFiles;
+    private IList<DomainItem> mItems;
 
     /// <summary>
     /// The selected item
     /// </summary>
-    private DomainItem mCurrentProjectDefFile;
+    private DomainItem mDefaultItem;
 
     /// <summary>
     /// List of the secondary items
     /// </summary>
-    private IList<DomainItem> mListArchiveFile;
+    private IList<DomainItem> mSecondaryItems;
 
     /// <summary>
     /// The selected secondary item
     /// </summary>
-    private DomainItem mCurrentArchiveFile;
+    private DomainItem mSecondaryDefaultItem;
 
     /// <summary>
     /// Where the automatic start is registered
@@ -68,10 +68,10 @@ public sealed class ServiceSettings
     {
         // The selected items start with an empty name and an empty identifier, which marks them as
         // not yet resolved against a list.
-        this.mListProjectDefFiles = new List<DomainItem>();
-        this.mCurrentProjectDefFile = new DomainItem(string.Empty);
-        this.mListArchiveFile = new List<DomainItem>();
-        this.mCurrentArchiveFile = new DomainItem(string.Empty);
+        this.mItems = new List<DomainItem>();
+        this.mDefaultItem = new DomainItem(string.Empty);
+        this.mSecondaryItems = new List<DomainItem>();
+        this.mSecondaryDefaultItem = new DomainItem(string.Empty);
         /* Default values */
         this.SetMode(AutoStartRegistry.AutoStartMode.Inactive);
         // Default values: start delay 20, stop delay 10, retry count 5 and timeout 2000, in the
@@ -92,22 +92,22 @@ public sealed class ServiceSettings
     /// <returns>List of the items</returns>
     public IList<DomainItem> GetItems()
     {
-        return this.mListProjectDefFiles;
+        return this.mItems;
     }
 
     /// <summary>
     /// Defines the list of the items
     /// Completes the name of the selected item if it has none
     /// </summary>
-    /// <param name="listProjectDefFiles">List of the items</param>
-    public void SetItems(IList<DomainItem> listProjectDefFiles)
+    /// <param name="items">List of the items</param>
+    public void SetItems(IList<DomainItem> items)
     {
         // The list is kept by reference, not copied; a selection still without a name gets its
         // name from the new list.
-        this.mListProjectDefFiles = listProjectDefFiles;
-        if (this.mCurrentProjectDefFile.GetName() == string.Empty)
+        this.mItems = items;
+        if (this.mDefaultItem.GetName() == string.Empty)
         {
-            refreshCurrentProjDefFile();
+            refreshDefaultItem();
         }
     }
 
@@ -117,22 +117,22 @@ public sealed class ServiceSettings
     /// <returns>Selected item</returns>
     public DomainItem GetDefaultItem()
     {
-        return this.mCurrentProjectDefFile;
+        return this.mDefaultItem;
 
     }
 
     /// <summary>
     /// Defines the selected item
     /// </summary>
-    /// <param name="currentProjectDefFile">Selected item</param>
-    public void SetDefaultItem(DomainItem currentProjectDefFile)
+    /// <param name="defaultItem">Selected item</param>
+    public void SetDefaultItem(DomainItem defaultItem)
     {
         // The given item is stored by reference, so filling in its name also changes the caller's
         // object.
-        this.mCurrentProjectDefFile = currentProjectDefFile;
-        if (this.mCurrentProjectDefFile.GetName() == string.Empty)
+        this.mDefaultItem = defaultItem;
+        if (this.mDefaultItem.GetName() == string.Empty)
         {
-            refreshCurrentProjDefFile();
+            refreshDefaultItem();
         }
     }
 
@@ -142,19 +142,19 @@ public sealed class ServiceSettings
     /// <returns>List of the secondary items</returns>
     public IList<DomainItem> GetSecondaryItems()
     {
-        return this.mListArchiveFile;
+        return this.mSecondaryItems;
     }
 
     /// <summary>
     /// Defines the list of the secondary items
     /// </summary>
-    /// <param name="listArchiveFile">List of the secondary items</param>
-    public void SetSecondaryItems(IList<DomainItem> listArchiveFile)
+    /// <param name="secondaryItems">List of the secondary items</param>
+    public void SetSecondaryItems(IList<DomainItem> secondaryItems)
     {
-        this.mListArchiveFile = listArchiveFile;
-        if (this.mCurrentArchiveFile.GetName() == string.Empty)
+        this.mSecondaryItems = secondaryItems;
+        if (this.mSecondaryDefaultItem.GetName() == string.Empty)
         {
-            refreshCurrentArchiveFile();
+            refreshSecondaryDefaultItem();
         }
     }
 
@@ -164,19 +164,19 @@ public sealed class ServiceSettings
     /// <returns>Selected secondary item</returns>
     public DomainItem GetSecondaryDefaultItem()
     {
-        return this.mCurrentArchiveFile;
+        return this.mSecondaryDefaultItem;
     }
 
     /// <summary>
     /// Defines the selected secondary item
     /// </summary>
-    /// <param name="currentArchiveFile">Selected secondary item</param>
-    public void SetSecondaryDefaultItem(DomainItem currentArchiveFile)
+    /// <param name="secondaryDefaultItem">Selected secondary item</param>
+    public void SetSecondaryDefaultItem(DomainItem secondaryDefaultItem)
     {
-        this.mCurrentArchiveFile = currentArchiveFile;
-        if (this.mCurrentArchiveFile.GetName() == string.Empty)
+        this.mSecondaryDefaultItem = secondaryDefaultItem;
+        if (this.mSecondaryDefaultItem.GetName() == string.Empty)
         {
-            refreshCurrentArchiveFile();
+            refreshSecondaryDefaultItem();
         }
     }
 
@@ -348,17 +348,17 @@ public sealed class ServiceSettings
     /// <summary>
     /// Completes the name of the selected item from the list of the items
     /// </summary>
-    private void refreshCurrentProjDefFile()
+    private void refreshDefaultItem()
     {
-        fillNameFromList(this.GetItems(), this.mCurrentProjectDefFile);
+        fillNameFromList(this.GetItems(), this.mDefaultItem);
     }
 
     /// <summary>
     /// Completes the name of the selected secondary item from the list of the secondary items
     /// </summary>
-    private void refreshCurrentArchiveFile()
+    private void refreshSecondaryDefaultItem()
     {
-        fillNameFromList(this.GetSecondaryItems(), this.mCurrentArchiveFile);
+        fillNameFromList(this.GetSecondaryItems(), this.mSecondaryDefaultItem);
     }
 
     /// <summary>

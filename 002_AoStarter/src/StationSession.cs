@@ -14,9 +14,9 @@ public sealed partial class StationSession
     #region Fields - Properties
 
     /// <summary>
-    /// Refers instances ESFC server
+    /// Local user of the ESFC server, from which the other objects are obtained
     /// </summary>
-    private IEsfAUser mTopDom;
+    private IEsfAUser mLocalUser;
 
     /// <summary>
     /// Refers instances to stations
@@ -31,7 +31,7 @@ public sealed partial class StationSession
     /// <summary>
     /// Reference of projects contained in the current station
     /// </summary>
-    private IEsfAStationDomsMgr mStdoms;
+    private IEsfAStationDomsMgr mStationDomsMgr;
 
     /// <summary>
     /// Reference to the log of the current station
@@ -86,9 +86,9 @@ public sealed partial class StationSession
     public Guid GetUserId()
     {
         Guid currentidGuid = Guid.Empty;
-        if (this.mTopDom != null)
+        if (this.mLocalUser != null)
         {
-            currentidGuid = this.mTopDom.EsfGetID();
+            currentidGuid = this.mLocalUser.EsfGetID();
         }
         return currentidGuid;
     }
@@ -110,12 +110,12 @@ public sealed partial class StationSession
                 }
                 // The objects depend on each other in this order: each one is obtained from the
                 // one before it.
-                this.instanciateLocalUser();
-                this.instanciateStationMgr();
-                this.instanciateLocalStation();
-                this.instanciateStationDomsMgr();
-                this.instanciateStationLog();
-                this.instanciateUserDataMgr();
+                this.instantiateLocalUser();
+                this.instantiateStationMgr();
+                this.instantiateLocalStation();
+                this.instantiateStationDomsMgr();
+                this.instantiateStationLog();
+                this.instantiateUserDataMgr();
                 this.mStatus = true;
                 if (log.IsInfoEnabled)
                 {
@@ -138,22 +138,22 @@ public sealed partial class StationSession
     /// <returns>List of the projects</returns>
     public IList<DomainItem> GetDomains()
     {
-        var listOfinfoProjDefFile = new List<DomainItem>();
+        var domains = new List<DomainItem>();
         try
         {
             // Both lists return empty when the session is not open, and errors are logged as
             // warnings instead of thrown.
-            if (this.mTopDom != null && this.mStdoms != null)
+            if (this.mLocalUser != null && this.mStationDomsMgr != null)
             {
-                IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
-                extractAllProjects(listOfinfoProjDefFile, objPacketProject);
+                IEsfAPacket domInfoPacket = this.mStationDomsMgr.EsfGetDomInfos();
+                extractAllProjects(domains, domInfoPacket);
             }
         }
         catch (Exception exception)
         {
             log.Warn(StringDecoder.Lookup(-222779799), exception);
         }
-        return listOfinfoProjDefFile;
+        return domains;
     }
 
     /// <summary>
@@ -162,29 +162,29 @@ public sealed partial class StationSession
     /// <returns>List of the clock projects</returns>
     public IList<DomainItem> GetClockDomains()
     {
-        var listOfinfoProjDefFile = new List<DomainItem>();
+        var domains = new List<DomainItem>();
         try
         {
-            if (this.mTopDom != null && this.mStdoms != null)
+            if (this.mLocalUser != null && this.mStationDomsMgr != null)
             {
-                IEsfAPacket objPacketProject = this.mStdoms.EsfGetDomInfos();
-                extractClockProjects(listOfinfoProjDefFile, objPacketProject);
+                IEsfAPacket domInfoPacket = this.mStationDomsMgr.EsfGetDomInfos();
+                extractClockProjects(domains, domInfoPacket);
             }
         }
         catch (Exception exception)
         {
             log.Warn(StringDecoder.Lookup(-222779799), exception);
         }
-        return listOfinfoProjDefFile;
+        return domains;
     }
 
     /// <summary>
     /// Selects projects contained in the package
     /// </summary>
-    /// <param name="listOfinfoProjDefFile">List of projects</param>
-    /// <param name="objPacketProject">Package of projects</param>
-    private static void extractClockProjects(List<DomainItem> listOfinfoProjDefFile,
-        IEsfAPacket objPacketProject)
+    /// <param name="domains">List of projects</param>
+    /// <param name="domInfoPacket">Package of projects</param>
+    private static void extractClockProjects(List<DomainItem> domains,
+        IEsfAPacket domInfoPacket)
     {
         int index;
         IEsfADomInfo objDomInfo;
@@ -193,11 +193,11 @@ public sealed partial class StationSession
         Guid temporaryGuid;
 
         Guid myiid = typeof(IEsfADomInfo).GUID;
-        nbProject = objPacketProject.EsfGetCount();
+        nbProject = domInfoPacket.EsfGetCount();
         for (index = 0; index < nbProject; index++)
         {
             objDomInfo =
-                objPacketProject.EsfGetAt(index, ref myiid) as IEsfADomInfo;
+                domInfoPacket.EsfGetAt(index, ref myiid) as IEsfADomInfo;
             if (objDomInfo != null)
             {
                 // Only projects that also expose the clock project interface are kept; other
@@ -208,7 +208,7 @@ public sealed partial class StationSession
                 {
                     temporaryGuid = objDomInfo.EsfGetID();
                     string prjName = objDomInfo.EsfGetName();
-                    listOfinfoProjDefFile.Add(new DomainItem(prjName, temporaryGuid));
+                    domains.Add(new DomainItem(prjName, temporaryGuid));
                 }
             }
         }
@@ -217,19 +217,19 @@ public sealed partial class StationSession
     /// <summary>
     /// Selects every project contained in the package, with its name and identifier
     /// </summary>
-    /// <param name="listOfinfoProjDefFile">List of projects</param>
-    /// <param name="objPacketProject">Package of projects</param>
-    private static void extractAllProjects(List<DomainItem> listOfinfoProjDefFile,
-        IEsfAPacket objPacketProject)
+    /// <param name="domains">List of projects</param>
+    /// <param name="domInfoPacket">Package of projects</param>
+    private static void extractAllProjects(List<DomainItem> domains,
+        IEsfAPacket domInfoPacket)
     {
         Guid myiid = typeof(IEsfADomInfo).GUID;
-        int nbProject = objPacketProject.EsfGetCount();
+        int nbProject = domInfoPacket.EsfGetCount();
         for (int index = 0; index < nbProject; index++)
         {
-            IEsfADomInfo objDomInfo = objPacketProject.EsfGetAt(index, ref myiid) as IEsfADomInfo;
+            IEsfADomInfo objDomInfo = domInfoPacket.EsfGetAt(index, ref myiid) as IEsfADomInfo;
             if (objDomInfo != null)
             {
-                listOfinfoProjDefFile.Add(new DomainItem(objDomInfo.EsfGetName(), objDomInfo.EsfGetID()));
+                domains.Add(new DomainItem(objDomInfo.EsfGetName(), objDomInfo.EsfGetID()));
             }
         }
     }
@@ -246,7 +246,7 @@ public sealed partial class StationSession
         {
             // An empty string is returned when the session is closed, the project is unknown or
             // the user identifier is empty.
-            if (this.mTopDom != null && this.mStdoms != null)
+            if (this.mLocalUser != null && this.mStationDomsMgr != null)
             {
                 IEsfADomCtlr domCtlr = getDomCtlrByGuidProj(guidProj);
                 if (domCtlr != null)
@@ -304,11 +304,11 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the objects necessary for the communication with the ESFC server
     /// </summary>
-    private void instanciateLocalUser()
+    private void instantiateLocalUser()
     {
         // The interop class is created directly, so a failure throws rather than gives null.
-        mTopDom = new EsfCStationUserClass();
-        if (this.mTopDom == null)
+        mLocalUser = new EsfCStationUserClass();
+        if (this.mLocalUser == null)
         {
             throw new Exception(StringDecoder.Lookup(-222779765));
         }
@@ -317,10 +317,10 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the objects necessary for managing stations
     /// </summary>
-    private void instanciateStationMgr()
+    private void instantiateStationMgr()
     {
         System.Guid idStationMgr = typeof(IEsfAStationsMgr).GUID;
-        mStationsMgr = (IEsfAStationsMgr)this.mTopDom.EsfQueryService(ref idStationMgr);
+        mStationsMgr = (IEsfAStationsMgr)this.mLocalUser.EsfQueryService(ref idStationMgr);
         if (this.mStationsMgr == null)
         {
             throw new Exception(StringDecoder.Lookup(-222779676));
@@ -331,7 +331,7 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the objects necessary to manage the local station
     /// </summary>
-    private void instanciateLocalStation()
+    private void instantiateLocalStation()
     {
         this.mStation = this.mStationsMgr.EsfGetLocalStation();
         if (this.mStation == null)
@@ -344,10 +344,10 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the objects necessary for the projects that are part of the station
     /// </summary>
-    private void instanciateStationDomsMgr()
+    private void instantiateStationDomsMgr()
     {
-        this.mStdoms = this.mStation.EsfGetDomsMgr();
-        if (this.mStdoms == null)
+        this.mStationDomsMgr = this.mStation.EsfGetDomsMgr();
+        if (this.mStationDomsMgr == null)
         {
             throw new Exception(StringDecoder.Lookup(-222779594));
         }
@@ -357,7 +357,7 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the object necessary for the current station’s record 
     /// </summary>
-    private void instanciateStationLog()
+    private void instantiateStationLog()
     {
         System.Guid idStationLog = typeof(IEsfAStationLog).GUID;
         this.mStationLog =
@@ -371,7 +371,7 @@ public sealed partial class StationSession
     /// <summary>
     /// Create the accessors to control the access from user identifiers
     /// </summary>
-    private void instanciateUserDataMgr()
+    private void instantiateUserDataMgr()
     {
         System.Guid idAuthUsers = typeof(IEsfAAuthUsersDataMgr).GUID;
         this.mUsrDataMgr = (IEsfAAuthUsersDataMgr)this.mStation.EsfQueryService(ref idAuthUsers);
@@ -415,14 +415,14 @@ public sealed partial class StationSession
         mUsrDataMgr = null;
         unsetInstanceOfCom(mStationLog);
         mStationLog = null;
-        unsetInstanceOfCom(mStdoms);
-        mStdoms = null;
+        unsetInstanceOfCom(mStationDomsMgr);
+        mStationDomsMgr = null;
         unsetInstanceOfCom(mStation);
         mStation = null;
         unsetInstanceOfCom(mStationsMgr);
         mStationsMgr = null;
-        unsetInstanceOfCom(mTopDom);
-        mTopDom = null;
+        unsetInstanceOfCom(mLocalUser);
+        mLocalUser = null;
     }
 
     /// <summary>
@@ -471,9 +471,9 @@ public sealed partial class StationSession
     private IEsfADomCtlr getDomCtlrByGuidProj(Guid guidPrjCtlr)
     {
         IEsfADomCtlr localDomCtrlPrj = null;
-        if (this.mStdoms != null)
+        if (this.mStationDomsMgr != null)
         {
-            localDomCtrlPrj = this.mStdoms.EsfGetDomCtlr(guidPrjCtlr);
+            localDomCtrlPrj = this.mStationDomsMgr.EsfGetDomCtlr(guidPrjCtlr);
         }
         return localDomCtrlPrj;
     }
@@ -522,14 +522,14 @@ public sealed partial class StationSession
             // project is tracked at a time.
             if (this.mActiveProjGuid != guidIdCtlrLog)
             {
-                if (this.mStdoms != null)
+                if (this.mStationDomsMgr != null)
                 {
                     this.mLogProj = GetProjectController(guidIdCtlrLog);
                     if (this.mLogProj != null)
                     {
                         // The activation flag 1 activates and 0 deactivates; the controller must
                         // be found first, otherwise nothing is activated.
-                        this.mStdoms.EsfActivateDom(guidIdCtlrLog, 1);
+                        this.mStationDomsMgr.EsfActivateDom(guidIdCtlrLog, 1);
                         if (log.IsInfoEnabled)
                         {
                             log.Info(StringDecoder.Lookup(-222779408));
@@ -559,9 +559,9 @@ public sealed partial class StationSession
             // identifiers are ignored.
             if (this.mActiveProjGuid == guidIdCtlrLog)
             {
-                if (this.mStdoms != null)
+                if (this.mStationDomsMgr != null)
                 {
-                    this.mStdoms.EsfActivateDom(guidIdCtlrLog, 0);
+                    this.mStationDomsMgr.EsfActivateDom(guidIdCtlrLog, 0);
                     unsetInstanceOfCom(this.mLogProj);
                     this.mLogProj = null;
                     if (log.IsInfoEnabled)

@@ -15,7 +15,7 @@ public sealed class WaitDialog : Form
     /// <summary>
     /// Label displaying the message
     /// </summary>
-    private Label txt;
+    private Label messageLabel;
     #endregion
     #region Ctor
     /// <summary>
@@ -48,17 +48,17 @@ public sealed class WaitDialog : Form
     /// </summary>
     private void InitializeComponent()
     {
-        this.txt = new Label();
+        this.messageLabel = new Label();
         this.SuspendLayout();
         // 
-        // txt
+        // messageLabel
         // 
-        this.txt.AutoSize = true;
-        this.txt.Location = new Point(99, 30);
-        this.txt.Name = StringDecoder.Lookup(-222777073);
-        this.txt.Size = new Size(83, 15);
-        this.txt.TabIndex = 0;
-        this.txt.Text = StringDecoder.Lookup(-222787893);
+        this.messageLabel.AutoSize = true;
+        this.messageLabel.Location = new Point(99, 30);
+        this.messageLabel.Name = StringDecoder.Lookup(-222777073);
+        this.messageLabel.Size = new Size(83, 15);
+        this.messageLabel.TabIndex = 0;
+        this.messageLabel.Text = StringDecoder.Lookup(-222787893);
         // 
         // WaitDialog
         // 
@@ -66,7 +66,7 @@ public sealed class WaitDialog : Form
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.ClientSize = new Size(280, 75);
         this.ControlBox = false;
-        this.Controls.Add(this.txt);
+        this.Controls.Add(this.messageLabel);
         this.Cursor = Cursors.WaitCursor;
         this.Font = new Font(StringDecoder.Lookup(-222787884), 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
@@ -87,7 +87,7 @@ public sealed class WaitDialog : Form
     public void SetMessage(string message)
     {
         // The label auto-sizes, so long messages can grow past the fixed 280 by 75 client area.
-        this.txt.Text = message;
+        this.messageLabel.Text = message;
     }
     #endregion
 }
