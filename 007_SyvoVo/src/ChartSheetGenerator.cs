@@ -62,12 +62,12 @@ internal sealed class ChartSheetGenerator : SheetGeneratorBase
 
         // The existing sheet is read first so that manually edited parts can be reused and read
         // problems go to the converter's error list.
-        ConversionFileReader motoChangedContentParser = new ConversionFileReader(this.context.GetConverterResult().Errors);
-        motoChangedContentParser.LoadFile(fileName);
+        ConversionFileReader reader = new ConversionFileReader(this.context.GetConverterResult().Errors);
+        reader.LoadFile(fileName);
 
         // If manual changes may not be overwritten and an existing file is reported as incomplete,
         // the file is left untouched and nothing is written.
-        if (!this.context.GetSettings().OverwriteManualChanges && motoChangedContentParser.FileExists() && motoChangedContentParser.IsIncomplete())
+        if (!this.context.GetSettings().OverwriteManualChanges && reader.FileExists() && reader.IsIncomplete())
         {
             return;
         }
@@ -81,11 +81,11 @@ internal sealed class ChartSheetGenerator : SheetGeneratorBase
         // If any template is missing, no sheet is written and nothing is reported here.
         if ((templMain != null) && (templHeadline != null) && (templContent != null) && (templFooter != null))
         {
-            String headlineContent = this.RenderHeadline(templHeadline, motoChangedContentParser, doc.Name, string.Empty);
-            String footerContent = this.RenderFooter(templFooter, motoChangedContentParser);
-            String siteContent = this.getSiteContent(templContent, motoChangedContentParser, this.context.GetProject().Settings.PlaceholderSiteText);
+            String headlineContent = this.RenderHeadline(templHeadline, reader, doc.Name, string.Empty);
+            String footerContent = this.RenderFooter(templFooter, reader);
+            String siteContent = this.getSiteContent(templContent, reader, this.context.GetProject().Settings.PlaceholderSiteText);
 
-            this.WriteSheet(fileName, templMain, headlineContent, siteContent, footerContent, motoChangedContentParser);
+            this.WriteSheet(fileName, templMain, headlineContent, siteContent, footerContent, reader);
         }
     }
 
@@ -93,17 +93,17 @@ internal sealed class ChartSheetGenerator : SheetGeneratorBase
     /// Returns the stored content when manual changes are kept, and otherwise the freshly rendered
     /// template. Stored content that is empty also falls back to the template.
     /// </summary>
-    private String getSiteContent(Template templTitle, ConversionFileReader builderReport, String placeholderText)
+    private String getSiteContent(Template templTitle, ConversionFileReader reader, String placeholderText)
     {
         String ret = String.Empty;
 
         // prefer user defined content
         if (!this.context.GetSettings().OverwriteManualChanges)
         {
-            Boolean containsSite = builderReport.IsKindPresent(ConversionFileReader.ElementKind.Content);
+            Boolean containsSite = reader.IsKindPresent(ConversionFileReader.ElementKind.Content);
             if (containsSite)
             {
-                ret = builderReport.GetKindInnerXml(ConversionFileReader.ElementKind.Content);
+                ret = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Content);
             }
         }
 

@@ -42,11 +42,11 @@ internal sealed class MappingSheetGenerator : SheetGeneratorBase
 
         String fileName = this.BuildSheetPath(outputDir, sheetName);
 
-        ConversionFileReader motoChangedContentParser = new ConversionFileReader(this.context.GetConverterResult().Errors);
-        motoChangedContentParser.LoadFile(fileName);
+        ConversionFileReader reader = new ConversionFileReader(this.context.GetConverterResult().Errors);
+        reader.LoadFile(fileName);
 
         // An incomplete existing file is kept as it is unless the settings allow overwriting it.
-        if (!this.context.GetSettings().OverwriteManualChanges && motoChangedContentParser.FileExists() && motoChangedContentParser.IsIncomplete())
+        if (!this.context.GetSettings().OverwriteManualChanges && reader.FileExists() && reader.IsIncomplete())
         {
             return;
         }
@@ -59,12 +59,11 @@ internal sealed class MappingSheetGenerator : SheetGeneratorBase
 
         if ((templMain != null) && (templHeadline != null) && (templContent != null) && (templFooter != null))
         {
-            // The cast reaches the Name member, which is declared on the base document type.
-            String headlineContent = this.RenderHeadline(templHeadline, motoChangedContentParser, ((EldalorDocBase)doc).Name, string.Empty);
-            String footerContent = this.RenderFooter(templFooter, motoChangedContentParser);
-            String siteContent = this.getSiteContent(templContent, motoChangedContentParser, rendererPairs);
+            String headlineContent = this.RenderHeadline(templHeadline, reader, doc.Name, string.Empty);
+            String footerContent = this.RenderFooter(templFooter, reader);
+            String siteContent = this.getSiteContent(templContent, reader, rendererPairs);
 
-            this.WriteSheet(fileName, templMain, headlineContent, siteContent, footerContent, motoChangedContentParser);
+            this.WriteSheet(fileName, templMain, headlineContent, siteContent, footerContent, reader);
         }
     }
 
@@ -72,17 +71,17 @@ internal sealed class MappingSheetGenerator : SheetGeneratorBase
     /// Stored content wins when manual changes are kept. An empty result falls back to rendering
     /// the pairs.
     /// </summary>
-    private String getSiteContent(Template templTitle, ConversionFileReader builderReport, IList<Pair<GenericRendererInfo, GenericRendererInfo>> rendererPairs)
+    private String getSiteContent(Template templTitle, ConversionFileReader reader, IList<Pair<GenericRendererInfo, GenericRendererInfo>> rendererPairs)
     {
         String ret = String.Empty;
 
         // prefer user defined content
         if (!this.context.GetSettings().OverwriteManualChanges)
         {
-            Boolean containsSite = builderReport.IsKindPresent(ConversionFileReader.ElementKind.Content);
+            Boolean containsSite = reader.IsKindPresent(ConversionFileReader.ElementKind.Content);
             if (containsSite)
             {
-                ret = builderReport.GetKindInnerXml(ConversionFileReader.ElementKind.Content);
+                ret = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Content);
             }
         }
 

@@ -44,17 +44,17 @@ sealed class NotesSheetGenerator : SheetGeneratorBase
 
         string fullname = this.BuildSheetPath(outputPath, functionName);
 
-        ConversionFileReader errorWarnings = new ConversionFileReader(this.context.GetConverterResult().Errors);
+        ConversionFileReader reader = new ConversionFileReader(this.context.GetConverterResult().Errors);
 
         // The file is loaded before the skip check because the same reader decides whether to skip
         // and also supplies the previous body that RenderNotes keeps.
-        errorWarnings.LoadFile(fullname);
+        reader.LoadFile(fullname);
 
         // Generation is skipped only when all three conditions hold. With OverwriteManualChanges
         // set, an existing file is always regenerated.
         if (!this.context.GetSettings().OverwriteManualChanges &&     // not overwriting manual changes
-            errorWarnings.FileExists() &&                              // and previous report file exists
-            errorWarnings.IsIncomplete())
+            reader.FileExists() &&                              // and previous report file exists
+            reader.IsIncomplete())
         {
             return;                                                    // ..don't overwrite and skip generation
         }
@@ -67,30 +67,30 @@ sealed class NotesSheetGenerator : SheetGeneratorBase
         // If any template cannot be loaded, no file is written and nothing is logged.
         if (tmplShell != null && tmplHeadline != null && tmplNotes != null && tmplFooter != null)
         {
-            string headline = this.RenderHeadline(tmplHeadline, errorWarnings, this.context.GetProject().SheetConfiguartion.Functions.Name, string.Empty);
+            string headline = this.RenderHeadline(tmplHeadline, reader, this.context.GetProject().SheetConfiguartion.Functions.Name, string.Empty);
 
-            string footerText = this.RenderFooter(tmplFooter, errorWarnings);
+            string footerText = this.RenderFooter(tmplFooter, reader);
 
-            string notes = this.RenderNotes(tmplNotes, errorWarnings);
+            string notes = this.RenderNotes(tmplNotes, reader);
 
             // create Sheet
-            this.WriteSheet(fullname, tmplShell, headline, notes, footerText, errorWarnings);
+            this.WriteSheet(fullname, tmplShell, headline, notes, footerText, reader);
         }
     }
 
     /// <summary>
     /// Render the notes, taking the previous content if manual changes are kept.
     /// </summary>
-    private string RenderNotes(Template template, ConversionFileReader errorWarnings)
+    private string RenderNotes(Template template, ConversionFileReader reader)
     {
         string notes = string.Empty;
 
         if (!this.context.GetSettings().OverwriteManualChanges)
         {
-            bool present = errorWarnings.IsKindPresent(ConversionFileReader.ElementKind.Body);
+            bool present = reader.IsKindPresent(ConversionFileReader.ElementKind.Body);
             if (present)
             {
-                notes = errorWarnings.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
+                notes = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
             }
         }
 

@@ -44,24 +44,24 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
     {
         footer = context.GetFooterOne();
 
-        string calcMinutesFileName = this.GetSheetName();
+        string sheetName = this.GetSheetName();
         if (logger.IsInfoEnabled)
-            logger.Info("Generiere Reifegrad aus jrc-File: " + calcMinutesFileName);
+            logger.Info("Generiere Reifegrad aus jrc-File: " + sheetName);
 
         #region Ausgabedaten generieren
 
-        string filePath = this.BuildSheetPath(outputDirPath, calcMinutesFileName);
+        string filePath = this.BuildSheetPath(outputDirPath, sheetName);
 
         // The existing file is read first, because the overwrite check and every render step below
         // take their content from it.
-        ConversionFileReader actualParser = new ConversionFileReader(context.GetConverterResult().Errors);
-        actualParser.LoadFile(filePath);
+        ConversionFileReader reader = new ConversionFileReader(context.GetConverterResult().Errors);
+        reader.LoadFile(filePath);
 
         // When manual changes must be kept, an existing file that the reader reports as incomplete
         // is left untouched and nothing is written.
         if (!context.GetSettings().OverwriteManualChanges)
-            if (actualParser.FileExists()
-                && actualParser.IsIncomplete())
+            if (reader.FileExists()
+                && reader.IsIncomplete())
                 return;
         Template masterTemplate = templateGroup.GetTemplate(sheetIndex);
         Template formatTemplate = this.LoadTemplate("format_breadcrumb");
@@ -74,11 +74,11 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
         if ((masterTemplate != null) && (formatTemplate != null)
                 && (elementFormat != null) && (lastElementFormat != null))
         {
-            string master = RenderHeadline(formatTemplate, actualParser, CreateReifeProcess(), System.String.Empty);                                        
-            string last = RenderFooter(lastElementFormat, actualParser);
+            string headlineContent = RenderHeadline(formatTemplate, reader, CreateReifeProcess(), System.String.Empty);                                        
+            string footerContent = RenderFooter(lastElementFormat, reader);
             // Only the root's direct children go into the breadcrumb, not the deeper levels.
-            string TempBreadcrumbs = GetBreadCrumbIsInList(elementFormat, actualParser, root.Children);
-            WriteSheet(filePath, masterTemplate, master, TempBreadcrumbs, last, actualParser);
+            string breadcrumbContent = GetBreadCrumbIsInList(elementFormat, reader, root.Children);
+            WriteSheet(filePath, masterTemplate, headlineContent, breadcrumbContent, footerContent, reader);
         }
         #endregion
     }
@@ -111,10 +111,10 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
     /// und instanziiert die gegebene Instanz für jedes BreadCrumbs-Element.
     /// </summary>
     /// <param name="elementFormat">Formatvorlage eines BreadCrumb-Knotens.</param>
-    /// <param name="actualParser">Die eingelesene Ausgabedatei.</param>
+    /// <param name="reader">Die eingelesene Ausgabedatei.</param>
     /// <param name="docNodeList">BreadCrumbs-Container-Element der ELDALOR-Online-Hilfe.</param>
     /// <returns>Instanzierter BreadCrumbsElement.</returns>
-    private string GetBreadCrumbIsInList(Template elementFormat, ConversionFileReader actualParser, System.Collections.Generic.List<EldalorDocBase> docNodeList)
+    private string GetBreadCrumbIsInList(Template elementFormat, ConversionFileReader reader, System.Collections.Generic.List<EldalorDocBase> docNodeList)
     {
         string myOutputString = string.Empty;
         // has this template an other value to set?
@@ -122,9 +122,8 @@ sealed class OverviewSheetGenerator : SheetGeneratorBase
         {
             // When manual changes must be kept, the inner XML already in the file for this element
             // is reused instead of being regenerated.
-            bool right = actualParser.IsKindPresent(ConversionFileReader.ElementKind.Overviewintroductiontimes);
-            if(right)
-                myOutputString = actualParser.GetKindInnerXml(ConversionFileReader.ElementKind.Overviewintroductiontimes);
+            if(reader.IsKindPresent(ConversionFileReader.ElementKind.Overviewintroductiontimes))
+                myOutputString = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Overviewintroductiontimes);
         }
         // Content that is missing or empty counts as absent, so an emptied element is rendered
         // again from the node list.

@@ -7,8 +7,8 @@ using Vis.Lotse.SymConSchemas;
 using SyvoVo.Converter;
 
 /// <summary>
-/// Prepares a navigation project for export by assigning every element a short key (m_DirDict) and
-/// a sheet name (m_OutputFileDict). It also builds the per-sheet-kind footers, and collects
+/// Prepares a navigation project for export by assigning every element a short key (m_LabelDict) and
+/// a sheet name (m_SheetNameDict). It also builds the per-sheet-kind footers, and collects
 /// warnings in the converter result. ApplyProject must run before any of the lookup methods.
 /// </summary>
 internal sealed class SheetDocumentBuilder
@@ -51,8 +51,8 @@ internal sealed class SheetDocumentBuilder
 	private EldalorDocFooter m_FooterAuto;
 	private EldalorDocFooter m_RootFooter;
 	private EldalorDocFooter m_FooterFunc;
-	private IDictionary<object, string> m_DirDict = new Dictionary<object, string>();
-	private IDictionary<object, string> m_OutputFileDict = new Dictionary<object, string>();
+	private IDictionary<object, string> m_LabelDict = new Dictionary<object, string>();
+	private IDictionary<object, string> m_SheetNameDict = new Dictionary<object, string>();
 	private IDictionary<object, string> m_GroupKeyDict = new Dictionary<object, string>();
 	private IDictionary<string, string> m_FunctionsDict = new Dictionary<string, string>();
 	private List<EldalorDocQuickLink> m_ForcedFavouriteLinks = new List<EldalorDocQuickLink>();
@@ -397,11 +397,11 @@ internal sealed class SheetDocumentBuilder
 	{
 		foreach (EldalorDocQuickLink favouriteLink in this.m_ForcedFavouriteLinks)
 		{
-			this.m_OutputFileDict[favouriteLink] = this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0);
+			this.m_SheetNameDict[favouriteLink] = this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0);
 		}
 		foreach (EldalorDocQuickLink functionLink in this.m_ForcedFunctionLinks)
 		{
-			this.m_OutputFileDict[functionLink] = this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0);
+			this.m_SheetNameDict[functionLink] = this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0);
 		}
 	}
 	/// <summary>
@@ -656,27 +656,27 @@ internal sealed class SheetDocumentBuilder
 			var building = this.GetProject().Children[iteratorBuilding] as EldalorDocBuilding;
 			this.PreProcessEldalorDocAttributes(building);
 			sheetName = this.BuildOutputPath(iteratorBuilding + 1, 0, 0, 0, building.Name);
-			label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, 0, 0, 0, building.Name);
-			this.m_OutputFileDict.Add(building, sheetName);
-			this.m_DirDict.Add(building, label);
+			label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildSiteKey(iteratorBuilding + 1, 0, 0, 0, building.Name);
+			this.m_SheetNameDict.Add(building, sheetName);
+			this.m_LabelDict.Add(building, label);
 			this.LogWarn(ConverterError.WARNING_BUILDING_HAS_NO_LEVELS_ARG0_NAME, building.Children.Count, building.Name);
 			for (iteratorLevel = 0; iteratorLevel < building.Children.Count; iteratorLevel++)
 			{
 				var level = building.Children[iteratorLevel] as EldalorDocLevel;
 				this.PreProcessEldalorDocAttributes(level);
 				sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, 0, 0, level.Name);
-				label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, iteratorLevel + 1, 0, 0, level.Name);
-				this.m_OutputFileDict.Add(level, sheetName);
-				this.m_DirDict.Add(level, label);
+				label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildSiteKey(iteratorBuilding + 1, iteratorLevel + 1, 0, 0, level.Name);
+				this.m_SheetNameDict.Add(level, sheetName);
+				this.m_LabelDict.Add(level, label);
 				this.LogWarn(ConverterError.WARNING_LEVEL_HAS_NO_ROOMS_ARG0_NAME, level.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name);
 				for (iteratorRoom = 0; iteratorRoom < level.Children.Count; iteratorRoom++)
 				{
 					var room = level.Children[iteratorRoom] as EldalorDocRoom;
 					this.PreProcessEldalorDocAttributes(room);
 					sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, 0, room.Name);
-					label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildZipKey(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, 0, room.Name);
-					this.m_OutputFileDict.Add(room, sheetName);
-					this.m_DirDict.Add(room, label);
+					label = SheetDocumentBuilder.ZIP_PREFIX + this.BuildSiteKey(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, 0, room.Name);
+					this.m_SheetNameDict.Add(room, sheetName);
+					this.m_LabelDict.Add(room, label);
 					this.LogWarn(ConverterError.WARNING_ROOM_HAS_NO_FUNCTIONS_ARG0_NAME, room.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name);
 					for (iteratorCg = 0; iteratorCg < room.Children.Count; iteratorCg++)
 					{
@@ -684,16 +684,16 @@ internal sealed class SheetDocumentBuilder
 						this.PreProcessEldalorDocAttributes(cg);
 						// Control group and control keys hold only the group and control indices,
 						// not the building, level or room.
-						this.m_DirDict.Add(cg, this.BuildDirKey(iteratorCg + 1, 0, cg.Name));
+						this.m_LabelDict.Add(cg, this.BuildControlKey(iteratorCg + 1, 0, cg.Name));
 						this.m_GroupKeyDict.Add(cg, this.BuildFunctionsKey(iteratorCg + 1, cg.Name));
 						sheetName = this.BuildOutputPath(iteratorBuilding + 1, iteratorLevel + 1, iteratorRoom + 1, iteratorCg + 1, cg.Name);
-						this.m_OutputFileDict.Add(cg, sheetName);
+						this.m_SheetNameDict.Add(cg, sheetName);
 						this.LogWarn(ConverterError.WARNING_FUNCTION_HAS_NO_CONTROLS_ARG0_NAME, cg.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name);
 						for (iteratorCtrl = 0; iteratorCtrl < cg.Children.Count; iteratorCtrl++)
 						{
 							EldalorDocControl ctrl = cg.Children[iteratorCtrl] as EldalorDocControl;
 							this.PreProcessEldalorDocAttributes(ctrl);
-							this.m_DirDict.Add(ctrl, this.BuildDirKey(iteratorCg + 1, iteratorCtrl + 1, ctrl.Name));
+							this.m_LabelDict.Add(ctrl, this.BuildControlKey(iteratorCg + 1, iteratorCtrl + 1, ctrl.Name));
 							LogWarn(ConverterError.WARNING_CONTROL_HAS_NO_SYM_CON_ARG0_NAME, ctrl.Connections.Children.Count, building.Name + SheetDocumentBuilder.SEPERATOR + level.Name + SheetDocumentBuilder.SEPERATOR + room.Name + SheetDocumentBuilder.SEPERATOR + cg.Name + SheetDocumentBuilder.SEPERATOR + ctrl.Name);
 						}
 					}
@@ -707,7 +707,7 @@ internal sealed class SheetDocumentBuilder
 		EldalorDocFavourites favs = this.GetProject().SheetConfiguartion.Favourites;
 		if (this.GetOptionsSource().GetSettings().GenerateFavSheet)
 		{
-			this.m_OutputFileDict.Add(favs, this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0));
+			this.m_SheetNameDict.Add(favs, this.BuildOutputPath(SheetDocumentBuilder.FAV_PREFIX, this.GetOptionsSource().RenderText(StringResources.GetString(47989415)), 0));
 		}
 		for (iteratorCtrl = 0; iteratorCtrl < favs.Children.Count; iteratorCtrl++)
 		{
@@ -716,29 +716,29 @@ internal sealed class SheetDocumentBuilder
 			ctrl.RequestSliderActivation = false;
 			this.PreProcessEldalorDocAttributes(ctrl);
 			// Favourites are keyed by their 0-based position.
-			this.m_DirDict.Add(ctrl, this.BuildGenericFilePath(SheetDocumentBuilder.FAV_PREFIX, ctrl.Name, iteratorCtrl));
+			this.m_LabelDict.Add(ctrl, this.BuildGenericKey(SheetDocumentBuilder.FAV_PREFIX, ctrl.Name, iteratorCtrl));
 		}
 	}
 	private void TransformFunctions()
 	{
-		int iteratorCtrl = 0;
+		int iteratorFunc = 0;
 		EldalorDocFunctions funcs = this.GetProject().SheetConfiguartion.Functions;
 		if (this.GetOptionsSource().GetSettings().GenerateFuncOverviewSheet)
 		{
-			this.m_OutputFileDict.Add(funcs, this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0));
+			this.m_SheetNameDict.Add(funcs, this.BuildOutputPath(SheetDocumentBuilder.FUNC_PREFIX, StringResources.GetString(47989379), 0));
 		}
-		for (iteratorCtrl = 0; iteratorCtrl < funcs.Children.Count; iteratorCtrl++)
+		for (iteratorFunc = 0; iteratorFunc < funcs.Children.Count; iteratorFunc++)
 		{
 			// Children that are not functions are skipped, but they still advance the index.
-			var func = funcs.Children[iteratorCtrl] as EldalorDocFunction;
+			var func = funcs.Children[iteratorFunc] as EldalorDocFunction;
 			if (func == null)
 			{
 				continue;
 			}
 			this.PreProcessEldalorDocAttributes(func);
-			this.m_DirDict.Add(func, this.BuildGenericFilePath(SheetDocumentBuilder.FUNC_PREFIX, func.Name, iteratorCtrl));
-			string sheetName = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, func.Name, iteratorCtrl);
-			this.m_OutputFileDict.Add(func, sheetName);
+			this.m_LabelDict.Add(func, this.BuildGenericKey(SheetDocumentBuilder.FUNC_PREFIX, func.Name, iteratorFunc));
+			string sheetName = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, func.Name, iteratorFunc);
+			this.m_SheetNameDict.Add(func, sheetName);
 			// This is keyed by function type and overwritten on duplicates, so the last function
 			// of a type supplies the sheet name for quick links.
 			this.m_FunctionsDict[func.Type] = sheetName;
@@ -749,12 +749,12 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	private void TranslateSheetKeys(List<EldalorDocBase> items)
 	{
-		int iteratorCtrl;
-		for (iteratorCtrl = 0; iteratorCtrl < items.Count; iteratorCtrl++)
+		int iteratorSheet;
+		for (iteratorSheet = 0; iteratorSheet < items.Count; iteratorSheet++)
 		{
-			var sheet = items[iteratorCtrl];
+			var sheet = items[iteratorSheet];
 			this.PreProcessEldalorDocAttributes(sheet);
-			this.m_DirDict.Add(sheet, this.BuildGenericFilePath(SheetDocumentBuilder.ZIP_PREFIX, sheet.Name, iteratorCtrl));
+			this.m_LabelDict.Add(sheet, this.BuildGenericKey(SheetDocumentBuilder.ZIP_PREFIX, sheet.Name, iteratorSheet));
 		}
 	}
 	
@@ -775,7 +775,7 @@ internal sealed class SheetDocumentBuilder
 	}
 	public void AssignQuickLinkName(EldalorDocQuickLink root, int iterator)
 	{
-		this.m_DirDict.Add(root, this.BuildGenericFilePath(SheetDocumentBuilder.QL_PREFIX, root.Name, iterator));
+		this.m_LabelDict.Add(root, this.BuildGenericKey(SheetDocumentBuilder.QL_PREFIX, root.Name, iterator));
 	}
 	private int TranslateQuickLinks(EldalorDocQuickLinks quickLinks, int linkIndex)
 	{
@@ -795,12 +795,12 @@ internal sealed class SheetDocumentBuilder
 			}
 			// The indexer is used instead of Add because the same link can be translated for
 			// several footers.
-			this.m_DirDict[ql] = this.BuildGenericFilePath(SheetDocumentBuilder.QL_PREFIX, name, linkIndex);
+			this.m_LabelDict[ql] = this.BuildGenericKey(SheetDocumentBuilder.QL_PREFIX, name, linkIndex);
 			//keys for home buttons and function links
 			string sheetName;
 			if (ql.Type == StringResources.GetString(47989627))
 			{
-				this.m_OutputFileDict[ql] = this.BuildOutputPath(SheetDocumentBuilder.HOME_PREFIX, ql.Name, linkIndex);
+				this.m_SheetNameDict[ql] = this.BuildOutputPath(SheetDocumentBuilder.HOME_PREFIX, ql.Name, linkIndex);
 			}
 			else if (ql.Type == StringResources.GetString(47989575))
 			{
@@ -815,7 +815,7 @@ internal sealed class SheetDocumentBuilder
 					sheetName = this.BuildOutputPath(SheetDocumentBuilder.FUNC_LINK_PREFIX, ql.Name, this.m_FunctionsDict.Count - 1);
 					this.m_FunctionsDict[ql.Function] = sheetName;
 				}
-				this.m_OutputFileDict[ql] = sheetName;
+				this.m_SheetNameDict[ql] = sheetName;
 			}
 			linkIndex++;
 		}
@@ -907,13 +907,13 @@ internal sealed class SheetDocumentBuilder
 	/// Same layout as BuildOutputPath, but the name keeps only allowed or mapped characters, and
 	/// the key is not trimmed.
 	/// </summary>
-	private string BuildZipKey(int buil, int lvl, int room, int cg, string name)
+	private string BuildSiteKey(int buil, int lvl, int room, int cg, string name)
 	{
 		string key = string.Concat(new object[] { this.GetSettings().SheetPrefix, buil, lvl, room, cg, StringResources.GetString(47990244), this.SheetPrefixCharFilter(name) });
 		key = key.Substring(0, Math.Min(key.Length, 30));
 		return key;
 	}
-	private string BuildDirKey(int cg, int ctrl, string name)
+	private string BuildControlKey(int cg, int ctrl, string name)
 	{
 		name = this.SheetPrefixCharFilter(name);
 		string key = string.Concat(new object[] { SheetDocumentBuilder.ZIP_PREFIX, cg, ctrl, StringResources.GetString(47990244), name });
@@ -923,7 +923,7 @@ internal sealed class SheetDocumentBuilder
 	/// <summary>
 	/// The result is prefix, index, separator and filtered name, cut to 30 characters.
 	/// </summary>
-	private string BuildGenericFilePath(string prefix, string name, int index)
+	private string BuildGenericKey(string prefix, string name, int index)
 	{
 		name = this.SheetPrefixCharFilter(name);
 		string key = string.Concat(new object[] { prefix, index, StringResources.GetString(47990244), name });
@@ -963,11 +963,11 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	public string GetSheetName(object item)
 	{
-		return this.m_OutputFileDict[item];
+		return this.m_SheetNameDict[item];
 	}
 	public string GetLabel(object item)
 	{
-		return this.m_DirDict[item];
+		return this.m_LabelDict[item];
 	}
 	public string GetGroupKey(object item)
 	{
@@ -978,7 +978,7 @@ internal sealed class SheetDocumentBuilder
 	/// </summary>
 	public void RegisterLabel(EldalorDocBase item, int index)
 	{
-		string label = this.BuildGenericFilePath(SheetDocumentBuilder.ZIP_PREFIX, item.Name, index);
-		this.m_DirDict.Add(item, label);
+		string label = this.BuildGenericKey(SheetDocumentBuilder.ZIP_PREFIX, item.Name, index);
+		this.m_LabelDict.Add(item, label);
 	}
 }

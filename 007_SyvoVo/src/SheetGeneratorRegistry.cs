@@ -12,7 +12,7 @@ using DralaVo.Implementation;
  */
 internal sealed class SheetGeneratorRegistry {
 
-	private SheetGenerator nst;
+	private SheetGenerator templateStore;
 	protected SheetDocumentBuilder context;
 	private IDictionary<int, ISheetGenerator> generators = new Dictionary<int, ISheetGenerator>();
 	/// <summary>
@@ -21,7 +21,7 @@ internal sealed class SheetGeneratorRegistry {
 	/// </summary>
 	public SheetGeneratorRegistry(SheetDocumentBuilder context) {
 		this.context = context;
-		this.nst = context.GetOptionsSource();
+		this.templateStore = context.GetOptionsSource();
 		InitGenerators();
 	}
 
@@ -40,7 +40,7 @@ internal sealed class SheetGeneratorRegistry {
 	private void InitGenerators() {
 
 		int t = 0;
-		Template template = nst.GetTemplate(t);
+		Template template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new OverviewSheetGenerator(t, context);
 			generators.Add(t, generator);
@@ -48,7 +48,7 @@ internal sealed class SheetGeneratorRegistry {
 
 
 		t = 1;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new LevelSheetGenerator(t, context);
 			generators.Add(t, generator);
@@ -56,35 +56,35 @@ internal sealed class SheetGeneratorRegistry {
 
 
 		t = 2;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new BuildingSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 6;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new ReportSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 3;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new SummarySheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 7;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new ChartSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 8;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new TableSheetGenerator(t, context);
 			generators.Add(t, generator);
@@ -92,21 +92,21 @@ internal sealed class SheetGeneratorRegistry {
 
 
 		t = 9;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new MappingSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 10;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
-			ISheetGenerator generator = new ValidationSheetGenerator(t, context);
+			ISheetGenerator generator = new WeatherSheetGenerator(t, context);
 			generators.Add(t, generator);
 		}
 
 		t = 11;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new LinkSheetGenerator(t, context);
 			generators.Add(t, generator);
@@ -114,7 +114,7 @@ internal sealed class SheetGeneratorRegistry {
 
 
 		t = 12;
-		template = nst.GetTemplate(t);
+		template = templateStore.GetTemplate(t);
 		if(null != template) {
 			ISheetGenerator generator = new NotesSheetGenerator(t, context);
 			generators.Add(t, generator);

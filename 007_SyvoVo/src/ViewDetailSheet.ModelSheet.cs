@@ -46,15 +46,15 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
 
         string fullname = this.BuildSheetPath(outputPath, fileNameBase);
 
-        ConversionFileReader errorWarnings = new ConversionFileReader(this.context.GetConverterResult().Errors);
+        ConversionFileReader reader = new ConversionFileReader(this.context.GetConverterResult().Errors);
 
-        errorWarnings.LoadFile(fullname);
+        reader.LoadFile(fullname);
 
         // This is the same skip rule as the notes sheet. An existing file is kept only when manual
         // changes are preserved and the reader reports IsIncomplete.
         if (!this.context.GetSettings().OverwriteManualChanges &&     // not overwriting manual changes
-            errorWarnings.FileExists() &&                              // and previous report file exists
-            errorWarnings.IsIncomplete())
+            reader.FileExists() &&                              // and previous report file exists
+            reader.IsIncomplete())
         {
             return;                                                    // ..don't overwrite and skip generation
         }
@@ -69,20 +69,20 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
         {
             // room is dereferenced here and in GetSheetItems on every path, so it must not be
             // null, even for level sheets.
-            string headline = this.RenderHeadline(tmplHeadline, errorWarnings, room.Name, headlineName);
+            string headline = this.RenderHeadline(tmplHeadline, reader, room.Name, headlineName);
 
-            string footerText = this.RenderFooter(tmplFooter, errorWarnings);
+            string footerText = this.RenderFooter(tmplFooter, reader);
 
-            string content = this.RenderContent(tmplControlGroups, tmplRooms, errorWarnings, building, level, room, controlGroup);
+            string content = this.RenderContent(tmplControlGroups, tmplRooms, reader, building, level, room, controlGroup);
 
-            this.WriteSheet(fullname, tmplShell, headline, content, footerText, errorWarnings);
+            this.WriteSheet(fullname, tmplShell, headline, content, footerText, reader);
         }
     }
 
     /// <summary>
     /// Render the sheet content, taking the previous content if manual changes are kept.
     /// </summary>
-    private string RenderContent(Template controlGroupTemplate, Template roomTemplate, ConversionFileReader errorWarnings, EldalorDocBuilding building, EldalorDocLevel level, EldalorDocRoom room, EldalorDocControlGroup controlGroup)
+    private string RenderContent(Template controlGroupTemplate, Template roomTemplate, ConversionFileReader reader, EldalorDocBuilding building, EldalorDocLevel level, EldalorDocRoom room, EldalorDocControlGroup controlGroup)
     {
         Template template;
         string content = string.Empty;
@@ -90,10 +90,10 @@ sealed class SummarySheetGenerator : SheetGeneratorBase
 
         if (!this.context.GetSettings().OverwriteManualChanges)
         {
-            bool present = errorWarnings.IsKindPresent(ConversionFileReader.ElementKind.Body);
+            bool present = reader.IsKindPresent(ConversionFileReader.ElementKind.Body);
             if (present)
             {
-                content = errorWarnings.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
+                content = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
             }
         }
 

@@ -23,11 +23,11 @@ namespace DralaVo.Implementation
             string spreadsheetId = context.GetSheetName(myRoom);
             string sheetPath, containerPath = GetDevicesContainerPath(isRoomSheet, level, myRoom);
             sheetPath = BuildSheetPath(outputDir, spreadsheetId);
-            ConversionFileReader spreadsheet = new ConversionFileReader(context.GetConverterResult().Errors);
-            spreadsheet.LoadFile(sheetPath);
+            ConversionFileReader reader = new ConversionFileReader(context.GetConverterResult().Errors);
+            reader.LoadFile(sheetPath);
             // When manual changes are kept and the existing file reports itself incomplete, the
             // file is left as is and nothing is rendered or written.
-            if (!context.GetSettings().OverwriteManualChanges && spreadsheet.FileExists() && spreadsheet.IsIncomplete())
+            if (!context.GetSettings().OverwriteManualChanges && reader.FileExists() && reader.IsIncomplete())
             {
                 return;
             }
@@ -41,10 +41,10 @@ namespace DralaVo.Implementation
             // here.
             if (tmpl != null && headerTmpl != null && panelTmpl != null && footerTmpl != null)
             {
-                var header = RenderHeadline(headerTmpl, spreadsheet, myRoom.Name, containerPath);
-                var footerText = RenderFooter(footerTmpl, spreadsheet);
-                var panelSheet = BuildPanelSheet(panelTmpl, spreadsheet, level.Children, myRoom.Children);
-                WriteSheet(sheetPath, tmpl, header, panelSheet, footerText, spreadsheet);
+                var header = RenderHeadline(headerTmpl, reader, myRoom.Name, containerPath);
+                var footerText = RenderFooter(footerTmpl, reader);
+                var panelSheet = BuildPanelSheet(panelTmpl, reader, level.Children, myRoom.Children);
+                WriteSheet(sheetPath, tmpl, header, panelSheet, footerText, reader);
             }
         }
 
@@ -67,15 +67,15 @@ namespace DralaVo.Implementation
             }
         }
 
-        private string BuildPanelSheet(Template panelsTmpl, ConversionFileReader spreadsheet, System.Collections.Generic.List<EldalorDocBase> myDevices, System.Collections.Generic.List<EldalorDocBase> myRoomDevices)
+        private string BuildPanelSheet(Template panelsTmpl, ConversionFileReader reader, System.Collections.Generic.List<EldalorDocBase> myDevices, System.Collections.Generic.List<EldalorDocBase> myRoomDevices)
         {
             string panelSheet = string.Empty;
             if (!context.GetSettings().OverwriteManualChanges)
             {
-                bool wasFound = spreadsheet.IsKindPresent(ConversionFileReader.ElementKind.Body);
+                bool wasFound = reader.IsKindPresent(ConversionFileReader.ElementKind.Body);
                 if (wasFound)
                 {
-                    panelSheet = spreadsheet.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
+                    panelSheet = reader.GetKindInnerXml(ConversionFileReader.ElementKind.Body);
                 }
             }
             // The template is rendered only when there is no earlier Body content to keep, or that

@@ -10,13 +10,13 @@ using System.Globalization;
 /// <summary>
 /// Zur Erzeugung einer Wetterseite in der Anlagenansicht.
 /// </summary>
-internal sealed class ValidationSheetGenerator : SheetGeneratorBase
+internal sealed class WeatherSheetGenerator : SheetGeneratorBase
 {
   #region Fields
   /// <summary>
   /// Für Log4net.
   /// </summary>
-  private static readonly ILog log = LogManager.GetLogger(typeof(ValidationSheetGenerator));
+  private static readonly ILog log = LogManager.GetLogger(typeof(WeatherSheetGenerator));
   #endregion   
  
   #region Constructor
@@ -28,7 +28,7 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
   /// <see cref="SheetDocumentBuilder"/>-Container mit den für den Erzeugungsvorgang
   /// verwendeten Ressourcen.
   /// </param>
-  public ValidationSheetGenerator(Int32 sheetIndex, SheetDocumentBuilder context) : base(sheetIndex, context) { }
+  public WeatherSheetGenerator(Int32 sheetIndex, SheetDocumentBuilder context) : base(sheetIndex, context) { }
   #endregion
 
   #region Methoden
@@ -84,29 +84,28 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
   /// <summary>
   /// Einfügen des differierenden Inhaltes in das Template.
   /// </summary>
-  /// <param name="SymFileTemplate">Das zu befüllende Template.</param>
-  /// <param name="SymFile">Beinhaltet die zu generierende Datei und den HashCode.</param>
+  /// <param name="WeatherGridTemplate">Das zu befüllende Template.</param>
+  /// <param name="Reader">Beinhaltet die zu generierende Datei und den HashCode.</param>
   /// <param name="DocCentralSiteObjectCache">Listet die WetterSheets auf.</param>
   /// <returns>Der die Wettertabelle beinhaltet.</returns>
-  private String InsertcontentInTemplate(Template SymFileTemplate, ConversionFileReader SymFile, IList<EldalorDocBase> DocCentralSiteObjectCache)
+  private String InsertcontentInTemplate(Template WeatherGridTemplate, ConversionFileReader Reader, IList<EldalorDocBase> DocCentralSiteObjectCache)
   {
     String differSectionContent = String.Empty;
     // A differ section that already exists is reused. If it is missing or empty, the grid is
     // regenerated.
     if (!context.GetSettings().OverwriteManualChanges)
     {
-      Boolean TemplateAttributePresent = SymFile.IsKindPresent(ConversionFileReader.ElementKind.DifferSection);
-      if (TemplateAttributePresent)
+      if (Reader.IsKindPresent(ConversionFileReader.ElementKind.DifferSection))
       {
-        differSectionContent = SymFile.GetKindInnerXml(ConversionFileReader.ElementKind.DifferSection);
+        differSectionContent = Reader.GetKindInnerXml(ConversionFileReader.ElementKind.DifferSection);
       }
     }
 
     if (String.IsNullOrEmpty(differSectionContent))
     {
-      GenerateWeatherGridVertical(SymFileTemplate, DocCentralSiteObjectCache);
+      GenerateWeatherGridVertical(WeatherGridTemplate, DocCentralSiteObjectCache);
       // Invariant culture keeps the output the same on every machine.
-      differSectionContent = SymFileTemplate.Render(CultureInfo.InvariantCulture);
+      differSectionContent = WeatherGridTemplate.Render(CultureInfo.InvariantCulture);
     }
     return differSectionContent;
   }
@@ -114,9 +113,9 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
   /// <summary>
   /// Verteilt <paramref name="DocCentralSiteObjectCache"/> Vertikal.
   /// </summary>
-  /// <param name="SymFileTemplate">Das zu befüllende Template.</param>
+  /// <param name="WeatherGridTemplate">Das zu befüllende Template.</param>
   /// <param name="DocCentralSiteObjectCache">Listet die WetterSheets auf.</param>
-  private void GenerateWeatherGridVertical(Template SymFileTemplate, IList<EldalorDocBase> DocCentralSiteObjectCache)
+  private void GenerateWeatherGridVertical(Template WeatherGridTemplate, IList<EldalorDocBase> DocCentralSiteObjectCache)
   {
     // With no entries, no column attributes are set. This also keeps the placeholder branch from
     // reading index 0 of an empty list.
@@ -155,7 +154,7 @@ internal sealed class ValidationSheetGenerator : SheetGeneratorBase
     {
       IList<EldalorDocBase> column = new List<EldalorDocBase>();
       list.Add(column);
-      SymFileTemplate.Add(StringResources.GetString(47991480) + d, column);
+      WeatherGridTemplate.Add(StringResources.GetString(47991480) + d, column);
       //Für alle Zeilen außer der Letzten
       for (Int32 x = 0; x < countElementLastColumn; x++)
       {
