@@ -116,11 +116,14 @@ namespace Tests.P016
                 console.Type("start");
                 Assert.True(console.WaitFor("successfully started router connections"));
                 await AssertServes(port);
+                // The gateway has let the test client go before the next command.
+                Assert.True(console.WaitFor("disconnected!"));
 
                 console.Type("restart");
                 Assert.True(console.WaitFor("successfully stopped all internal jobs"));
                 Assert.True(console.WaitFor("successfully started router connections"));
                 await AssertServes(port);
+                Assert.True(console.WaitFor("disconnected!"));
 
                 console.Type("quit");
                 Assert.True(console.Process.WaitForExit(30000));
