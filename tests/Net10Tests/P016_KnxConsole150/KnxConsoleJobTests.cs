@@ -157,6 +157,13 @@ namespace Tests.P016
                     name = (string)(await Routers(admin, id)).Single()["Name"];
                 }
                 Assert.Equal("after", name);
+                // The running router keeps what the update left unset.
+                KnxInterface running = KnxConsole150.Queue_Management.QueueManagement.Routers.Single(r => r.ID == id);
+                for (int i = 0; i < 100 && running.Name != "after"; i++)
+                {
+                    await Task.Delay(50);
+                }
+                Assert.Equal(InterfaceType.Tunnel, running.InterfaceType);
 
                 await admin.Send(MessageTypes.RemoveRouter, new RemoveRouterPayload { Router = new KnxInterface { ID = id } });
                 int count = 1;
@@ -278,6 +285,29 @@ namespace Tests.P016
         }
 
         [Fact]
+        public async Task Discovery_WhenTheUsbSearchFails_StillAnswersWithTheNetworkInterfaces()
+        {
+            string interfaces = Environment.GetEnvironmentVariable("KNX_FALCON_INTERFACES");
+            string[] known = System.IO.File.ReadAllLines(interfaces);
+            // A USB entry without its device id: the USB enumeration throws on it.
+            System.IO.File.WriteAllLines(interfaces, known.Append("usb;Unplugged interface"));
+            try
+            {
+                using (TestClient admin = await Admin())
+                {
+                    Message search = await admin.Send(MessageTypes.Discovery, new DiscoveryRequestPayload { SearchForRouters = true });
+                    JObject found = await admin.Receive(MessageTypes.DiscoveryResponse, j => (Guid)j["MessageID"] == search.MessageID && (bool)j["Payload"]["LastResponse"], 30);
+                    Assert.NotNull(found);
+                    Assert.Contains(found["Payload"]["Routers"], r => (string)r["HardwareID"] == "00246D010203");
+                }
+            }
+            finally
+            {
+                System.IO.File.WriteAllLines(interfaces, known);
+            }
+        }
+
+        [Fact]
         public async Task ChangeConfiguration_IsReportedByGetConfiguration()
         {
             using (TestClient admin = await Admin())
@@ -295,6 +325,48 @@ namespace Tests.P016
                     reported = (int)after["Payload"]["ArchiveLimit"];
                 }
                 Assert.Equal(limit, reported);
+            }
+        }
+
+        /// <summary>
+        /// An archive limit of 0 MB prunes every log row that the table statistics count, the oldest
+        /// first, at the next hourly scan.
+        /// </summary>
+        [Fact]
+        public async Task ArchiveLimit_PrunesTheOldestLogsAtTheNextScan()
+        {
+            using (TestClient admin = await Admin())
+            {
+                int limit = (int)(await admin.Request(MessageTypes.GetConfigurationRequest, new Payload(), MessageTypes.GetConfigurationResponse))["Payload"]["ArchiveLimit"];
+                await admin.Send(MessageTypes.ChangeConfiguration, new ChangeConfigurationPayload { Port = fixture.Port, SSLPort = 0, ArchiveLimit = 0, AutoStart = false });
+                for (int i = 0; i < 100 && KnxConsole150.Queue_Management.QueueManagement.archiveLimit != 0; i++)
+                {
+                    await Task.Delay(50);
+                }
+                try
+                {
+                    using (var connection = new Npgsql.NpgsqlConnection(KnxConsoleFixture.ConnectionString(KnxConsoleFixture.DbName)))
+                    {
+                        connection.Open();
+                        DateTime newest = (DateTime)new Npgsql.NpgsqlCommand("SELECT max(\"Time\") FROM \"Logs\"", connection).ExecuteScalar();
+                        new Npgsql.NpgsqlCommand("ANALYZE \"Logs\"", connection).ExecuteNonQuery();
+                        var older = new Npgsql.NpgsqlCommand("SELECT count(*) FROM \"Logs\" WHERE \"Time\" <= @newest", connection);
+                        older.Parameters.AddWithValue("newest", newest);
+                        long before = (long)older.ExecuteScalar();
+
+                        // The scan is due: it runs before the next error is logged.
+                        typeof(KnxConsole150.Queue_Management.QueueManagement).GetField("previousScanTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, DateTime.MinValue);
+                        KnxConsole150.Queue_Management.QueueManagement.AddExceptionMessageToDB("archive scan");
+
+                        Assert.True(before > 1);
+                        // At most one row is left by the rounding of the size estimate.
+                        Assert.InRange((long)older.ExecuteScalar(), 0, 1);
+                    }
+                }
+                finally
+                {
+                    await admin.Send(MessageTypes.ChangeConfiguration, new ChangeConfigurationPayload { Port = fixture.Port, SSLPort = 0, ArchiveLimit = limit, AutoStart = false });
+                }
             }
         }
 

@@ -609,8 +609,10 @@ namespace KnxConsole150.Falcon_Handler
                     }
                     else
                     {
-                        connParameter = new KnxIpTunnelingConnectorParameters(apiEndPointAddress, apiEndPointPort, useNat);
-                        ConsoleWrapper.WriteWarning("Interface is secure but Keyring was not loaded. Falling back on standard connection.");
+                        // No plain tunnel in place of the secure one: without its keyring the
+                        // interface gets no parameters, as when the keyring file is missing.
+                        connParameter = null;
+                        ConsoleWrapper.WriteWarning("Interface is secure but Keyring was not loaded. Connection could not be established.");
                     }
                 }
                 else
@@ -672,14 +674,23 @@ namespace KnxConsole150.Falcon_Handler
             List<KnxInterface> kis = new List<KnxInterface>();
             // Both searches run in parallel, each bounded by 10 seconds, so the whole discovery
             // takes about 10 seconds rather than 20.
+            // A search that failed gives null and adds nothing; the list is shared by both tasks.
             var ipTask = Task.Run(() =>
             {
-                kis.AddRange(IpDiscovery(del));
+                List<KnxInterface> found = IpDiscovery(del) ?? new List<KnxInterface>();
+                lock (kis)
+                {
+                    kis.AddRange(found);
+                }
             });
 
             var usbTask = Task.Run(() =>
             {
-                kis.AddRange(UsbDiscovery(del));
+                List<KnxInterface> found = UsbDiscovery(del) ?? new List<KnxInterface>();
+                lock (kis)
+                {
+                    kis.AddRange(found);
+                }
             });
             Task.WaitAll(ipTask, usbTask);
 

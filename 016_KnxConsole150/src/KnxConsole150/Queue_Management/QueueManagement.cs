@@ -698,8 +698,9 @@ namespace KnxConsole150.Queue_Management {
                         // statistics row skips pruning entirely.
                         if (currentSizeInMBytes > archiveLimit)
                         {
-                            // calculate how many records to delete
-                            numRecordsToDelete = (int)((archiveLimit * 1000.0 * 1000.0 - currentSizeInMBytes) / (double)currentSize.average_size);
+                            // calculate how many records to delete: the excess over the limit,
+                            // in bytes, divided by the average size
+                            numRecordsToDelete = (int)((currentSizeInMBytes - archiveLimit) * 1000.0 * 1000.0 / (double)currentSize.average_size);
                             try
                             {
                                 // Rows are removed oldest first by Time.
@@ -1068,11 +1069,15 @@ namespace KnxConsole150.Queue_Management {
                     routerobject.IndividualAddress = router.IndividualAddress ?? routerobject.IndividualAddress;
                     routerobject.SlotToConnect = router.SlotToConnect;
                     routerobject.ConnectorInfo = router.ConnectorInfo;
-                    routerobject.SupportsSecure = router.SupportsSecure;
-                    routerobject.MulticastAddress = router.MulticastAddress;
-                    routerobject.UsbDeviceID = router.UsbDeviceID;
-                    routerobject.UsbDevicePath = router.UsbDevicePath;
-                    routerobject.InterfaceType = router.InterfaceType;
+                    // Unset values leave these as they are, as in the database.
+                    routerobject.SupportsSecure = router.SupportsSecure ?? routerobject.SupportsSecure;
+                    routerobject.MulticastAddress = router.MulticastAddress ?? routerobject.MulticastAddress;
+                    routerobject.UsbDeviceID = router.UsbDeviceID ?? routerobject.UsbDeviceID;
+                    routerobject.UsbDevicePath = router.UsbDevicePath ?? routerobject.UsbDevicePath;
+                    if (router.InterfaceType != InterfaceType.None)
+                    {
+                        routerobject.InterfaceType = router.InterfaceType;
+                    }
 
                     if (UpdateLoggingConfiguration)
                     {

@@ -330,7 +330,8 @@ namespace KnxConsole150.Websocket
 
                 if (payload.Discover)
                 {
-                    List<KnxInterface> discoveredInterfaces = Program.Falcon.IpDiscovery(responsePayload.Routers);
+                    // A search that failed gives null and finds nothing.
+                    List<KnxInterface> discoveredInterfaces = Program.Falcon.IpDiscovery(responsePayload.Routers) ?? new List<KnxInterface>();
                     responsePayload.Routers.Clear();
                     discoveredInterfaces.ForEach((interf) => { responsePayload.Routers.Add(interf); });
                 }
