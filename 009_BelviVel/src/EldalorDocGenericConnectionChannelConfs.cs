@@ -168,17 +168,20 @@ namespace BelviVel {
     }
 
     /// <summary>
-    /// Assigns only a channel reporting IsFree. A missing or occupied channel is left unchanged.
+    /// Assigns only a channel reporting IsFree. A missing or occupied channel is left unchanged,
+    /// and the result is false.
     /// </summary>
     public bool OccupyChannelIfFree(string genericConnection, int channelNumber, string ctrlSymConnection) {
+      bool occupied = false;
       EldalorDocGenericConnectionChannelConf conf = GetGenericConnectionChannelConfByConnectionName(genericConnection);
       if (conf != null) {
         EldalorDocChannel channel = conf.GetChannelByNumber(channelNumber);
         if (channel != null && channel.IsFree) {
           channel.ConnectionName = ctrlSymConnection;
+          occupied = true;
         }
       }
-      return true;
+      return occupied;
     }
   }
 }

@@ -654,13 +654,16 @@ namespace BelviVel
                     case XmlNodeType.Element:
                         if (m_xmlReader.Name == "Channel")
                         {
-                            channel = ReadChannel(configuration);
+                            // A Channel whose Number matches none of the configuration's channels
+                            // gets a channel of its own, outside the configuration, so its
+                            // connections are read and left out.
+                            channel = ReadChannel(configuration) ?? new EldalorDocChannel();
                         }
                         else if (m_xmlReader.Name == "Connection")
                         {
-                            // A Connection or KnxGaConnection that appears before any Channel, or
-                            // after a Channel whose Number matched nothing, leaves channel null
-                            // and throws here. ReadDocument then catches it and returns null.
+                            // A Connection or KnxGaConnection that appears before any Channel
+                            // leaves channel null and throws here. ReadDocument then catches it
+                            // and returns null.
                             ReadConnection(channel.Connections);
                             // The channel takes the name of its first connection, so later
                             // connections never change ConnectionName here.
@@ -829,18 +832,17 @@ namespace BelviVel
                     case XmlNodeType.Element:
                         if (m_xmlReader.Name == "PlaceholderSiteText")
                         {
-                            // ReadString leaves the reader on the end tag of PlaceholderSiteText,
-                            // and the check below then sees that end tag.
+                            // ReadString leaves the reader on the end tag of PlaceholderSiteText;
+                            // the loop then reads on to the end of ProjectSettings.
                             m_docProject.Settings.PlaceholderSiteText = m_xmlReader.ReadString();
                         }
                         break;
                     default:
                         break;
                 }
-                // The method stops at the end of PlaceholderSiteText, not at the end of
-                // ProjectSettings. If ProjectSettings is not empty but has no PlaceholderSiteText,
-                // the loop keeps reading past its end into later siblings.
-                if (m_xmlReader.NodeType == XmlNodeType.EndElement && m_xmlReader.Name == "PlaceholderSiteText")
+                // The method stops at the end of ProjectSettings, with or without a
+                // PlaceholderSiteText in it.
+                if (m_xmlReader.NodeType == XmlNodeType.EndElement && m_xmlReader.Name == "ProjectSettings")
                 {
                     return;
                 }

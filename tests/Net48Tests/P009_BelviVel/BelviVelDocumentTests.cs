@@ -82,6 +82,37 @@ namespace Tests.P009
             Assert.Equal("Weekdays", project.TimeSwitches.Children.Single().Name);
         }
 
+        /// <summary>
+        /// A hand-made file with a part the reader can't place: the parts after it are still read.
+        /// </summary>
+        [Theory]
+        [InlineData("<Channel Number=\"2\">", "<Channel Number=\"99\">")]
+        [InlineData("<TimeSwitchConfigurations>", "<ProjectSettings Font=\"Arial\">\n  </ProjectSettings>\n  <TimeSwitchConfigurations>")]
+        public void ReadsTheRestAfterAnUnknownChannelOrSettingsWithoutPlaceholderText(string part, string replacement)
+        {
+            string file = Path.Combine(m_tempDir, "house.xml");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(DataDir, "house.xml")).Replace(part, replacement));
+            var reader = new EldalorDocXmlReader(SchemaDir, file);
+            EldalorDocProject project = reader.ReadDocument();
+
+            Assert.Null(reader.ReadException);
+            Assert.Equal("Weekdays", project.TimeSwitches.Children.Single().Name);
+            Assert.Equal(new[] { "Main house", "Garage" }, project.Children.Select(b => b.Name));
+        }
+
+        [Fact]
+        public void ChannelIsOccupiedOnlyWhenItIsFree()
+        {
+            EldalorDocProject project = new EldalorDocXmlReader(SchemaDir, Path.Combine(DataDir, "house.xml")).ReadDocument();
+            EldalorDocGenericConnectionChannelConf week = project.TimeSwitchConfigurations.GetGenericConnectionChannelConfByConnectionName("timeswitch 1 (week)");
+
+            Assert.False(project.TimeSwitchConfigurations.OccupyChannelIfFree("timeswitch 1 (week)", 2, "@default-knx-0 Garage door"));
+            Assert.Equal("@default-knx-0 Kitchen ceiling light", week.GetChannelByNumber(2).ConnectionName);
+            Assert.False(project.TimeSwitchConfigurations.OccupyChannelIfFree("timeswitch 2 (year)", 3, "@default-knx-0 Garage door"));
+            Assert.True(project.TimeSwitchConfigurations.OccupyChannelIfFree("timeswitch 1 (week)", 3, "@default-knx-0 Garage door"));
+            Assert.Equal("@default-knx-0 Garage door", week.GetChannelByNumber(3).ConnectionName);
+        }
+
         [Fact]
         public void GroupAddressesAreInsertedInAscendingOrder()
         {
