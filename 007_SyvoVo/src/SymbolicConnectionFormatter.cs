@@ -205,7 +205,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
     {
       Func<ConAttributeInfo, bool> matchingConAttr = null; ;
       var connAttribute = fdkGa.ConnectionAttribute;
-      if (forShc)
+      if (forShc && schema != null)
       {
         var schemaCons = GetSchemaConnections(schema, fdkGa);
         matchingConAttr = delegate(ConAttributeInfo x) { return x.ConnectionAttribute == connAttribute; };
@@ -394,9 +394,9 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   {
     string content = String.Empty;
 
-    // The connection name is turned into a service address, for example "X 7" becomes "1.07". An
-    // unparsable name gives an empty address.
-    DocumentReference ts = context.GetContentSource().FindSecondaryItem(FormatCSChartAddress(fdc.Name));
+    // The connection name without its first word is turned into a service address, for example
+    // "DEVICE TS 7" becomes "1.07". An unparsable name gives an empty address.
+    DocumentReference ts = context.GetContentSource().FindSecondaryItem(FormatCSChartAddress(fdc.Name.Substring("DEVICE ".Length)));
 
     if (ts != null)
     {
@@ -539,8 +539,8 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
   }
 
   /// <summary>
-  /// Each non-empty match name is looked up in turn, and each lookup overwrites the previous one,
-  /// so the result is the lookup of the last non-empty name.
+  /// Each non-empty match name is looked up in turn, and each found item replaces the previous
+  /// one, so the result is the item of the last name that is found.
   /// </summary>
   private DocumentReference FindDummyGaFromMatchNames(MatchingConf matchingConf)
   {
@@ -556,7 +556,7 @@ internal sealed class SymbolicConnectionFormatter : RendererBase
           matchNameWorkString = matchNameWorkString.Replace(MatchingConfVal.CHANNEL_IDENTIFIER, FormatDeviceIndex(matchingConf.Index));
         }
 
-        dummyGa = context.GetContentSource().FindLowerCaseItem(matchNameWorkString);
+        dummyGa = context.GetContentSource().FindLowerCaseItem(matchNameWorkString) ?? dummyGa;
       }
     }
     return dummyGa;
