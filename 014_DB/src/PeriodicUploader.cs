@@ -25,8 +25,7 @@ internal sealed class PeriodicUploader
 
     internal void Start()
     {
-        // The task is not awaited or stored, so exceptions thrown by the loop are not observed by
-        // the caller.
+        // The task is not awaited or stored; the loop logs a failed upload itself.
         Task.Run(RunLoop);
     }
 
@@ -50,36 +49,44 @@ internal sealed class PeriodicUploader
             // after 30 s have passed.
             if ((DateTime.UtcNow - time).TotalMilliseconds > _durationMs)
             {                    
-                // The project id is read on each upload, so a settings change takes effect on the
-                // next cycle.
-                var gid = GatewayHost.GetSettings().Project.GID;
-                // Self-sufficiency keys send AutarkyValues, quality and tariff keys send Value,
-                // and the billing interval sends Date; each key must be posted with the member it
-                // stores.
-                GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).AutarkyValues, gid);
-                GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY_TOTAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SELF_SUFFICIENCY_QUALITY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_QUALITY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateDateTimeValue(EnergyKey.BILLING_INTERVAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BILLING_INTERVAL).Date, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_DAY).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_DAY).Value, gid);                    
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_SUM).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_SUM).Value, gid);                    
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_COST, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_COST).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_CO2, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_CO2).Value, gid);                    
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.COST_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.COST_PER_KWH).Value, gid);
-                GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.CO2_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.CO2_PER_KWH).Value, gid);
+                try
+                {
+                    // The project id is read on each upload, so a settings change takes effect on the
+                    // next cycle.
+                    var gid = GatewayHost.GetSettings().Project.GID;
+                    // Self-sufficiency keys send AutarkyValues, quality and tariff keys send Value,
+                    // and the billing interval sends Date; each key must be posted with the member it
+                    // stores.
+                    GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY).AutarkyValues, gid);
+                    GatewayHost.GetDatapointRepository().UpdateArchiveValue(EnergyKey.SELF_SUFFICIENCY_TOTAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_TOTAL).AutarkyValues, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SELF_SUFFICIENCY_QUALITY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SELF_SUFFICIENCY_QUALITY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateDateTimeValue(EnergyKey.BILLING_INTERVAL, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BILLING_INTERVAL).Date, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_DAY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_DAY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_DAY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_DAY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_DAY).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_DAY, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_DAY).Value, gid);                    
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.HOUSECONSUMPTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.HOUSECONSUMPTION_SUM).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEIN_SUM).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDIN_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDIN_SUM).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.POWER_PRODUCTION_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.POWER_PRODUCTION_SUM).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.BATTERY_CHARGEOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.BATTERY_CHARGEOUT_SUM).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.GRID_FEEDOUT_SUM, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.GRID_FEEDOUT_SUM).Value, gid);                    
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_COST, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_COST).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.SAVING_CO2, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.SAVING_CO2).Value, gid);                    
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.COST_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.COST_PER_KWH).Value, gid);
+                    GatewayHost.GetDatapointRepository().UpdateFloatValue(EnergyKey.CO2_PER_KWH, GatewayHost.GetValueStore().GetEntryByTag(EnergyKey.CO2_PER_KWH).Value, gid);
 
-                // Aggregated values go after the per-key posts and before the timestamp reset, so
-                // a throw here stops the loop without updating the time.
-                GatewayHost.GetDatapointRepository().UpdateProject(GatewayHost.GetSettings().Project, GatewayHost.GetCloudSync().GetAccessToken());
+                    // Aggregated values go after the per-key posts, so a throw in those skips them
+                    // for this cycle.
+                    GatewayHost.GetDatapointRepository().UpdateProject(GatewayHost.GetSettings().Project, GatewayHost.GetCloudSync().GetAccessToken());
+                }
+                catch (Exception ex)
+                {
+                    // A failed upload is logged and tried again on the next cycle.
+                    SolarTelemetry.Log<PeriodicUploader>(ex.Message, LogLevel.Error, null, null, ex);
+                }
                 // The interval counts from the end of the uploads, so upload time lengthens each
                 // cycle.
                 time = DateTime.UtcNow;
