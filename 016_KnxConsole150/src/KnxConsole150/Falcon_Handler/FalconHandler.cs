@@ -611,7 +611,6 @@ namespace KnxConsole150.Falcon_Handler
                     {
                         // No plain tunnel in place of the secure one: without its keyring the
                         // interface gets no parameters, as when the keyring file is missing.
-                        connParameter = null;
                         ConsoleWrapper.WriteWarning("Interface is secure but Keyring was not loaded. Connection could not be established.");
                     }
                 }
@@ -675,22 +674,21 @@ namespace KnxConsole150.Falcon_Handler
             // Both searches run in parallel, each bounded by 10 seconds, so the whole discovery
             // takes about 10 seconds rather than 20.
             // A search that failed gives null and adds nothing; the list is shared by both tasks.
-            var ipTask = Task.Run(() =>
+            void addFound(List<KnxInterface> found)
             {
-                List<KnxInterface> found = IpDiscovery(del) ?? new List<KnxInterface>();
                 lock (kis)
                 {
-                    kis.AddRange(found);
+                    kis.AddRange(found ?? new List<KnxInterface>());
                 }
+            }
+            var ipTask = Task.Run(() =>
+            {
+                addFound(IpDiscovery(del));
             });
 
             var usbTask = Task.Run(() =>
             {
-                List<KnxInterface> found = UsbDiscovery(del) ?? new List<KnxInterface>();
-                lock (kis)
-                {
-                    kis.AddRange(found);
-                }
+                addFound(UsbDiscovery(del));
             });
             Task.WaitAll(ipTask, usbTask);
 
